@@ -1,0 +1,11 @@
+namespace AudioSynthesis.Bank.Components
+{
+    /// <summary>
+    /// There are only two states, and a zero-initialised field reads as Delay.
+    /// </summary>
+    public enum LfoStateEnum
+    {
+        Delay,
+        Sustain
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEditor;
+using UnityEditor.UI;
+
+public class MyInputFiled : InputField
+{
+
+}

@@ -1,0 +1,6 @@
+public class ShareClassifyInfo
+{
+	public int classifyId;
+
+	public string classifyName;
+}

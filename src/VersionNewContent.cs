@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+
+public class VersionNewContent
+{
+	public string content
+	{
+		get;
+		set;
+	}
+}

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Extension;
 
 public class AnimationManager : MonoBehaviour {
     public List<BaseAnimation> animationPlaying;

@@ -1,8 +1,5 @@
 using AudioSynthesis.Midi;
-using Common;
 using DG.Tweening;
-using GameData;
-using CALRILIX;
 using LitJson;
 using System;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Widget;
 using DG.Tweening;
 using LitJson;
 

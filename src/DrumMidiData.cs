@@ -1,7 +1,4 @@
 using AudioSynthesis.Midi;
-using AudioSynthesis.Sequencing;
-using HiFramework;
-using HiFramework.Audio;
 using UnityEngine;
 
 public class DrumMidiData

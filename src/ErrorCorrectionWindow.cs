@@ -383,7 +383,7 @@ public class ErrorCorrectionWindow: BaseUIWindow
 		bool isCorrect = false;
 		if (correctionInfoList.Count > 0) {
 			for (int i = 0; i < correctionInfoList.Count; i++) {
-				if (Mathf.Abs (param.startTime - correctionInfoList [i].time) < 5) {
+				if (Math.Abs (param.startTime - correctionInfoList [i].time) < 5) {
 					DrumNoteSignal info = ValrerelDrumNoteSignal.MIDIFileNoteSignal (param.noteId);
 					DrumNoteSignal info1 = ValrerelDrumNoteSignal.MIDIFileNoteSignal (correctionInfoList [i].noteId);
 					if (info == DrumNoteSignal.CLOSEHIHAT || info == DrumNoteSignal.OPENHIHAT) {

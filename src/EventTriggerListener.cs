@@ -62,7 +62,7 @@ public class EventTriggerListener : EventTrigger
         return lister;
     }
 	//设置是否缩放
-    public EventTriggerListener SetScaleChange(bool change)
+    public EventTriggerListener SetScaleChange(bool change = false)
     {
         isChange = change;
         return lister;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Protocol.V10.Models;
 using UnityEngine;
 using UnityMidi;
 

@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityMidi;
-using XmlData;
 
 /// <summary>
 /// 游戏场景功能类,集成了游戏内的所有的功能,还附带着创建场景

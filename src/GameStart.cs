@@ -54,7 +54,7 @@ public class GameStart:MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.WindowsPlayer)
         {
-            this.gameObject.AddComponent<InputTest>();
+            this.gameObject.AddComponent<KeyBoardClick>();
             string[] datapath = Application.dataPath.Split('/');
             for (int n = 0; n < datapath.Length - 1; n++)
             {

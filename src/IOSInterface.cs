@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Toast;
-using Common;
 using LitJson;
 using System.Runtime.InteropServices;
-using Framework.Core;
 using UnityMidi;
 
 public class IOSInterface : MonoBehaviour, IMsgSender, IMsgReceiver

@@ -1,6 +1,4 @@
 using UnityEngine;
-using CALRILIX;
-using GameData;
 using UnityMidi;
 
 /// <summary>
@@ -10,9 +8,14 @@ public class KeyBoardClick : MonoBehaviour {
 
     
     private bool isDown = false;
+    /// <summary>
+    /// GameStart adds one on WindowsPlayer (it was InputTest there) that lives on; one added later
+    /// by the game scene is switched off, so a key sends one hit.
+    /// </summary>
+    static KeyBoardClick first;
 	// Use this for initialization
 	void Start () {
-		
+		if (first != null && first != this) enabled = false; else first = this;
 	}
 	
 	// Update is called once per frame
@@ -25,39 +28,39 @@ public class KeyBoardClick : MonoBehaviour {
             if (Input.GetKeyDown(KeyCode.A))
             {
                 // A sends CRASH and L sends CRASH2.
-                GameLogicManager.Instance.HitDrumNoteSignal( AudioSynthesis.Midi.DrumNoteSignal.CRASH);
+                GameLogicManager.Instance.HitDrumNoteSignal( DrumNoteSignal.CRASH);
             }
             if (Input.GetKeyDown(KeyCode.S))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.HIHAT  );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.HIHAT  );
             }
             if (Input.GetKeyDown(KeyCode.D))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.SNARE);
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.SNARE);
             }
             if (Input.GetKeyDown(KeyCode.F))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal( AudioSynthesis.Midi.DrumNoteSignal.KICK );
+                GameLogicManager.Instance.HitDrumNoteSignal( DrumNoteSignal.KICK );
             }
             if (Input.GetKeyDown(KeyCode.G))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.TOM1 );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.TOM1 );
             }
             if (Input.GetKeyDown(KeyCode.H))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.TOM2  );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.TOM2  );
             }
             if (Input.GetKeyDown(KeyCode.J))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.TOM3  );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.TOM3  );
             }
             if (Input.GetKeyDown(KeyCode.K))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.RIDE  );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.RIDE  );
             }
             if (Input.GetKeyDown(KeyCode.L))
             {
-                GameLogicManager.Instance.HitDrumNoteSignal(AudioSynthesis.Midi.DrumNoteSignal.CRASH2  );
+                GameLogicManager.Instance.HitDrumNoteSignal(DrumNoteSignal.CRASH2  );
             }
             
         }

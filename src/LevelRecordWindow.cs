@@ -1,4 +1,3 @@
-using CrazyMusicBox;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;

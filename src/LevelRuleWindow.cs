@@ -1,4 +1,3 @@
-using CrazyMusicBox;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityNorreTia;
 using UnityEngine.UI;
 using UnityEngine;
 using DG.Tweening;

@@ -1,4 +1,3 @@
-using HiFramework;
 using UnityEngine;
 
 /// <summary>

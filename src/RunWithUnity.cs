@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public delegate void OnComplete();
 
 public class RunWithUnity : MonoBehaviour, IMsgReceiver
 {

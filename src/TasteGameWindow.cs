@@ -182,7 +182,7 @@ public class TasteGameWindow : BaseUIWindow
             bool_time = false;
             CommonInterface.GetInstance().PauseGameSong();
             OpenUIWindow(WindowName.ABWindow.ToString());
-            MsgDispatcher.SendEvent((object)this, WindowName.ABWindow.ToString(), "InitData", 1);
+            MsgDispatcher.SendEvent(this, WindowName.ABWindow.ToString(), "InitData", 1);
         };
 
         // There are nine drum buttons, 0 to 8. Each button's name is parsed as its DrumNoteSignal,

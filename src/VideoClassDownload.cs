@@ -8,25 +8,29 @@ using UnityEngine.UI;
 /// <summary>
 /// VD下载管理
 /// </summary>
-public class VideoClassDownload : MonoBehaviour,IMsgSender
+public class DownloadPicture : MonoBehaviour,IMsgSender
 {
-    private static VideoClassDownload instance = null;
+    private static DownloadPicture instance = null;
     /// <summary>
     /// Cover sprites cached by id. An id that is already cached is skipped rather than downloaded
     /// again.
     /// </summary>
     public Dictionary<int, Sprite> typeDic = new Dictionary<int,Sprite>();
     public Dictionary<int, Sprite> classDic = new Dictionary<int,Sprite>();
+    /// <summary>
+    /// Goods pictures by productId. MyShopWindow clears it each time the shop opens.
+    /// </summary>
+    public Dictionary<int, Sprite> goodsPic = new Dictionary<int, Sprite>();
 
     /// <summary>
     /// par is used only on the call that creates the instance.
     /// </summary>
-    public static VideoClassDownload GetInstance(Transform par = null)
+    public static DownloadPicture GetInstance(Transform par = null)
     {
         if (instance == null)
         {
-            GameObject tmp = new GameObject(typeof(VideoClassDownload).ToString());
-            instance = tmp.AddComponent<VideoClassDownload>();
+            GameObject tmp = new GameObject(typeof(DownloadPicture).ToString());
+            instance = tmp.AddComponent<DownloadPicture>();
             if (par != null)
             {
                 tmp.transform.parent = par;
@@ -50,6 +54,57 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
     }
 
     /// <summary>
+    /// Goods pictures (productPic URLs); obj, when given, matches goodsList index for index.
+    /// </summary>
+    public void LoadGoodsPic(List<TopUpInfo> goodsList, Action action = null, List<GameObject> obj = null)
+    {
+        StartCoroutine(LoadPic(goodsList.ConvertAll(x => x.productId), goodsList.ConvertAll(x => x.productPic), null, goodsPic, obj, action));
+    }
+
+    /// <summary>
+    /// Video covers (videoPic, a file:// path once downloaded). A downloaded cover is saved as
+    /// LocalPicture/pictureName.png, which VideoClassWindow looks for next time.
+    /// </summary>
+    public void LoadVideoPic(List<VideoClassInfo> videoList, Action action = null, List<GameObject> obj = null)
+    {
+        List<string> savePath = videoList.ConvertAll(x => x.isUpdate == (int)PictureState.download ? null
+            : Singleton<AliYunManager>.Instance.picFilePathLocal + x.pictureName + ".png");
+        StartCoroutine(LoadPic(videoList.ConvertAll(x => x.videoId), videoList.ConvertAll(x => x.videoPic), savePath, classDic, obj, action));
+    }
+
+    /// <summary>
+    /// One request at a time, like LoadRankPic; a cached id only sets its sprite. A picture that
+    /// fails is logged and skipped. action runs after the last one.
+    /// </summary>
+    private IEnumerator LoadPic(List<int> ids, List<string> urls, List<string> savePath, Dictionary<int, Sprite> tempDic, List<GameObject> obj, Action action)
+    {
+        for (int i = 0; i < ids.Count; i++)
+        {
+            if (!tempDic.ContainsKey(ids[i]))
+            {
+                WWW www = new WWW(urls[i]);
+                yield return www;
+                if (string.IsNullOrEmpty(www.error))
+                {
+                    Texture2D texture = www.texture;
+                    tempDic[ids[i]] = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                    if (savePath != null && savePath[i] != null)
+                        FileTool.CreateFile(savePath[i], texture.EncodeToPNG());
+                }
+                else
+                {
+                    Debug.LogError("NULL");
+                }
+                www.Dispose();
+            }
+            if (obj != null && tempDic.ContainsKey(ids[i]))
+                obj[i].GetComponent<Image>().sprite = tempDic[ids[i]];
+        }
+        if (action != null)
+            action();
+    }
+
+    /// <summary>
     /// rankInfoList must not be empty, because index beginPos is read before any bound check. obj,
     /// when given, must match rankInfoList index for index.
     /// </summary>
@@ -62,7 +117,7 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
             beginPos++;
             if (beginPos == rankInfoList.Count)
             {
-                UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+                UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 break;
             }
         }
@@ -101,7 +156,7 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
                 if (action != null && beginPos == rankInfoList.Count)
                 {
                     action();
-                    UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+                    UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 }
             }
             else
@@ -127,26 +182,26 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
     }
 
     /// <summary>
-    /// Same chain as LoadRankPic, keyed by videoClassId. Every step, including each retry and each
+    /// Same chain as LoadRankPic, keyed by videoId. Every step, including each retry and each
     /// next index, calls SetIsClose(false) and opens and resets the wait window again.
     /// </summary>
     private IEnumerator LoadRankPic2(List<VideoClassInfo> rankInfoList, Dictionary<int, Sprite> tempDic, List<GameObject> obj = null, Action action = null, int beginPos = 0)
     {
         MidaFenGameNet.GetInstance().SetIsClose(false);
-        GameInterface.GetInstance().OpenWaitWindow();
-        GameInterface.GetInstance().ResetWaitWindow();
-        while (tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
+        CommonInterface.GetInstance().OpenWaitWindow();
+        CommonInterface.GetInstance().ResetWaitWindow();
+        while (tempDic.ContainsKey(rankInfoList[beginPos].videoId))
         {
             beginPos++;
             if (beginPos == rankInfoList.Count)
             {
-                UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+                UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 break;
             }
         }
         if (beginPos < rankInfoList.Count)
         {
-            WWW www = new WWW(rankInfoList[beginPos].videoClassCover);
+            WWW www = new WWW(rankInfoList[beginPos].videoPic);
             yield return www;
 
             if (www != null && string.IsNullOrEmpty(www.error))
@@ -155,9 +210,9 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
                 Rect rect = new Rect(0, 0, texture.width, texture.height);
                 // Centre pivot, unlike the corner pivot used in LoadRankPic.
                 Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
-                if (!tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
+                if (!tempDic.ContainsKey(rankInfoList[beginPos].videoId))
                 {
-                    tempDic.Add(rankInfoList[beginPos].videoClassId, sprite);
+                    tempDic.Add(rankInfoList[beginPos].videoId, sprite);
                 }
                 if (obj != null)
                 {
@@ -172,7 +227,7 @@ public class VideoClassDownload : MonoBehaviour,IMsgSender
                 if (action != null && beginPos == rankInfoList.Count)
                 {
                     action();
-                    UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+                    UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 }
             }
             else

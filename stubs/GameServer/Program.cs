@@ -1,0 +1,28 @@
+// Stand-in for the game's server: the console start (flags --port N, --seed FILE) of GameServer.
+using System;
+using System.Threading;
+
+namespace MidaFenServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = 8099;
+            string seed = null;
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--port") port = int.Parse(args[++i]);
+                else if (args[i] == "--seed") seed = args[++i];
+            }
+            var server = new GameServer(seed);
+            server.Start(port);
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
+            stop.WaitOne();
+            server.Stop();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Stands in for UnityEngine.Resources: text assets are read from a Resources folder on disk; other assets, which are not shipped, are blank placeholders.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Load of a path with a file "Folder/path.ext" (a TextAsset extension) gives a TextAsset of it; a
+    /// TextAsset with no file gives null. Otherwise a GameObject (or untyped) load gives a blank
+    /// placeholder prefab named as the path's end (an asset: never active, cloned by Instantiate), and
+    /// another engine asset type (Sprite, AudioClip, ...) a blank one. The same path gives the same object.
+    /// </summary>
+    public static class Resources
+    {
+        static readonly string[] s_TextExtensions = { ".txt", ".bytes", ".json", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object[]> s_LoadedAll = new Dictionary<string, Object[]>();
+        static string s_Folder;
+
+        /// <summary>Stand-in setting: the folder read as Resources; Application.dataPath + "/Resources" unless set.</summary>
+        public static string Folder { get => s_Folder ?? Application.dataPath + "/Resources"; set => s_Folder = value; }
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (s_Loaded.TryGetValue(key, out Object o) && o != null) return o;
+            return s_Loaded[key] = Make(path, systemTypeInstance, Name(path));
+        }
+
+        static Object Make(string path, Type type, string name)
+        {
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+                foreach (string ext in s_TextExtensions)
+                {
+                    string file = Path.Combine(Folder, path + ext);
+                    if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = name };
+                }
+            if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, false) { m_IsAsset = true };
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(Object).Assembly
+                || typeof(Component).IsAssignableFrom(type) || type == typeof(TextAsset))
+                return null;
+            try
+            {
+                Object asset = (Object)Activator.CreateInstance(type, true);
+                asset.name = name;
+                return asset;
+            }
+            catch (MissingMethodException) { return null; }
+        }
+
+        static string Name(string path) => path.Substring(path.LastIndexOf('/') + 1);
+
+        /// <summary>
+        /// The assets of a folder's text files; for another engine asset type (the sprite sheets src
+        /// loads are digit sheets) ten blank placeholders named path_0 .. path_9.
+        /// </summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            Object[] all = LoadAll(path, typeof(T));
+            List<T> list = new List<T>();
+            foreach (Object o in all)
+                if (o is T t) list.Add(t);
+            return list.ToArray();
+        }
+
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (s_LoadedAll.TryGetValue(key, out Object[] cached)) return cached;
+            List<Object> list = new List<Object>();
+            string dir = Path.Combine(Folder, path);
+            if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) && Directory.Exists(dir))
+                foreach (string file in Directory.GetFiles(dir))
+                    if (Array.IndexOf(s_TextExtensions, Path.GetExtension(file)) >= 0)
+                        list.Add(new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) });
+            if (list.Count == 0 && systemTypeInstance != typeof(TextAsset) && systemTypeInstance != typeof(GameObject) && systemTypeInstance != typeof(Object))
+                for (int i = 0; i < 10; i++)
+                {
+                    Object o = Make(path, systemTypeInstance, Name(path) + "_" + i);
+                    if (o != null) list.Add(o);
+                }
+            return s_LoadedAll[key] = list.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.SetDone();
+            return op;
+        }
+    }
+}

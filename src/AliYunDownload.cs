@@ -70,7 +70,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
     #endregion
 
     /// <summary>
-    /// The download runs on a worker thread. Results are queued on ConnectCAndUnity's handle
+    /// The download runs on a worker thread. Results are queued on RunWithUnity's handleQueue
     /// instead of being raised here.
     /// </summary>
     public void DownLoadAsset(OnComplete action)
@@ -78,7 +78,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
        
         Thread reThread = new Thread(DownLoadFile);
         reThread.Start();
-        ConnectCAndUnity.GetInstance().OnCompleteDownload = action;
+        RunWithUnity.GetInstance().OnComplete = action;
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
                 i--;
                 if (failCount > 1)
                 {
-                    ConnectCAndUnity.GetInstance().handle.Enqueue(ResultType.error);
+                    RunWithUnity.GetInstance().handleQueue.Enqueue(ResultType.error);
                     break;
                 }
             }
@@ -148,7 +148,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
         // queued.
         if (failCount == 0)
         {
-            ConnectCAndUnity.GetInstance().handle.Enqueue(ResultType.dowanload);
+            RunWithUnity.GetInstance().handleQueue.Enqueue(ResultType.dowanload);
         }
     }
 
@@ -159,7 +159,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
     {
         Thread thread = new Thread(ReadXMLNet);
         thread.Start();
-        ConnectCAndUnity.GetInstance().OnCompleteDownload = action;
+        RunWithUnity.GetInstance().OnComplete = action;
     }
 
     public bool IsUpdateEffect()
@@ -427,12 +427,12 @@ public class AliYunDownload : Singleton<AliYunDownload>
             obj.Dispose();
             // This runs only after both lists are loaded, because UpdateEffect's checks read them.
             UpdateEffect();
-            ConnectCAndUnity.GetInstance().handle.Enqueue(ResultType.dowanload);
+            RunWithUnity.GetInstance().handleQueue.Enqueue(ResultType.dowanload);
            
         }
         catch (Exception e)
         {
-            ConnectCAndUnity.GetInstance().handle.Enqueue(ResultType.error);
+            RunWithUnity.GetInstance().handleQueue.Enqueue(ResultType.error);
             Debug.LogError(e);
         }
     }

@@ -56,7 +56,7 @@ public class CourseWindow : BaseUIWindow
     private void SetSomthing()
     {
         // songId -1 clears the selected song before the list is filled again.
-        GameManager.Instance.currentSongInfo.songId = -1;
+        GameManager.Instance.currentSongInfo.songId = "-1";
         for (int i = 0; i < modeBtn.childCount; i++)
         {
             modeBtn.GetChild(i).Find("shadow").gameObject.Hide();
@@ -72,7 +72,7 @@ public class CourseWindow : BaseUIWindow
             title.SetNativeSize();
         }
 
-        GetSongManager.GetInstance().GetSong(window, "courseEle", modeBtn, speed, 0);
+        HandleSongFuction.GetInstance().HandleCreateSongItem(window, "courseEle", modeBtn, speed, 0);
     }
     void Start()
     {
@@ -81,11 +81,11 @@ public class CourseWindow : BaseUIWindow
             // Back goes to MainWindow for class type 129, or for type 6 when logged in. Otherwise
             // it goes to LoginWindow (closing this window) when logged out, or to LessonWindow.
             // Every path sets isReset so the list is rebuilt next time.
-            if (manager.currentSongInfo.classTypeId == 129 || (manager.currentSongInfo.classTypeId == 6 && GameManager.Instance.isLogin))
+            if (manager.currentSongInfo.classTypeId == 129 || (manager.currentSongInfo.classTypeId == 6 && GameManager.Instance.bool_login))
             {
                 OpenUIWindow(WindowName.MainWindow.ToString());
             }
-            else if (!GameManager.Instance.isLogin)
+            else if (!GameManager.Instance.bool_login)
             {
                 CloseUIWindow();
                 OpenUIWindow(WindowName.LoginWindow.ToString());

@@ -202,7 +202,7 @@ public class DrumSignalSource : MonoBehaviour
     /// </summary>
     void Update() 	{
         checkTime -= Time.deltaTime;
-        if(checkTime < 0 && MIDIGlobalSetting.Midi_State == EMidiState.Play) {
+        if(checkTime < 0 && Singleton<GameManager>.Instance.currentMidiState == MidiState.Play) {
             Input_Device.Connect();
             checkTime = 5f;
         }
@@ -211,9 +211,9 @@ public class DrumSignalSource : MonoBehaviour
     void FixedUpdate() {
         // At most one hit is consumed per fixed step. Hits that arrive faster than the fixed rate
         // wait in the queue and are judged late against CurrentTime.
-        if ( drumSignalList.Count > 0 && MIDIGlobalSetting.Midi_State == EMidiState.Play && !isEnqueue) {
+        if ( drumSignalList.Count > 0 && Singleton<GameManager>.Instance.currentMidiState == MidiState.Play && !isEnqueue) {
             objDrum = drumSignalList.Dequeue();
-            Singleton<MusicGameManager>.Instance.HitDrumSignal( objDrum.drumSignal );
+            Singleton<GameLogicManager>.Instance.HitDrumNoteSignal((DrumNoteSignal)objDrum.drumSignal);
         }
     }
     DrumInfoFromDevice objDrum;
@@ -458,7 +458,7 @@ public class DrumSignalSource : MonoBehaviour
 
                         // Hits are queued only during play or while setup shows pad presses. Other
                         // hits are dropped at the source.
-                        if ( MIDIGlobalSetting.Midi_State == EMidiState.Play || disPlayClickDrum) {
+                        if ( Singleton<GameManager>.Instance.currentMidiState == MidiState.Play || disPlayClickDrum) {
                             DrumInfoFromDevice data = new DrumInfoFromDevice(sink);                            
                             DrumSignalSource.AddDeviceDrumInfo(data);
                         }

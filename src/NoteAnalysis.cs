@@ -20,18 +20,18 @@ public class NoteAnalysis :Singleton<NoteAnalysis>
     /// <param name="unitPat"></param>
     /// <param name="unitTime"></param>
     /// <param name="barTime"></param>
-    public MidiInfo AnalysisMidiData(DrumMidiData beginMidiData, double existTime1,int unitPat, double patEndTime, double patTime)
+    public MidiNoteInfo AnalysisMidiData(DrumMidiData beginMidiData, double existTime1,int unitPat, double patEndTime, double patTime)
     {
 
         double tempTime6 = existTime1;
 
-        MidiInfo midiInfo = new MidiInfo();
+        MidiNoteInfo midiInfo = new MidiNoteInfo();
 
-        // The returned info replaces the new MidiInfo; only signal and begin time are added
+        // The returned info replaces the new MidiNoteInfo; only signal and begin time are added
         // afterwards. patEndTime and patTime are unused.
         midiInfo = GetNoteType(tempTime6, (float)beginMidiData.speed, unitPat);
-        midiInfo.MidiSignal = DrumSignalGet.FromSignal_Note(beginMidiData.noteId);
-        midiInfo.BeginTime = beginMidiData.time;
+        midiInfo.MidiNoteSignal = (DrumNoteSignal)DrumSignalGet.FromSignal_Note(beginMidiData.noteId);
+        midiInfo.startTime = beginMidiData.time;
         return midiInfo;
     }
 
@@ -41,9 +41,9 @@ public class NoteAnalysis :Singleton<NoteAnalysis>
     /// </summary>
     /// <param name="midiExistTime"></param>
     /// <returns></returns>
-    public MidiInfo GetNoteType(double midiExistTime, float midiSpeed, int unitPat)
+    public MidiNoteInfo GetNoteType(double midiExistTime, float midiSpeed, int unitPat)
     {
-        MidiInfo info = new MidiInfo();
+        MidiNoteInfo info = new MidiNoteInfo();
         NoteType noteType;
         float permissPer = 0.2f;
         // barTime is one beat in ms, e.g. 500 at 120 bpm.
@@ -121,8 +121,8 @@ public class NoteAnalysis :Singleton<NoteAnalysis>
         }
 
         noteType = (NoteType)tempType;
-        info.NoteType = noteType;
-        info.ExistTime =tempTime;
+        info.midiNoteType = (DrumNoteType)noteType;
+        info.timeValue =tempTime;
         return info;
     }
 

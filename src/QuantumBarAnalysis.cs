@@ -19,7 +19,7 @@ public class BarMidiInfo
     public int unitNumber;
     public int index;
     public float basicLength;
-    public List<BeatMidiInfo> infoList = new List<BeatMidiInfo>();
+    public List<BatMIDIClass> infoList = new List<BatMIDIClass>();
 
     /// <summary>
     /// -1 means the position has not been set yet.

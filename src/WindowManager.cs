@@ -14,6 +14,11 @@ public class WindowManager : Singleton<WindowManager> {
     //不跳转UI界面
     public Dictionary<string, string> dicNotJumpWindow = new Dictionary<string, string>();
     public Dictionary<string, string> dicNotCloseWindow = new Dictionary<string, string>();
+    /// <summary>
+    /// 1080屏幕返回按钮的偏移: screens subtract it from their back button when
+    /// GameManager.screenRatio is ratio1080 (nothing sets that in this version, so it stays zero).
+    /// </summary>
+    public UnityEngine.Vector3 pos1080;
 
     /// <summary>
     /// Fills the tables and hands back the path table. Dictionary.Add throws on a key that is

@@ -113,6 +113,24 @@ namespace UnityEngine
             if (QuitRequested) Quit();
         }
 
+        static readonly List<KeyValuePair<System.Threading.Tasks.Task, DateTime>> s_IO = new List<KeyValuePair<System.Threading.Tasks.Task, DateTime>>();
+
+        /// <summary>Notes real I/O in flight (a WWW request), so the Player can wait for it before a frame and runs stay the same.</summary>
+        public static void TrackIO(System.Threading.Tasks.Task io)
+        {
+            lock (s_IO) s_IO.Add(new KeyValuePair<System.Threading.Tasks.Task, DateTime>(io, DateTime.UtcNow));
+        }
+
+        /// <summary>True while tracked I/O younger than maxAge (wall clock) is unfinished.</summary>
+        public static bool IOPending(TimeSpan maxAge)
+        {
+            lock (s_IO)
+            {
+                s_IO.RemoveAll(p => p.Key.IsCompleted);
+                return s_IO.Exists(p => DateTime.UtcNow - p.Value < maxAge);
+            }
+        }
+
         /// <summary>Ticks for that many simulated seconds (at least one frame), or until a quit.</summary>
         public static void RunFor(float seconds)
         {

@@ -146,14 +146,16 @@ namespace UnityEngine
         {
             if (n == null) throw new ArgumentNullException(nameof(n), "Name cannot be null");
             Transform t = this;
-            foreach (string part in n.Split('/'))
+            string[] parts = n.Split('/');
+            foreach (string part in parts)
             {
                 if (part.Length == 0) continue;
                 Transform c = t.m_Children.Find(x => x.m_GameObject.m_Name == part);
                 if (c is null)
                 {
-                    // A name that stands deeper down is a real miss: callers then search depth-first.
-                    if (t.HasDescendant(part)) return null;
+                    // A single name that stands deeper down is a real miss: callers then search depth-first
+                    // (UnityHelper.FindChildNode). A longer path names its place, so its missing parts are made.
+                    if (parts.Length == 1 && t.HasDescendant(part)) return null;
                     c = new GameObject(part).m_Transform;
                     c.SetParent(t, false);
                 }

@@ -57,7 +57,10 @@ namespace UnityEngine
             this.url = url;
             if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ||
                                 url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+            {
                 request = Get(url);
+                Engine.TrackIO(request);
+            }
             else
                 request = Task.FromResult(ReadFile(url));
         }

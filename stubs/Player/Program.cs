@@ -286,15 +286,30 @@ public static class Player
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    /// <summary>The one active object whose path is PATH or ends with "/PATH" (a leading '/' asks for a root's path).</summary>
+    /// <summary>The one active object whose path is PATH or ends with "/PATH" (a leading '/' asks for a root's path);
+    /// a part #N names the N-th (from 0) active child, as a user picks a row whose name (a token) is not shown.</summary>
     static GameObject Resolve(string path)
     {
         List<Transform> hits = Engine.Roots.ToArray().SelectMany(r => ActiveTree(r.transform))
-            .Where(t => path.StartsWith("/") ? "/" + PathOf(t) == path : PathOf(t) == path || PathOf(t).EndsWith("/" + path)).ToList();
+            .Where(t => path.Contains('#') ? Indexed(t, path)
+                : path.StartsWith("/") ? "/" + PathOf(t) == path : PathOf(t) == path || PathOf(t).EndsWith("/" + path)).ToList();
         if (hits.Count == 1) return hits[0].gameObject;
         Fail(hits.Count == 0 ? "no active object " + path
             : path + " names " + hits.Count + " objects: " + string.Join(", ", hits.Take(5).Select(PathOf)));
         return null;
+    }
+
+    static bool Indexed(Transform t, string path)
+    {
+        string[] parts = path.TrimStart('/').Split('/');
+        for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+        {
+            if (t == null) return false;
+            if (parts[i].StartsWith("#") && int.TryParse(parts[i].Substring(1), out int n)
+                ? t.parent == null || Children(t.parent).Where(c => c.gameObject.activeInHierarchy).ElementAtOrDefault(n) != t
+                : t.name != parts[i]) return false;
+        }
+        return !path.StartsWith("/") || t == null;
     }
 
     /// <summary>The active objects under top (every root when null), one a line, indented, with their Text, InputField text and Toggle state.</summary>

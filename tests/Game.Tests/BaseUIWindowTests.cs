@@ -1,27 +1,31 @@
 using UnityEngine;
 using Xunit;
 
+/// <summary>The tests that share UIManager and the start canvas, one at a time.</summary>
+[CollectionDefinition("UI", DisableParallelization = true)]
+public class UICollection { }
+
 /// <summary>
 /// Shows the game's own windows through UIManager, as BaseUIWindow.OpenUIWindow and CloseUIWindow do,
 /// on the start scene's canvas.
 /// </summary>
-[CollectionDefinition("UI", DisableParallelization = true)]
-public class UICollection { }
-
 [Collection("UI")]
 public class BaseUIWindowTests
 {
     /// <summary>
     /// UIManager on scene 0's canvas: a root GameStart whose child Canvas is tagged _TagCanvas and holds
-    /// the Normal, Fixed, PopUp and ScriptManager layers. The menus belong to the login scene, so the
-    /// active scene is set to it and showing them asks for no scene load.
+    /// the Normal, Fixed, PopUp and ScriptManager layers. GameStart keeps that root over scene loads
+    /// (UIManager is made once: a second one would fill WindowManager's tables twice). The menus belong
+    /// to the login scene, so the active scene is set to it and showing them asks for no scene load.
     /// </summary>
     internal static UIManager StartCanvas()
     {
         if (GameObject.FindGameObjectWithTag("_TagCanvas") == null)
         {
+            GameObject root = new GameObject("GameStart");
+            Object.DontDestroyOnLoad(root);
             GameObject canvas = new GameObject("Canvas");
-            canvas.transform.SetParent(new GameObject("GameStart").transform, false);
+            canvas.transform.SetParent(root.transform, false);
             canvas.tag = "_TagCanvas";
             foreach (string layer in new[] { "Normal", "Fixed", "PopUp", "ScriptManager" })
                 new GameObject(layer).transform.SetParent(canvas.transform, false);

@@ -134,7 +134,7 @@ public class AndroidInterface : MonoBehaviour, IMsgReceiver, IMsgSender
     /// </summary>
     public void ShareImage(WXScene scene,int dstX,int dstY)
     {
-        string imgPath = Singleton<AliYunManager>.Instance.androidSharePath;
+        string imgPath = Singleton<AliYunManager>.Instance.sharePicPath;
         byte[] data = FileTool.ReadFile(imgPath);
         AndroidJavaClass ajc = new AndroidJavaClass(shareUtils);
         ajc.CallStatic("ShareImage", (int)scene, data, dstX, dstY);

@@ -35,8 +35,6 @@ public class ClassMidiGameObject : MonoBehaviour, IMsgReceiver, IMsgSender
 
         currentNoteInfo.speed = data.speed;
 
-        // The MIDI-file path adds the delay, while InitDrum below subtracts it, so the two kinds
-        // of source are shifted in opposite directions.
         currentNoteInfo.time = data.time + GameManager.Instance.voiceSetInfo.delayTime;
 
         if (currentNoteInfo.time < 0)
@@ -58,7 +56,7 @@ public class ClassMidiGameObject : MonoBehaviour, IMsgReceiver, IMsgSender
 
         currentNoteInfo = new MidiFileData();
 
-        currentNoteInfo.time = data.startTime - GameManager.Instance.voiceSetInfo.delayTime;
+        currentNoteInfo.time = data.startTime + GameManager.Instance.voiceSetInfo.delayTime;
 
         if (currentNoteInfo.time < 0)
         {

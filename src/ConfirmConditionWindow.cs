@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// Challenge window: each time it opens it asks the server for the current game and shows either
 /// its conditions and prize or the GameEnd panel.
 /// </summary>
-public class ConfirmConditionWindow : BaseUIWindow
+public class LevelConditionWindow : BaseUIWindow
 {
 
 	Text Num, SongName, Condition, Prize_Text;
@@ -30,9 +30,9 @@ public class ConfirmConditionWindow : BaseUIWindow
     void OnEnable()
     {
         // Records this window as the current choice so later flows can return here.
-        Singleton<GameManager>.Instance.ChooseWindowName = WindowName.ConfirmConditionWindow;
+        Singleton<GameManager>.Instance.ChooseWindowName = WindowName.LevelConditionWindow;
   
-        MidaFenGameNet.GetInstance(null).GetGameInfo(new MidaFenGameNet.ProcessingDataOne(ConditionServer));
+        MidaFenGameNet.GetInstance(null).LevelCondition(ConditionServer);
     }
 
     void Init()
@@ -46,21 +46,21 @@ public class ConfirmConditionWindow : BaseUIWindow
         Back = transform.Find("back").gameObject;
         RegisterEventClick(Back, delegate (GameObject go)
         {
-            OpenUIWindow(WindowName.ConfirmWindow.ToString());
+            OpenUIWindow(WindowName.LevelModeWindow.ToString());
 
         }, false);
         RegisterEventClick(Start, delegate (GameObject go)
         {
-            MidaFenGameNet.GetInstance(null).StartCorfirmRecord(new MidaFenGameNet.ProcessingDataOne(GameInterface.GetInstance(null).SaveConfirmStart));
+            MidaFenGameNet.GetInstance(null).StartLevelMode(CommonInterface.GetInstance().StartLevelMode);
         }, false);
     }
 
     void SetSomthing()
     {
-        Num.text = game.confirmInfo.gameNum.ToString();
-        MacroMethod.CheckNameCount(SongName, game.confirmInfo.gameName);
-        Condition.text = game.confirmInfo.gameCondition;
-        Prize_Text.text = game.confirmInfo.gamePrompt;
+        Num.text = game.levelModeInfo.num.ToString();
+        game.SetTextName(SongName, game.levelModeInfo.name);
+        Condition.text = game.levelModeInfo.condition;
+        Prize_Text.text = game.levelModeInfo.prompt;
         Prize_Text.gameObject.Show();
     }
 
@@ -83,9 +83,9 @@ public class ConfirmConditionWindow : BaseUIWindow
             {
                 GameEnd.Hide();
                 JsonData temp = data["gameInfo"];
-                // Re-serialises the node so LitJson maps it onto ConfirmInfo, and stores it on
+                // Re-serialises the node so LitJson maps it onto LevelModeInfo, and stores it on
                 // GameManager for other screens to use.
-                Singleton<GameManager>.Instance.confirmInfo = JsonMapper.ToObject<ConfirmInfo>(temp.ToJson());
+                Singleton<GameManager>.Instance.levelModeInfo = JsonMapper.ToObject<LevelModeInfo>(temp.ToJson());
                 SetSomthing();
             }
 

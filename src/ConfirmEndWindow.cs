@@ -4,12 +4,11 @@ using UnityEngine.Networking;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;
-using JSONData;
 
 /// <summary>
 /// identify 结算窗口
 /// </summary>
-public class ConfirmEndWindow : BaseUIWindow
+public class LevelEndWindow : BaseUIWindow
 {
     #region 对象与变量
     // 窗口
@@ -76,7 +75,7 @@ public class ConfirmEndWindow : BaseUIWindow
         //返回闯关模式主页面
         RegisterEventClick(Back, (go) =>
           {
-              OpenUIWindow(WindowName.ConfirmWindow.ToString());
+              OpenUIWindow(WindowName.LevelModeWindow.ToString());
           });
 
         RegisterEventClick(Share, (go) =>
@@ -84,7 +83,7 @@ public class ConfirmEndWindow : BaseUIWindow
               // Back is hidden only while the screenshot call runs, so it stays out of the shared
               // image; it is shown again right after.
               Back.Hide();
-              MacroMethod.CaptureScreenshot(1920, 1080);
+              GameManager.Instance.CaptureScreenshot(1920, 1080);
               OpenUIWindow(WindowName.ShareWindow.ToString());
               Back.Show();
           });
@@ -95,13 +94,13 @@ public class ConfirmEndWindow : BaseUIWindow
             // Exit clears the result display and resets MIDI before a new record is started, so
             // the previous run's values do not remain.
             Exit();
-            MidaFenGameNet.GetInstance().StartCorfirmRecord(GameInterface.GetInstance().SaveConfirmStart);
+            MidaFenGameNet.GetInstance().StartLevelMode(CommonInterface.GetInstance().StartLevelMode);
         }, true);
 
         //下一关
         RegisterEventClick(Next, (go) =>
         {
-            OpenUIWindow(WindowName.ConfirmConditionWindow.ToString());
+            OpenUIWindow(WindowName.LevelConditionWindow.ToString());
         }, true);
 
         InitNumberList();
@@ -118,20 +117,19 @@ public class ConfirmEndWindow : BaseUIWindow
 
         // MIDI input is stopped before the result is shown so key presses on this screen do not
         // count as play.
-        MIDIGlobalSetting.Midi_State = EMidiState.Stop;
-        GameInterface.GetInstance().isGetConfirmEnd = false;
+        GameManager.Instance.currentMidiState = MidiState.Stop;
 
         // Both branches call ShowGameOver with the same data; only the clip differs, and Play runs
         // after the clip is assigned.
-        if (GameManager.Instance.confirmSongInfo.isPass)
+        if (GameManager.Instance.LevelModeSongInfo.isPass)
         {
             gameObject.GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Mission/Win");
-            ShowGameOver(GameManager.Instance.confirmSongInfo);
+            ShowGameOver(GameManager.Instance.LevelModeSongInfo);
         }
         else
         {
             gameObject.GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Mission/Lose");
-            ShowGameOver(GameManager.Instance.confirmSongInfo);
+            ShowGameOver(GameManager.Instance.LevelModeSongInfo);
         }
         gameObject.GetComponent<AudioSource>().Play();
 
@@ -153,27 +151,27 @@ public class ConfirmEndWindow : BaseUIWindow
             {
                 // Random.Range with int bounds excludes the upper bound, so the rolling values run
                 // 0 to 9998 and fit the four digit images.
-                MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_OverGet, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                GameManager.Instance.SetImageNumber(Random.Range(0, 9999), Number_OverGet, Singleton<GameLogicManager>.Instance.GameOverNumberList);
             }
             else
             {
                 isScoreAnimeOver = true;
                 // This is set only once per showing; a score above 9999 has more digits than the
                 // four images in Number_OverGet.
-                MacroMethod.SetSpriteNumber(GameManager.Instance.confirmSongInfo.score, Number_OverGet, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                GameManager.Instance.SetImageNumber(GameManager.Instance.LevelModeSongInfo.score, Number_OverGet, Singleton<GameLogicManager>.Instance.GameOverNumberList);
             }
         }
     }
     // 展示游戏结束的结果
-    private void ShowGameOver(ConfirmSongInfo songInfo)
+    private void ShowGameOver(LevelModeSongInfo songInfo)
     {       
         rankText.text = songInfo.myRank.ToString();
-        maxComboText.text = GameManager.Instance.confirmSongInfo.maxCombo.ToString();
-        perfectText.text = GameManager.Instance.confirmSongInfo.perfect.ToString();
-        goodText.text = GameManager.Instance.confirmSongInfo.good.ToString();
-        missText.text = GameManager.Instance.confirmSongInfo.miss.ToString();
-        awardText.text = songInfo.isExistence;
-        text_songName.text = GameManager.Instance.confirmInfo.gameName;
+        maxComboText.text = GameManager.Instance.LevelModeSongInfo.maxCombo.ToString();
+        perfectText.text = GameManager.Instance.LevelModeSongInfo.perfect.ToString();
+        goodText.text = GameManager.Instance.LevelModeSongInfo.good.ToString();
+        missText.text = GameManager.Instance.LevelModeSongInfo.miss.ToString();
+        awardText.text = songInfo.award;
+        text_songName.text = GameManager.Instance.levelModeInfo.name;
 
 
         if (songInfo.isPass)
@@ -239,16 +237,16 @@ public class ConfirmEndWindow : BaseUIWindow
                 }
             }
 
-            // gameCoin, totalIntegral and sum must parse as ints or int.Parse throws; a negative
-            // sum is clamped to 0 before storing as goldCoin.
-            GameManager.Instance.userInfo.gameCoin = int.Parse(data["gameCoin"].ToString());
+            // integral, totalIntegral and ldCoin must parse as ints or int.Parse throws; a negative
+            // ldCoin is clamped to 0 before storing.
+            GameManager.Instance.userInfo.integral = int.Parse(data["integral"].ToString());
             GameManager.Instance.userInfo.totalIntegral = int.Parse(data["totalIntegral"].ToString());
-            int result = int.Parse(data["sum"].ToString());
+            int result = int.Parse(data["ldCoin"].ToString());
             if (result < 0)
             {
                 result = 0;
             }
-            GameManager.Instance.userInfo.goldCoin = result;
+            GameManager.Instance.userInfo.ldCoin = result;
         }
     }
 
@@ -309,7 +307,7 @@ public class ConfirmEndWindow : BaseUIWindow
     {
         // Disabling resets the normal-over flag, returns to the mission BGM and clears the
         // display, so each OnEnable starts from a blank window.
-        MacroPara.isNormalOver = false;
+        GameManager.Instance.bool_gameOver = false;
         AudioManager.GetInstance().PlayBGM("Audio/Mission/MissionBGM");
         Exit();
     }
@@ -331,7 +329,7 @@ public class ConfirmEndWindow : BaseUIWindow
         goodText.text = string.Empty;
         missText.text = string.Empty;
         Share.Hide();
-        MIDIGlobalSetting.ReSet_MIDI();
+        GameManager.Instance.ReSetMIDIData();
     }
     #endregion
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using jx2.user.ui;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,7 @@ using UnityEngine.UI;
 /// Challenge mode main screen with the player's own stats and a leaderboard loaded page by page as
 /// the list is scrolled.
 /// </summary>
-public class ConfirmWindow : BaseUIWindow
+public class LevelModeWindow : BaseUIWindow
 {
     private GameObject scrollbar;
     private GameObject grid;
@@ -54,10 +53,10 @@ public class ConfirmWindow : BaseUIWindow
         if (Singleton<GameManager>.Instance.screenRatio == ScreenRatio.ratio1080)
             transform.Find("Btn_back").localPosition -= Singleton<WindowManager>.Instance.pos1080;
     }
-    private List<ConfirmRankInfo> rankInfoList = new List<ConfirmRankInfo>();
-    private List<ConfirmRoleInfo> objInfoList = new List<ConfirmRoleInfo>();
+    private List<LevelModeRankInfo> rankInfoList = new List<LevelModeRankInfo>();
+    private List<LevelModeRoleInfo> objInfoList = new List<LevelModeRoleInfo>();
     private List<GameObject> rankObj = new List<GameObject>();
-    private ConfirmRoleInfo roleInfo = new ConfirmRoleInfo();
+    private LevelModeRoleInfo roleInfo = new LevelModeRoleInfo();
 
     private Text successCount;
     private Text loseCount;
@@ -72,27 +71,24 @@ public class ConfirmWindow : BaseUIWindow
             // while page has not passed sumPage.
             if (scrollbar.GetComponent<Scrollbar>().value == 0&&page <= sumPage)
             {
-                MidaFenGameNet.GetInstance(null).GetCustomRank(page, GetCustomRankServer);
+                MidaFenGameNet.GetInstance(null).LevelModeRank(page, GetCustomRankServer);
             }
         };
-        RegisterEventClick("Prize", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmPrizeWindow.ToString()); }, true);
-        RegisterEventClick("role", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmRoleWindow.ToString()); }, true);
-        RegisterEventClick("rule", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmRuleWindow.ToString()); }, true);
-        RegisterEventClick("record", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmRecordWindow.ToString()); }, true);
-        RegisterEventClick("Btn_begin", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmConditionWindow.ToString()); }, true);
+        RegisterEventClick("rule", delegate (GameObject go) { OpenUIWindow(WindowName.LevelRuleWindow.ToString()); }, true);
+        RegisterEventClick("record", delegate (GameObject go) { OpenUIWindow(WindowName.LevelRecordWindow.ToString()); }, true);
+        RegisterEventClick("Btn_begin", delegate (GameObject go) { OpenUIWindow(WindowName.LevelConditionWindow.ToString()); }, true);
         RegisterEventClick("Btn_back", delegate (GameObject go) 
         {
-            MacroPara.isMission = false;
+            Singleton<GameManager>.Instance.bool_levelMode = false;
             Singleton<GameManager>.Instance.isReset = true;
             AudioManager.GetInstance(null).PlayBGM("Audio/BGM-Long");
             OpenUIWindow(WindowName.MainWindow.ToString());
         }, false);
-        RegisterEventClick("Human", delegate (GameObject go) { OpenUIWindow(WindowName.ConfirmRoleWindow.ToString()); }, false);
     }
     private void OnEnable()
     {
-        // isMission stays true while this window is shown and is cleared only by the back button.
-        MacroPara.isMission = true;
+        // bool_levelMode stays true while this window is shown and is cleared only by the back button.
+        Singleton<GameManager>.Instance.bool_levelMode = true;
         my_head.sprite = Singleton<GameManager>.Instance.userInfo.headPic;
         myInfo_head.sprite = Singleton<GameManager>.Instance.userInfo.headPic;
         // Scrolling back to the top and resetting page together keep a drag end from asking for a
@@ -101,11 +97,11 @@ public class ConfirmWindow : BaseUIWindow
         page = 1;
         // The music restarts only when a different clip is playing, so returning from a child
         // window does not restart the mission music.
-        if(AudioManager.GetInstance(null)._BGM.clip!= Resources.Load<AudioClip>("Audio/Mission/MissionBGM"))
+        if(AudioManager.GetInstance(null).audio_BGM.clip!= Resources.Load<AudioClip>("Audio/Mission/MissionBGM"))
         {
             AudioManager.GetInstance(null).PlayBGM("Audio/Mission/MissionBGM");
         }
-        MidaFenGameNet.GetInstance(null).GetCustomInfo(GetCustomInfoServer);
+        MidaFenGameNet.GetInstance(null).LevelModeInfo(GetCustomInfoServer);
     }
 
     private void OnDisable()
@@ -130,7 +126,7 @@ public class ConfirmWindow : BaseUIWindow
             objInfoList.Clear();
             JsonData temp1 = data["customInfo"];
             int isRanking = int.Parse(data["isRanking"].ToString());
-            ConfirmSelfInfo info = JsonMapper.ToObject<ConfirmSelfInfo>(temp1.ToJson());
+            LevelModeSelfInfo info = JsonMapper.ToObject<LevelModeSelfInfo>(temp1.ToJson());
             // A player who is not ranked sees zeros for rank, score and count instead of the
             // reply's values.
             if (isRanking == 1)
@@ -139,7 +135,7 @@ public class ConfirmWindow : BaseUIWindow
                 my_rank.text = info.rank.ToString();
                 my_mark.text = info.score.ToString();
                 string roleName = info.token;
-                my_num.text = info.customNum.ToString();
+                my_num.text = info.num.ToString();
             }
             else
             {
@@ -151,15 +147,15 @@ public class ConfirmWindow : BaseUIWindow
             }
             my_names.text = "Lv." + Singleton<GameManager>.Instance.userInfo.level + " " + info.userName;
             userName.text = "Lv." + Singleton<GameManager>.Instance.userInfo.level + " " + info.userName;
-            successCount.text = info.customSuccess.ToString();
-            loseCount.text = info.customLose.ToString();
-            totalCount.text = info.customTotal.ToString();
+            successCount.text = info.success.ToString();
+            loseCount.text = info.lose.ToString();
+            totalCount.text = info.total.ToString();
             objInfoList.Add(roleInfo);
             List<GameObject> proleObj = new List<GameObject>();
             proleObj.Add(human);
             // The first page is requested only after the player's own info arrives, so that page
             // is always requested after every reopen.
-            MidaFenGameNet.GetInstance(null).GetCustomRank(1, GetCustomRankServer);
+            MidaFenGameNet.GetInstance(null).LevelModeRank(1, GetCustomRankServer);
         }
     }
     //自定义排行榜
@@ -177,13 +173,13 @@ public class ConfirmWindow : BaseUIWindow
 
             JsonData temp1 = data["customInfo"];
             sumPage = int.Parse(data["sumPage"].ToString());
-            List<ConfirmRankInfo> customRankMsg = JsonMapper.ToObject<List<ConfirmRankInfo>>(temp1.ToJson());
+            List<LevelModeRankInfo> customRankMsg = JsonMapper.ToObject<List<LevelModeRankInfo>>(temp1.ToJson());
             if (customRankMsg.Count > 0)
             {
                 for (int i = 0; i < customRankMsg.Count; i++)
                 {
 
-                    ConfirmRankInfo info = new ConfirmRankInfo();
+                    LevelModeRankInfo info = new LevelModeRankInfo();
                     info = customRankMsg[i];
                     rankInfoList.Add(info);
 
@@ -193,7 +189,7 @@ public class ConfirmWindow : BaseUIWindow
 
                     obj.transform.Find("name").GetComponent<Text>().text = "Lv."+customRankMsg[i].level  + " "+customRankMsg[i].userName;
                     obj.transform.Find("score").GetComponent<Text>().text = customRankMsg[i].score.ToString();
-                    obj.transform.Find("number").GetComponent<Text>().text = customRankMsg[i].customNum.ToString();
+                    obj.transform.Find("number").GetComponent<Text>().text = customRankMsg[i].num.ToString();
                     // headNumber selects a head sprite by file name from the Image/Head resources.
                     obj.transform.Find("head").GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Head/" + customRankMsg[i].headNumber);
                     obj.transform.Find("rank").gameObject.SetActive(true);

@@ -66,7 +66,7 @@ public class CreateClassWindow : BaseUIWindow
         currentPage = 1;
         sumPage = 0;
         searchInput = transform.Find("searchInput").GetComponent<InputField>();
-        classNameInput = transform.Find("classsNameInput").GetComponent<InputField>();
+        classNameInput = transform.Find("classsNameInput").GetComponent<MyInputFiled>();
         input_userName = transform.Find("AddWindow/Input_name").GetComponent<InputField>();
         input_account = transform.Find("AddWindow/Input_account").GetComponent<InputField>();
 

@@ -66,7 +66,7 @@ public class EditHomeworkWindow : BaseUIWindow
         className = transform.Find("className").GetComponent<Text>();
         dayTime = transform.Find("Time/Data/data").GetComponent<Text>();
         hourTime = transform.Find("Time/Hour/hour").GetComponent<Text>();
-        homeworkWord = transform.Find("teacherWord").GetComponent<InputField>();
+        homeworkWord = transform.Find("teacherWord").GetComponent<MyInputFiled>();
         btn_back = transform.Find("Btn_Back").gameObject;
         btn_library = transform.Find("Btn/library").gameObject;
         btn_course = transform.Find("Btn/course").gameObject;

@@ -107,6 +107,8 @@ public class FreeWindow : BaseUIWindow
     private void OnEnable()
     {
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.FreeWindow;
+        // No song is chosen yet: "-1" keeps the mode buttons from starting one.
+        manager.currentSongInfo.songId = "-1";
         //清空内部曲子
         for (int i = 0; i < tra_grid.childCount; i++)
         {

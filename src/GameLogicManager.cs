@@ -428,8 +428,8 @@ public class GameLogicManager : Singleton<GameLogicManager>,IMsgReceiver,IMsgSen
     private void HitFruitGameObjectEffect(FruitGameObject param, LGameMode mode, int state = 1)
     {
         var drum = Convert.ToInt32(ValrerelDrumNoteSignal.MIDIFileNoteSignal(param.midiFileData.noteId));
-        // Signal value 9 shares the window effect slot of value 1.
-        if (drum == 9)
+        // Signal values 9 and 10 (open and closed hi-hat) share the window effect slot of value 1.
+        if (drum == 9 || drum == 10)
         {
             drum = 1;
         }

@@ -31,7 +31,7 @@ public class GameManager : Singleton<GameManager>
     public bool bool_reFresh;
     public bool bool_refreshHomework;
     public bool bool_openDiscount;
-    public bool bool_ClickCollect;
+    public bool bool_ClickCollect = true;
     public bool bool_bluetooth;
     public bool bool_setMoudle;
     public bool bool_classSetMoudle;
@@ -50,7 +50,7 @@ public class GameManager : Singleton<GameManager>
     public bool IsAssignHomework;
     public bool isContinues;
     public bool isReset;
-    public bool isChange;
+    public bool isChange = true;
     public bool isVideo;
     #endregion
 

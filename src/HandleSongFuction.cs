@@ -297,6 +297,8 @@ public class HandleSongFuction : MonoBehaviour, IMsgReceiver, IMsgSender
         // CreatSongPrefab only appends rows.
         bar.value = 1;
         GameObjectExtension.DestroyChild(tra_grid.gameObject);
+        // No row is chosen in the new list: "-1" keeps the mode buttons from starting a song.
+        manager.currentSongInfo.songId = "-1";
         int tempId = -1;
         if (int_difficulty == 0)
         {

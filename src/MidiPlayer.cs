@@ -60,7 +60,7 @@ namespace UnityMidi
 
         #region 播放状态
         /// <summary>
-        /// Game time of the chart in ms; advances with Time.deltaTime while playing.
+        /// Game time of the chart in ms; advances with Time.deltaTime times GameManager.runSpeed while playing.
         /// </summary>
         public float CurrentTime;
         /// <summary>
@@ -99,7 +99,7 @@ namespace UnityMidi
         {
             if (bool_playing)
             {
-                CurrentTime += Time.deltaTime * 1000f;
+                CurrentTime += Time.deltaTime * 1000f * Singleton<GameManager>.Instance.runSpeed;
             }
         }
 

@@ -105,8 +105,6 @@ public class PayWindow : BaseUIWindow
 
         EventTriggerListener.Get(btn_pay).onClick = delegate (GameObject go) {
 
-            int_type = 2;
-
             //检查优惠券是否可用
             if (int_discountId != -1)
             {

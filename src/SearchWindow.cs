@@ -28,7 +28,7 @@ public class SearchWindow : BaseUIWindow
         CurrentUIType.uiWindowShowMode = UIWindowShowMode.HideOther;
         // Other windows clear a chosen song here by name; homework passes a TeahomeworkSongInfo
         // and head-to-head passes the song name string.
-        MsgDispatcher.RegisterEvent(this, WindowName.SongLibraryWindow, "DeleteData", DeleteData);
+        MsgDispatcher.RegisterEvent(this, WindowName.SearchWindow, "DeleteData", DeleteData);
 
         manager = Singleton<GameManager>.Instance;
         tra_windowGrid = transform.Find("Window/grid");

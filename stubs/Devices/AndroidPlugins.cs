@@ -74,9 +74,16 @@ namespace AndroidPlugins
             NativePlugin.Send("BlueToothTips", "3");
         }
 
-        /// <summary>Alipay: never paid; the user cancelled (6001).</summary>
+        /// <summary>Alipay: never paid, the user cancelled (6001); paid (9000) only when a test has set SharePayUtil.PayNext.</summary>
         public void AliPay(string orderInfo)
         {
+            if (SharePayUtil.PayNext)
+            {
+                SharePayUtil.PayNext = false;
+                Debug.Log("Alipay: order of " + orderInfo.Length + " characters paid");
+                NativePlugin.Send("ALIpayResult", "resultStatus={9000};memo={};result={}");
+                return;
+            }
             Debug.Log("Alipay: order of " + (orderInfo ?? "").Length + " characters not paid (cancelled)");
             NativePlugin.Send("ALIpayResult", "resultStatus={6001};memo={用户中途取消};result={}");
         }
@@ -129,9 +136,12 @@ namespace AndroidPlugins
         public static void requestPermission(string permission) { NativePlugin.Send("OnAllow", ""); }
     }
 
-    /// <summary>com.lantarex.cn.SharePayUtil: WeChat. Shares are printed; a payment is never made (cancelled, -2).</summary>
+    /// <summary>com.lantarex.cn.SharePayUtil: WeChat. Shares are printed; a payment is never made (cancelled, -2) unless a test has set PayNext.</summary>
     public static class SharePayUtil
     {
+        /// <summary>Only a test sets it: the next payment (WeChat or Alipay) is made, once.</summary>
+        public static bool PayNext;
+
         public static void RegisterToWechat(object activity) { }
 
         public static void ShareImage(int scene, byte[] image, int width, int height)
@@ -147,6 +157,13 @@ namespace AndroidPlugins
 
         public static void WechatPay(string partnerid, string prepayid, string noncestr, string timestamp, string sign)
         {
+            if (PayNext)
+            {
+                PayNext = false;
+                Debug.Log("WeChat pay: order " + prepayid + " paid");
+                NativePlugin.Send("WXpayResult", "0");
+                return;
+            }
             Debug.Log("WeChat pay: order " + prepayid + " not paid (cancelled)");
             NativePlugin.Send("WXpayResult", "-2");
         }

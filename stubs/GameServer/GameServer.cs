@@ -27,22 +27,27 @@ namespace MidaFenServer
             public List<DateTime> signDays = new List<DateTime>();
         }
         public class Style { public int musicId; public string musicName; }
-        public class Song { public int songId, songLevel = 1, songDifficulty = 1, tasteState = 1, drumState = 1, classifyId; public string songName, author; public List<int> levels = new List<int>(); public bool shared; }
+        public class Song { public int songId, songLevel = 1, songDifficulty = 1, tasteState = 1, drumState = 1, classifyId; public string songName, author, songKey = ""; public List<int> levels = new List<int>(); public bool shared; }
         public class Item { public int itemId; public string itemName; }
         public class Group { public int courseId; public string courseName; public List<Item> items = new List<Item>(); }
         public class Course { public int courseId; public string courseName; public bool vipOnly; public List<Group> groups = new List<Group>(); }
         public class Video { public int videoId, courseId; public string videoName, videoUrl, videoPic, pictureName; }
         public class Product { public int productId, type, productCount; public string productName, message = "0", productPic = ""; public double money; }
+        /// <summary>A coupon of an account: type 1 takes number yuan off, type 2 is number 折 (tenths of the price); for the products listed, for days more from today (below 0: expired).</summary>
+        public class Discount { public int discountId, type = 1, days; public string account, number, useRange; public List<int> productIds = new List<int>(); }
         public class Reward { public string content; public int integral; }
         public class Message { public string information, type = "0"; }
-        public class Notice { public string contentTime = ""; public List<Message> messages = new List<Message>(); public List<string> versionNotes = new List<string>(), contentNotes = new List<string>(); }
+        public class Notice { public string contentTime = ""; public List<Message> messages = new List<Message>(); public List<string> versionNotes = new List<string>(), contentNotes = new List<string>(), forcedNotes = new List<string>(); }
         public class Classify { public int classifyId; public string classifyName; }
+        /// <summary>A level of the level mode: its song, game mode (1-3), bar lines (prompt "1") and the score rate that passes it.</summary>
+        public class LevelMode { public int num, songId, state = 1, passRate = 60; public string prompt = "0"; }
         public class Seed
         {
             public Org organization = new Org(); public List<Account> accounts = new List<Account>(); public List<Style> styles = new List<Style>();
             public List<Song> songs = new List<Song>(); public List<Course> courses = new List<Course>(), videoCourses = new List<Course>();
             public List<Video> videos = new List<Video>(); public List<Product> products = new List<Product>(); public List<Reward> signRewards = new List<Reward>();
-            public Notice notice = new Notice(); public List<Classify> shareClassify = new List<Classify>();
+            public Notice notice = new Notice(); public List<Classify> shareClassify = new List<Classify>(); public List<LevelMode> levelModes = new List<LevelMode>();
+            public List<Discount> discounts = new List<Discount>();
         }
 
         /// <summary>A play: normal, video, basic skill, class song (classId) or homework attempt (homeworkId); ended when end is set.</summary>
@@ -64,6 +69,9 @@ namespace MidaFenServer
         class Homework { public int id, classId; public string teacher, sendword, completedTime; public DateTime setTime = DateTime.Now; public DateTime? deadline; public List<HwSong> songs = new List<HwSong>(); }
         class Pk { public int id, songId, type, mode, upLevelId, score, perfect, good, miss, combo, result; public string account, opponent; public Record opponentBest; public DateTime time = DateTime.Now; public bool ended; }
         class Order { public string id, account, name; public double money; public int payType; public DateTime time = DateTime.Now; }
+        /// <summary>Reward money an invitee's payment earned its inviter.</summary>
+        class Award { public string inviter, invitee; public double money; public DateTime time = DateTime.Now; }
+        class Withdrawal { public string account, name, payee; public double money; public DateTime time = DateTime.Now; }
         class LevelRecord { public int id, gameNum, score, totalScore, miss, perfect, good, maxCombo; public string account, gameName; public bool? pass; public DateTime time = DateTime.Now; }
         #endregion
 
@@ -77,6 +85,8 @@ namespace MidaFenServer
         readonly List<Homework> homeworks = new List<Homework>();
         readonly List<Pk> pks = new List<Pk>();
         readonly List<Order> orders = new List<Order>();
+        readonly List<Award> awards = new List<Award>();
+        readonly List<Withdrawal> withdrawals = new List<Withdrawal>();
         readonly List<LevelRecord> levelRecords = new List<LevelRecord>();
         readonly Dictionary<string, string> smsCodes = new Dictionary<string, string>();
         readonly Random random = new Random();
@@ -138,6 +148,15 @@ namespace MidaFenServer
 
         public void GrantVip(string account, int days = 30) { lock (gate) Find(account).vipEnd = DateTime.Now.AddDays(days); }
 
+        /// <summary>An invitee's payment that earns its inviter (seed.json's inviter) reward money: billing, so only a test grants it.</summary>
+        public void GrantReward(string invitee, double money)
+        {
+            lock (gate) awards.Add(new Award { inviter = Find(invitee).inviter ?? throw new ArgumentException(invitee + " was invited by no one"), invitee = invitee, money = money });
+        }
+
+        /// <summary>A notice that blocks the start (apkVersionInfo state "2"), as seed.json's notice.forcedNotes holds it.</summary>
+        public void ForceNotice(params string[] lines) { lock (gate) seed.notice.forcedNotes.AddRange(lines); }
+
         public string SmsCode(string phone) { lock (gate) return smsCodes.TryGetValue(phone, out string c) ? c : null; }
 
         Account Find(string account) => accounts.FirstOrDefault(a => a.account == account) ?? throw new ArgumentException("no account " + account);
@@ -157,8 +176,21 @@ namespace MidaFenServer
             }
         }
 
+        /// <summary>The picture served for every video cover and goods picture that the seed names (picture/...): a small grey PNG.</summary>
+        static readonly byte[] CoverPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAJCAIAAAC0SDtlAAAAFElEQVR42mNoSDhAEmIY1TAoNAAAdoDqAVZq3fcAAAAASUVORK5CYII=");
+
         void Answer(HttpListenerContext ctx)
         {
+            if (ctx.Request.HttpMethod == "GET" && (seed.videos.Any(v => "/" + v.videoPic == ctx.Request.Url.AbsolutePath)
+                || seed.products.Any(p => p.type == 3 && "/" + p.productPic == ctx.Request.Url.AbsolutePath)))
+            {
+                ctx.Response.ContentType = "image/png";
+                ctx.Response.ContentLength64 = CoverPng.Length;
+                ctx.Response.OutputStream.Write(CoverPng, 0, CoverPng.Length);
+                ctx.Response.Close();
+                Log.WriteLine("GameServer: " + ctx.Request.Url.AbsolutePath.TrimStart('/') + " -> 200");
+                return;
+            }
             string body;
             using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
             var form = new Dictionary<string, string>();
@@ -216,13 +248,13 @@ namespace MidaFenServer
 
         static JsonObject Fail(string code, string message) => new JsonObject { ["code"] = code, ["message"] = message };
 
-        /// <summary>One page of rows as serviceInfo, with the page count under sumKey; map gets the row and its 1-based index in the whole list.</summary>
-        static JsonObject Paged<T>(IEnumerable<T> rows, Req q, Func<T, int, object> map, string sumKey = "sumPage")
+        /// <summary>One page of rows as rowsKey, with the page count under sumKey; map gets the row and its 1-based index in the whole list.</summary>
+        static JsonObject Paged<T>(IEnumerable<T> rows, Req q, Func<T, int, object> map, string sumKey = "sumPage", string rowsKey = "serviceInfo")
         {
             List<T> all = rows.ToList();
             int size = q.PageSize, skip = (q.Page - 1) * size;
             var page = all.Skip(skip).Take(size).Select((r, i) => map(r, skip + i + 1)).ToList();
-            return Ok(new Dictionary<string, object> { [sumKey] = (all.Count + size - 1) / size, ["serviceInfo"] = page });
+            return Ok(new Dictionary<string, object> { [sumKey] = (all.Count + size - 1) / size, [rowsKey] = page });
         }
 
         int NextId() => ++lastId;
@@ -310,7 +342,7 @@ namespace MidaFenServer
 
         List<Folder> FoldersOf(Account u)
         {
-            if (!folders.Any(f => f.account == u.account)) folders.Add(new Folder { id = NextId(), account = u.account, name = "我的收藏" });
+            if (!folders.Any(f => f.account == u.account)) folders.Add(new Folder { id = NextId(), account = u.account, name = "默认分类" });
             return folders.Where(f => f.account == u.account).ToList();
         }
 

@@ -19,7 +19,12 @@ namespace MidaFenServer
             routes = new Dictionary<string, Func<Req, JsonObject>>
             {
                 // notice / login / heartbeat
-                ["notice/apkVersionInfo"] = q => Ok(new { apkVersion = q.S("version") ?? "0.0", state = "1", noticeContent = seed.notice.versionNotes.Select(c => new { content = c }) }),
+                // state "2": a notice that lets no one start (forcedNotes), shown instead of the version notes
+                ["notice/apkVersionInfo"] = q => Ok(new
+                {
+                    apkVersion = q.S("version") ?? "0.0", state = seed.notice.forcedNotes.Count > 0 ? "2" : "1",
+                    noticeContent = (seed.notice.forcedNotes.Count > 0 ? seed.notice.forcedNotes : seed.notice.versionNotes).Select(c => new { content = c })
+                }),
                 ["notice/contentUpdateInfo"] = q => Ok(new { contentTime = seed.notice.contentTime, noticeContent = seed.notice.contentNotes.Select(c => new { content = c }) }),
                 ["notice/messageInfo"] = q => Ok(new { serviceInfo = seed.notice.messages.Select(m => new { information = m.information, type = m.type }) }),
                 ["login/login"] = Login,
@@ -52,17 +57,20 @@ namespace MidaFenServer
                     return Paged(seed.songs.Where(s => level >= 1 && level <= 5 ? s.levels.Count > 0 && s.songLevel == level : s.levels.Contains(level)), q, (s, i) => SongRow(s, q.User, level));
                 },
                 ["song/songDifficulty"] = q => Paged(seed.songs.Where(s => s.levels.Count > 0 && s.songLevel == q.I("difficulty")), q, (s, i) => SongRow(s, q.User, s.levels[0])),
-                ["song/searchSong"] = q => Paged(seed.songs.Where(s => s.levels.Count > 0 && s.songName.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase)), q, (s, i) => SongRow(s, q.User, s.levels[0])),
+                // the client types letters ("请输入歌曲首字母"): a song matches when its songKey (the first letters of its name) holds them, or its name does
+                ["song/searchSong"] = q => Paged(seed.songs.Where(s => s.levels.Count > 0 && (s.songKey.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase)
+                    || s.songName.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase))), q, (s, i) => SongRow(s, q.User, s.levels[0])),
                 ["song/songRank"] = SongRank,
                 ["video/videoCatalog"] = q =>
                 {
                     Func<Course, object> row = c => new { courseId = c.courseId, courseState = !c.vipOnly || Vip(q.User) ? 1 : 2, courseName = c.courseName };
                     return Ok(new { courseInfo = seed.courses.Select(row), videoInfo = seed.videoCourses.Select(row) });
                 },
+                // covers on this server (picture/...); isUpdate 1 = to be downloaded, as VideoClassInfo's default
                 ["video/videoClassInfo"] = q => Ok(new
                 {
                     serviceInfo = seed.videos.Where(v => v.courseId == q.I("courseId"))
-                        .Select(v => new { videoId = v.videoId, videoName = v.videoName, videoUrl = v.videoUrl, videoPic = v.videoPic, pictureName = v.pictureName, isUpdate = 0 })
+                        .Select(v => new { videoId = v.videoId, videoName = v.videoName, videoUrl = v.videoUrl, videoPic = "http://127.0.0.1:" + Port + "/" + v.videoPic, pictureName = v.pictureName, isUpdate = 1 })
                 }),
 
                 // plays, fee, records, correction
@@ -80,7 +88,7 @@ namespace MidaFenServer
                 ["records/errorCorrection"] = q => Ok(new { serviceInfo = Corrections(records.FirstOrDefault(r => r.id == q.I("recordId"))?.correct) }),
                 ["records/studentInfo"] = q => Paged(accounts.Where(a => a.role == "student" && a.organizationId == q.User.organizationId
                         && a.name.Contains(q.S("name") ?? "") && a.account.Contains(q.S("account") ?? "")), q,
-                    (a, i) => new { index = i, token = a.token, name = a.name, account = a.account, time = Time(Ended(a).Select(r => r.end.Value).DefaultIfEmpty(a.joinTime).Max()) }),
+                    (a, i) => new { index = i - 1, token = a.token, name = a.name, account = a.account, time = Time(Ended(a).Select(r => r.end.Value).DefaultIfEmpty(a.joinTime).Max()) }),
 
                 // favourites
                 ["collect/getCollectInfo"] = Collect,
@@ -97,14 +105,28 @@ namespace MidaFenServer
                 },
 
                 // level mode
-                ["levelMode/levelMode"] = q => Ok(new { serviceInfo = LevelsOf(q.User).Where(l => l.pass == true).Select(l => l.gameNum).Distinct().OrderBy(n => n) }),
-                ["levelMode/levelModeRank"] = q => Paged(accounts.Select(a => new { a, score = LevelsOf(a).Sum(l => l.score) }).Where(x => x.score > 0).OrderByDescending(x => x.score), q,
-                    (x, i) => new { rank = i, name = x.a.name, headNumber = x.a.headNumber, score = x.score }),
+                // the user's own figures and the board under customInfo, the next level under gameInfo (none when all are passed)
+                ["levelMode/levelMode"] = q =>
+                {
+                    var mine = LevelsOf(q.User).Where(l => l.pass != null).ToList();
+                    int rank = LevelBoard().FindIndex(x => x.a == q.User) + 1;
+                    return Ok(new
+                    {
+                        isRanking = rank > 0 ? 1 : 0,
+                        customInfo = new { score = LevelScore(q.User), rank, num = LevelsPassed(q.User), success = mine.Count(l => l.pass == true), lose = mine.Count(l => l.pass == false), total = mine.Count, userName = q.User.name, headNumber = q.User.headNumber }
+                    });
+                },
+                ["levelMode/levelModeRank"] = q => Paged(LevelBoard(), q,
+                    (x, i) => new { rank = i, score = x.score, num = LevelsPassed(x.a), userName = x.a.name, headNumber = x.a.headNumber, level = Level(x.a.totalIntegral) }, rowsKey: "customInfo"),
                 ["levelMode/levelModeRecord"] = q => Paged(LevelsOf(q.User).Where(l => l.pass != null).OrderByDescending(l => l.time), q, (l, i) => new
                 {
                     num = l.gameNum, name = l.gameName ?? "", date = Time(l.time), score = l.score.ToString(), miss = l.miss, perfect = l.perfect, isPass = l.pass == true ? "True" : "False"
                 }),
-                ["levelMode/levelModeCondition"] = q => Ok(new { serviceInfo = new { gameNum = LevelsOf(q.User).Where(l => l.pass == true).Select(l => l.gameNum).DefaultIfEmpty(0).Max() + 1 } }),
+                ["levelMode/levelModeCondition"] = q =>
+                {
+                    LevelMode next = seed.levelModes.OrderBy(m => m.num).FirstOrDefault(m => !LevelsOf(q.User).Any(l => l.gameNum == m.num && l.pass == true));
+                    return next == null ? Ok() : Ok(new { gameInfo = new { num = next.num, levelModeId = next.songId, name = SongName(next.songId), condition = "得分率达到" + next.passRate + "%", prompt = next.prompt, state = next.state } });
+                },
                 ["levelMode/saveLevelMode"] = SaveLevel,
 
                 // student homework
@@ -189,13 +211,14 @@ namespace MidaFenServer
                 },
                 ["classRoom/classSaveRecord"] = q => q.I("state") == 0 ? StartPlay(q, q.I("classId")) : EndClassPlay(q, false),
                 ["classRoom/classABSave"] = q => EndClassPlay(q, true),
+                // index counts from 0 (the client shows lesson "teachCount - index" and row "index + 1")
                 ["classRoom/classRoomRecord"] = q => Paged(sessions.Where(s => s.classId == q.I("classId")).OrderByDescending(s => s.id), q, (s, i) => new
                 {
-                    index = i, recordId = s.id, teacher = NameOf(s.teacher), practiceCount = records.Count(r => r.session == s.id && r.end != null), classTime = Time(s.time)
+                    index = i - 1, recordId = s.id, teacher = NameOf(s.teacher), practiceCount = records.Count(r => r.session == s.id && r.end != null), classTime = Time(s.time)
                 }),
                 ["classRoom/classRoomRecordDetail"] = q => Paged(records.Where(r => r.session == q.I("recordId")).OrderBy(r => r.id), q, (r, i) => new
                 {
-                    index = i, recordId = r.id, songName = SongName(r.songId), studyMode = r.studyType, practiceTime = Time(r.start), state = r.end != null ? 1 : 2
+                    index = i - 1, recordId = r.id, songName = SongName(r.songId), studyMode = r.studyType, practiceTime = Time(r.start), state = r.end != null ? 1 : 2
                 }),
                 ["classRoom/classRoomRankInfo"] = q =>
                 {
@@ -235,26 +258,30 @@ namespace MidaFenServer
                 {
                     Account u = q.User;
                     if (SignedToday(u)) return Fail("400", "已签到");
-                    Reward reward = seed.signRewards.Count == 0 ? null : seed.signRewards[Math.Min(u.signDays.Count % 7, seed.signRewards.Count - 1)];
+                    // day n takes reward n, and every day from the 7th on the 7th, as the client's calendar shows it
+                    Reward reward = seed.signRewards.Count == 0 ? null : seed.signRewards[Math.Min(u.signDays.Count, seed.signRewards.Count - 1)];
                     u.signDays.Add(Now);
                     AddIntegral(u, reward?.integral ?? 0);
                     return Ok(new { ldCoin = u.ldCoin, integral = u.integral, totalIntegral = u.totalIntegral });
                 },
 
-                // shop, payment, coupons, invitation (orders are never paid; no coupons are ever issued)
+                // shop, payment, coupons, invitation (orders are never paid; coupons are seed.json's, and a paid order would use one up)
                 ["appOrder/topUpInfo"] = q => q.I("type") == 3 ? Goods(q) : Ok(new { serviceInfo = seed.products.Where(p => p.type == q.I("type")).Select(ProductRow) }),
                 ["appOrder/ldGoodsInfo"] = Goods,
                 ["appOrder/orderformInfo"] = q => Paged(orders.Where(o => o.account == q.User.account).OrderByDescending(o => o.time), q, (o, i) => new
                 {
                     orderformId = o.id, name = o.name, state = 2, money = o.money, orderTime = Time(o.time), payType = o.payType
                 }),
-                ["appOrder/discountInfo"] = q => Paged(new List<object>(), q, (d, i) => d),
-                ["appOrder/discountCount"] = q => Ok(new { state = 0 }),
-                ["appOrder/useDiscount"] = q => Ok(new { serviceInfo = new List<object>() }),
+                ["appOrder/discountInfo"] = q => Paged(seed.discounts.Where(d => d.account == q.User.account), q, (d, i) => DiscountRow(d)),
+                // state is the count of usable coupons (on the product when one is given)
+                ["appOrder/discountCount"] = q => Ok(new { state = Usable(q).Count() }),
+                ["appOrder/useDiscount"] = q => Ok(new { serviceInfo = Usable(q).Select(DiscountRow) }),
+                // state 1 = usable on the product, with the price it gives in number
                 ["appOrder/discountState"] = q =>
                 {
                     Product p = seed.products.FirstOrDefault(x => x.productId == q.I("productId"));
-                    return p == null ? Fail("400", "failure") : Ok(new { state = 2, number = p.money.ToString(CultureInfo.InvariantCulture) });
+                    Discount d = Usable(q).FirstOrDefault(x => x.discountId == q.I("discountId"));
+                    return p == null ? Fail("400", "failure") : Ok(new { state = d == null ? 2 : 1, number = Price(p, d).ToString(CultureInfo.InvariantCulture) });
                 },
                 ["appOrder/wxRechargeOrder"] = q =>
                 {
@@ -275,28 +302,45 @@ namespace MidaFenServer
                     if (o == null) return Fail("400", "failure");
                     return Ok(new { serviceInfo = "out_trade_no=" + o.id + "&total_amount=" + o.money.ToString(CultureInfo.InvariantCulture) + "&subject=" + Uri.EscapeDataString(o.name) });
                 },
+                // totalMoney is what can be withdrawn (the client offers it all): the rewards less the withdrawals
                 ["appOrder/invitationAwardInfo"] = q =>
                 {
                     var invited = accounts.Where(a => a.inviter == q.User.account).ToList();
-                    return Ok(new { serviceInfo = new { totalLdCoin = 0, todayLdCoin = 0, totalUser = invited.Count, todayUser = invited.Count(a => a.joinTime.Date == Now.Date), totalMoney = 0.0, todayMoney = 0.0 } });
+                    return Ok(new
+                    {
+                        serviceInfo = new
+                        {
+                            totalLdCoin = 0, todayLdCoin = 0, totalUser = invited.Count, todayUser = invited.Count(a => a.joinTime.Date == Now.Date),
+                            totalMoney = Balance(q.User), todayMoney = awards.Where(w => w.inviter == q.User.account && w.time.Date == Now.Date).Sum(w => w.money)
+                        }
+                    });
                 },
-                ["appOrder/invitationAwardDetail"] = q => Paged(accounts.Where(a => q.I("type") == 1 && a.inviter == q.User.account), q, (a, i) => new
+                // type 1: the invitees' registrations (type 1) and the rewards their payments earned (type 2), newest first
+                ["appOrder/invitationAwardDetail"] = q => Paged(accounts.Where(a => q.I("type") == 1 && a.inviter == q.User.account).Select(a => (a, type: 1, money: 0.0, time: a.joinTime))
+                    .Concat(awards.Where(w => q.I("type") == 1 && w.inviter == q.User.account).Select(w => (a: Find(w.invitee), type: 2, w.money, w.time))).OrderByDescending(x => x.time), q, (x, i) => new
                 {
-                    name = a.name, account = a.account, type = 1, ldCoin = 0, money = 0.0, createTime = Time(a.joinTime)
+                    name = x.a.name, account = x.a.account, type = x.type, ldCoin = 0, money = x.money, createTime = Time(x.time)
                 }),
+                // a request stays under review (state 1)
                 ["appOrder/withdraw"] = q =>
                 {
                     if (!CheckSms(q.User.account, q.S("code"))) return Fail("400", "验证码错误");
                     double.TryParse(q.S("money"), NumberStyles.Float, CultureInfo.InvariantCulture, out double money);
-                    return Fail("400", money <= 0 ? "金额错误" : "可提现金额不足"); // no invitation reward money exists to withdraw
+                    if (money <= 0 || money > Balance(q.User)) return Fail("400", money <= 0 ? "金额错误" : "可提现金额不足");
+                    withdrawals.Add(new Withdrawal { account = q.User.account, name = q.S("name"), payee = q.S("account"), money = money });
+                    return Ok();
                 },
-                ["appOrder/withdrawRecord"] = q => Paged(new List<object>(), q, (w, i) => w),
+                ["appOrder/withdrawRecord"] = q => Paged(withdrawals.Where(w => w.account == q.User.account).OrderByDescending(w => w.time), q, (w, i) => new
+                {
+                    name = w.name, account = w.payee, money = w.money, time = Time(w.time), state = 1
+                }),
 
                 // shared song library
                 ["shareSong/songPublic"] = q => Paged(seed.songs.Where(s => s.shared), q, (s, i) => ShareRow(s, q.User)),
                 ["shareSong/songClassify"] = q => Ok(new { serviceInfo = seed.shareClassify.Select(c => new { classifyId = c.classifyId, classifyName = c.classifyName }) }),
                 ["shareSong/songSelf"] = q => Paged(seed.songs.Where(s => s.author == q.User.account && s.classifyId == q.I("classifyId")), q, (s, i) => ShareRow(s, q.User)),
-                ["shareSong/songSearch"] = q => Paged(seed.songs.Where(s => s.shared && s.songName.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase)), q, (s, i) => ShareRow(s, q.User)),
+                ["shareSong/songSearch"] = q => Paged(seed.songs.Where(s => s.shared && (s.songKey.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase)
+                    || s.songName.Contains(q.S("songName") ?? "", StringComparison.OrdinalIgnoreCase))), q, (s, i) => ShareRow(s, q.User)),
                 ["shareSong/songShare"] = q =>
                 {
                     Song s = seed.songs.FirstOrDefault(x => x.songId == q.I("songId") && x.author == q.User.account);
@@ -436,7 +480,7 @@ namespace MidaFenServer
             int state = 1;
             if (s != null && type == 0 && f == null) { favourites.Add(new Favourite { account = q.User.account, songId = s.songId, folderId = FoldersOf(q.User)[0].id }); state = 0; }
             if (s != null && type == 1 && f != null) { favourites.Remove(f); state = 0; }
-            return Ok(new { serviceInfo = new { type, state, courseId = s?.levels.FirstOrDefault() ?? 0, songId = q.I("songId"), songKey = s?.songName ?? "", songName = s?.songName ?? "" } });
+            return Ok(new { serviceInfo = new { type, state, courseId = s?.levels.FirstOrDefault() ?? 0, songId = q.I("songId"), songKey = s?.songKey ?? "", songName = s?.songName ?? "" } });
         }
 
         JsonObject EditFolder(Req q)
@@ -465,23 +509,32 @@ namespace MidaFenServer
 
         #region level mode
         IEnumerable<LevelRecord> LevelsOf(Account a) => levelRecords.Where(l => l.account == a.account);
+        int LevelsPassed(Account a) => LevelsOf(a).Where(l => l.pass == true).Select(l => l.gameNum).Distinct().Count();
+        /// <summary>The sum of the account's best score on each level it played.</summary>
+        int LevelScore(Account a) => LevelsOf(a).Where(l => l.pass != null).GroupBy(l => l.gameNum).Sum(g => g.Max(l => l.score));
+        List<(Account a, int score)> LevelBoard() => accounts.Select(a => (a, score: LevelScore(a))).Where(x => x.score > 0).OrderByDescending(x => x.score).ToList();
 
         JsonObject SaveLevel(Req q)
         {
             Account u = q.User;
             if (q.I("state") == 0)
             {
+                // state 2 = not enough coins
+                if (PlayState(u) != 2 && u.ldCoin <= 0) return Ok(new { state = 2, integral = u.integral, ldCoin = u.ldCoin });
                 var l = new LevelRecord { id = NextId(), account = u.account, gameNum = q.I("gameNum") };
                 levelRecords.Add(l);
-                return Ok(new { state = PlayState(u) == 2 || u.ldCoin > 0 ? 1 : 2, serviceInfo = l.id, integral = u.integral, ldCoin = u.ldCoin });
+                return Ok(new { state = 1, serviceInfo = l.id, integral = u.integral, ldCoin = u.ldCoin });
             }
             LevelRecord r = levelRecords.FirstOrDefault(x => x.id == q.I("studyRecordId") && x.account == u.account);
             if (r == null) return Ok(new { code = "400", message = "failure", integral = u.integral, totalIntegral = u.totalIntegral, ldCoin = u.ldCoin });
             r.gameName = q.S("gameName");
             r.score = q.I("score"); r.totalScore = q.I("totalScore"); r.miss = q.I("miss"); r.perfect = q.I("perfect"); r.good = q.I("good"); r.maxCombo = q.I("maxCombo");
-            r.pass = q.I("state") == 1 && r.totalScore > 0 && r.score * 10 >= r.totalScore * 6;
+            int passRate = seed.levelModes.FirstOrDefault(m => m.num == r.gameNum)?.passRate ?? 60;
+            r.pass = q.I("state") == 1 && r.totalScore > 0 && r.score * 100 >= r.totalScore * passRate;
             r.time = Now;
             AddIntegral(u, r.score);
+            // state 2: the level was left before its end (the client reopens its pause window on this answer)
+            if (q.I("state") == 2) return Ok(new { code = "400", message = "failure", integral = u.integral, totalIntegral = u.totalIntegral, ldCoin = u.ldCoin });
             int myRank = 1 + levelRecords.Count(x => x.gameNum == r.gameNum && x.score > r.score);
             return Ok(new { serviceInfo = new { isPass = r.pass.Value, award = r.pass.Value ? "+" + r.score + "积分" : "", myRank, integral = u.integral, totalIntegral = u.totalIntegral, ldCoin = u.ldCoin } });
         }
@@ -604,15 +657,38 @@ namespace MidaFenServer
         #endregion
 
         #region shop
-        static object ProductRow(Product p) => new { productName = p.productName, productId = p.productId, productCount = p.productCount, money = p.money, message = p.message, productPic = p.productPic };
+        static object ProductRow(Product p) => ProductRow(p, "");
 
-        JsonObject Goods(Req q) => Paged(seed.products.Where(p => p.type == 3), q, (p, i) => ProductRow(p));
+        static object ProductRow(Product p, string picBase) => new { productName = p.productName, productId = p.productId, productCount = p.productCount, money = p.money, message = p.message, productPic = picBase + p.productPic };
 
+        /// <summary>Goods pictures are on this server (picture/...).</summary>
+        JsonObject Goods(Req q) => Paged(seed.products.Where(p => p.type == 3), q, (p, i) => ProductRow(p, "http://127.0.0.1:" + Port + "/"));
+
+        /// <summary>The user's coupons not expired, on the product when the request names one.</summary>
+        IEnumerable<Discount> Usable(Req q) => seed.discounts.Where(d => d.account == q.User.account && d.days >= 0 && (q.S("productId") == null || d.productIds.Contains(q.I("productId"))));
+
+        static object DiscountRow(Discount d) => new
+        {
+            useRange = d.useRange, timeout = Now.Date.AddDays(d.days).ToString("yyyy-MM-dd"), residuetime = d.days < 0 ? "已过期" : "剩余" + d.days + "天",
+            number = d.number, discountId = d.discountId, type = d.type
+        };
+
+        static double Price(Product p, Discount d)
+        {
+            if (d == null) return p.money;
+            double n = double.Parse(d.number, CultureInfo.InvariantCulture);
+            return Math.Round(d.type == 1 ? Math.Max(0.01, p.money - n) : p.money * n / 10, 2);
+        }
+
+        double Balance(Account u) => awards.Where(w => w.inviter == u.account).Sum(w => w.money) - withdrawals.Where(w => w.account == u.account).Sum(w => w.money);
+
+        /// <summary>An order of the product, at the coupon's price when one is given (null when the product or that coupon is not to be had).</summary>
         Order NewOrder(Req q, int payType)
         {
             Product p = seed.products.FirstOrDefault(x => x.productId == q.I("productId"));
-            if (p == null) return null;
-            var o = new Order { id = "LD" + NextId(), account = q.User.account, name = p.productName, money = p.money, payType = payType };
+            Discount d = Usable(q).FirstOrDefault(x => x.discountId == q.I("discountId"));
+            if (p == null || (q.S("discountId") != null && d == null)) return null;
+            var o = new Order { id = "LD" + NextId(), account = q.User.account, name = p.productName, money = Price(p, d), payType = payType };
             orders.Add(o);
             return o;
         }

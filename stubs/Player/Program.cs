@@ -47,7 +47,9 @@ public static class Player
         string[] screen = Flag("screen", "1920x1080").Split('x');
         Screen.width = int.Parse(screen[0]);
         Screen.height = int.Parse(screen[1]);
-        if (Directory.Exists(Application.dataPath + "/Resources")) Resources.Folder = Application.dataPath + "/Resources";
+        // The game's Resources: the data folder's if it has one, else those shipped in src/Resources.
+        Resources.Folder = Directory.Exists(Application.dataPath + "/Resources") ? Application.dataPath + "/Resources"
+            : typeof(Player).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "GameResources").Value;
         TextReader input = flags.TryGetValue("script", out string script) ? new StreamReader(script) : Console.In;
         bool echo = script != null || Console.IsInputRedirected;   // a typed command is on the screen already
 

@@ -8,7 +8,8 @@ namespace UnityEngine
     /// <summary>
     /// Load of a path with a file "Folder/path.ext" (a TextAsset extension) gives a TextAsset of it; a
     /// TextAsset with no file gives null. Otherwise a GameObject (or untyped) load gives a blank
-    /// placeholder prefab named as the path's end (an asset: never active, cloned by Instantiate), and
+    /// placeholder prefab named as the path's end (an asset: never active, cloned by Instantiate; with the
+    /// children that "path.hierarchy" lists), and
     /// another engine asset type (Sprite, AudioClip, ...) a blank one. The same path gives the same object.
     /// </summary>
     public static class Resources
@@ -41,7 +42,25 @@ namespace UnityEngine
                     string file = Path.Combine(Folder, path + ext);
                     if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = name };
                 }
-            if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, false) { m_IsAsset = true };
+            if (type == typeof(Object) || type == typeof(GameObject))
+            {
+                GameObject prefab = new GameObject(name, false) { m_IsAsset = true };
+                // A prefab's fixed children that its scripts count on: "Folder/path.hierarchy", a child path a
+                // line, optionally ": Component" for a project component that the prefab holds there and
+                // " = text" for the label its Text shows.
+                string hierarchy = Path.Combine(Folder, path + ".hierarchy");
+                if (File.Exists(hierarchy))
+                    foreach (string line in File.ReadAllLines(hierarchy))
+                    {
+                        string[] text = line.Split(" = ", 2);
+                        string[] part = text[0].Split(':');
+                        if (part[0].Trim().Length == 0) continue;
+                        Transform child = prefab.transform.Find(part[0].Trim());
+                        if (part.Length > 1) child.gameObject.AddComponent(ProjectType(part[1].Trim()));
+                        if (text.Length > 1) child.gameObject.GetComponent<UI.Text>().text = text[1];
+                    }
+                return prefab;
+            }
             if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(Object).Assembly
                 || typeof(Component).IsAssignableFrom(type) || type == typeof(TextAsset))
                 return null;
@@ -52,6 +71,13 @@ namespace UnityEngine
                 return asset;
             }
             catch (MissingMethodException) { return null; }
+        }
+
+        static Type ProjectType(string name)
+        {
+            foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                if (a.GetType(name) is Type t) return t;
+            throw new TypeLoadException(name);
         }
 
         static string Name(string path) => path.Substring(path.LastIndexOf('/') + 1);

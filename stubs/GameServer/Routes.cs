@@ -265,7 +265,7 @@ namespace MidaFenServer
                     return Ok(new { ldCoin = u.ldCoin, integral = u.integral, totalIntegral = u.totalIntegral });
                 },
 
-                // shop, payment, coupons, invitation (orders are never paid; coupons are seed.json's, and a paid order would use one up)
+                // shop, payment, coupons, invitation (orders are never paid; the coupons are seed.json's)
                 ["appOrder/topUpInfo"] = q => q.I("type") == 3 ? Goods(q) : Ok(new { serviceInfo = seed.products.Where(p => p.type == q.I("type")).Select(ProductRow) }),
                 ["appOrder/ldGoodsInfo"] = Goods,
                 ["appOrder/orderformInfo"] = q => Paged(orders.Where(o => o.account == q.User.account).OrderByDescending(o => o.time), q, (o, i) => new

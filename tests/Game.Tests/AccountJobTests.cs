@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -9,8 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Aliyun.OSS;
-using MidaFenServer;
-using Xunit;
 
 /// <summary>
 /// Jobs 1 (start-up: update check, bundles, the forced notice), 2 (log in, saved account and auto-login, log out),
@@ -19,27 +14,7 @@ using Xunit;
 /// </summary>
 public class AccountJobTests
 {
-    static string LogIn(string account, string password) =>
-        "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + account + "\ntype InputFieldPassword " + password + "\nclick Btn_Sure\nwait 3\n";
-
     const string LogOut = "click Title/Btn_Set\nclick SetBg/ExitAccount\nwait 1\n";
-
-    /// <summary>The lines `show PATH` printed (up to the next command).</summary>
-    internal static string Shown(string output, string path, int nth = 0)
-    {
-        int start = -1;
-        for (int i = 0; i <= nth; i++) start = output.IndexOf(("> show " + path).TrimEnd() + "\n", start + 1, StringComparison.Ordinal);
-        Assert.True(start >= 0, "no show " + path);
-        start = output.IndexOf('\n', start) + 1;
-        int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
-        return output.Substring(start, (end < 0 ? output.Length : end + 1) - start);
-    }
-
-    internal static void NoFault(string output)
-    {
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
-    }
 
     [DllImport("libc", SetLastError = true)]
     static extern int mkfifo(string path, uint mode);

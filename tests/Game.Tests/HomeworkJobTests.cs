@@ -1,13 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using LitJson;
-using MidaFenServer;
 using UnityEngine;
 using UnityEngine.UI;
-using Xunit;
 
 /// <summary>
 /// Job 26 (student homework) and the student's side of job 29 (class records), on the mobile platform where the
@@ -20,45 +15,25 @@ public class HomeworkJobTests
 {
     const string Student = "13900000002", Teacher = "13900000001";
 
-    /// <summary>Android: the agreement, the log-in, the sign-in page closed, then the classroom.</summary>
-    const string LogIn = "click Context/close\nuntil Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + Student
-        + "\ntype InputFieldPassword 123456\nclick Btn_Sure\nuntil MainWindow(Clone)\nclick DailyTaskWindow(Clone)/Btn_Back\nclick mode/wisdomClassRoom\n";
-
     /// <summary>
     /// Song 101 once started: the kick and the hi-hat at 1333 hit on time, each perfect (2 points, the count the game
     /// shows); combo 2, score 4 of 96, 46 missed.
     /// </summary>
     const string Play101 = "until TasteGameWindow(Clone)\nwait 1.55\nmidi 36 100\nmidi 42 100\nuntil HomeworkEndWindow(Clone) 30\nwait 2";
 
+    /// <summary>Android: the agreement, the log-in, the sign-in page closed, then the classroom.</summary>
     static string Run(Action<GameServer> setup, params string[] lines)
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n", lines) + "\nquit", setup, "--platform", "Android");
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        string output = PlayerTests.RunPlayer("click Context/close\n" + LogIn(Student, untilMainWindow: true, closeDailyTask: true) + "click mode/wisdomClassRoom\n"
+            + string.Join("\n", lines) + "\nquit", setup, "--platform", "Android");
+        NoFault(output);
         return output;
-    }
-
-    /// <summary>What the last run of the command printed.</summary>
-    static string After(string output, string command)
-    {
-        int at = output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal);
-        Assert.True(at >= 0, command);
-        int end = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
-        return end < 0 ? output.Substring(at) : output.Substring(at, end + 1 - at);
-    }
-
-    static JsonNode Post(GameServer server, string path, params string[] fields)
-    {
-        var form = new List<KeyValuePair<string, string>>();
-        for (int i = 0; i < fields.Length; i += 2) form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-        using (var http = new HttpClient())
-            return JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + server.Port + "/midafen/" + path + ".htmls", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
     }
 
     /// <summary>The teacher's class 一班 of 小明 and 小红; returns the teacher's token and the class id.</summary>
     static (string token, string classId) Class(GameServer server)
     {
-        string token = (string)Post(server, "login/login", "userAccount", Teacher, "passWord", "123456")["serviceInfo"]["token"];
+        string token = Token(server, Teacher);
         Post(server, "homework/createClass", "token", token, "className", "一班", "studentInfo", "[{\"account\":\"13900000002\"},{\"account\":\"13900000003\"}]");
         return (token, Post(server, "homework/classInfoList", "token", token, "state", "1", "page", "1", "pageSize", "20")["serviceInfo"][0]["classId"].ToString());
     }

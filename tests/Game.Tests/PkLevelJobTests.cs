@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using Xunit;
 
 /// <summary>
 /// Jobs 19 (PK battle) and 20 (level mode: the older Confirm* screens joined as LevelModeWindow,
@@ -9,31 +7,13 @@ using Xunit;
 /// </summary>
 public class PkLevelJobTests
 {
-    const string LogIn = "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount 13900000002\ntype InputFieldPassword 123456\nclick Btn_Sure\nwait 3\nclick DailyTaskWindow(Clone)/Btn_Back\nwait 1\n";
-
     /// <summary>Every drum pad once a frame for about 100 s of game time: a player who hits every note.</summary>
     static readonly string HitAll = string.Concat(Enumerable.Repeat("key A\nkey S\nkey D\nkey F\nkey G\nkey H\nkey J\nkey K\nkey L\n", 700));
-
-    /// <summary>What the script's first "show PATH" (or plain "show" for "") printed.</summary>
-    static string Shown(string output, string path)
-    {
-        int at = output.IndexOf(path.Length == 0 ? "> show\n" : "> show " + path + "\n", StringComparison.Ordinal);
-        Assert.True(at >= 0, "no show " + path);
-        at = output.IndexOf('\n', at) + 1;
-        int end = output.IndexOf("\n> ", at, StringComparison.Ordinal);
-        return output.Substring(at, (end < 0 ? output.Length : end) - at);
-    }
-
-    static void NoFault(string output)
-    {
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
-    }
 
     [Fact]
     public void PkBattleRunsFromTheStartToTheRankingAndTheHistory()
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
             "click mode/athletic", "wait 1", "click grid/pk", "wait 1", "show PKWindow(Clone)",
             "click Btn/1V1", "wait 1", "click Btn/songLibrary", "wait 1", "click Style/48", "wait 1", "click grid/小星星", "wait 1",
             "click PK/confirm", "wait 1", "click Mode", "click modeBtn/3", "click Btn/startPk", "wait 1", "show PKNormalWindow(Clone)",
@@ -58,7 +38,7 @@ public class PkLevelJobTests
     [Fact]
     public void PkFromFavouritesMatchesAndCannotBeCancelled()
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
             "click mode/pop", "wait 1", "click grid/library", "wait 1", "click Style/48", "wait 1", "click grid/两只老虎/collect", "wait 1",
             "click SongLibraryWindow(Clone)/Btn_Back", "wait 1", "click TrainSelectWindow(Clone)/Btn_Back", "wait 1",
             "click mode/athletic", "wait 1", "click grid/pk", "wait 1", "click Btn/1V1", "wait 1", "click Btn/collect", "wait 1",
@@ -81,7 +61,7 @@ public class PkLevelJobTests
     public void PaidStartsWithoutCoinsEndAtTheShopTip()
     {
         const string LessMoney = "tip \"账户余额不足，请前往商城进行充值购买律动币或者VIP套餐\"";
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
             "click mode/athletic", "wait 1", "click grid/pk", "wait 1", "click Btn/1V1", "wait 1", "click Btn/songLibrary", "wait 1",
             "click Style/48", "wait 1", "click grid/小星星", "wait 1", "click PK/confirm", "wait 1", "click Btn/startPk", "wait 1", "show",
             "click certain", "wait 1", "click PKNormalWindow(Clone)/Btn_Back", "wait 1", "click PKWindow(Clone)/Btn_Back", "wait 1",
@@ -103,7 +83,7 @@ public class PkLevelJobTests
     [Fact]
     public void LevelModeRunsFromTheStartToTheEndScreenRankAndRecord()
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
             "click mode/athletic", "wait 1", "click grid/levelMode", "wait 1", "show LevelModeWindow(Clone)",
             "click rule", "wait 1", "show LevelRuleWindow(Clone)", "click LevelRuleWindow(Clone)/Btn_Back", "wait 1",
             "click Btn_begin", "wait 1", "show LevelConditionWindow(Clone)", "click bg/start", "until TasteGameWindow 20",
@@ -136,7 +116,7 @@ public class PkLevelJobTests
     [Fact]
     public void LeavingALevelSavesItLostAndReopensPause()
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
             "click mode/athletic", "wait 1", "click grid/levelMode", "wait 1", "click Btn_begin", "wait 1", "click bg/start",
             "until TasteGameWindow 20", "wait 2", "click Game_Head/btn/Exit", "wait 1", "show PauseWindow(Clone)",
             "click 1/New", "wait 2", "click Game_Head/btn/Exit", "wait 1", "click 1/Exit", "wait 1", "show Normal",

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using AudioSynthesis.Midi;
 using UnityEngine;
 using UnityMidi;
-using Xunit;
 
 /// <summary>
 /// Jobs 8 (play a song in Taste, Promotion or Drum mode: loading, hits, pause, game over and rank), 16 (speed),
@@ -14,42 +12,20 @@ using Xunit;
 /// </summary>
 public class PlayJobTests
 {
-    const string LogIn = "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount 13900000002\ntype InputFieldPassword 123456\nclick Btn_Sure\nwait 3\n";
-
     /// <summary>From the main window to song 101 picked in the library's style 48 list.</summary>
     const string Library = "click mode/pop\nwait 1\nclick grid/library\nwait 2\nclick Style/48\nwait 2\nclick grid/小星星\nwait 1\n";
 
     static string Run(string script, params string[] flags) =>
         PlayerTests.RunPlayer(script, s => s.GrantCoins("13900000002", 100), flags);
 
-    /// <summary>The lines `show PATH` printed (up to the next command).</summary>
-    static string Shown(string output, string path, int nth = 1)
-    {
-        int start = -1;
-        for (int i = 0; i < nth; i++)
-        {
-            start = output.IndexOf("> show " + path + "\n", start + 1, StringComparison.Ordinal);
-            Assert.True(start >= 0, "no show " + path);
-        }
-        start = output.IndexOf('\n', start) + 1;
-        int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
-        return output.Substring(start, (end < 0 ? output.Length : end + 1) - start);
-    }
-
     static int Count(string shown, string name) => int.Parse(Regex.Match(shown, "\n *" + name + " \"(\\d+)\"").Groups[1].Value);
-
-    static void NoFault(string output)
-    {
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
-    }
 
     [Fact]
     public void Job8TasteJudgesKeyAndKitHitsAndGameOverShowsTheCountsAndTheSavedRank()
     {
         // Kick 1333 and closed hi-hat 1333 hit 133/150 ms late (perfect), snare 2000 hit 350 ms late from the kit
         // (good), kick 2667 hit 450 ms late (too late: no grade, the next kick is 880 ms ahead); 45 notes missed.
-        string output = Run(LogIn + Library + string.Join("\n",
+        string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/taste", "until SpeedWindow(Clone)", "wait 0.5", "show TasteStartPos",
             "wait 0.98", "key F", "key S", "wait 0.85", "midi 38 100", "wait 0.75", "key F", "show Game_Head",
             "until GameOverWindow(Clone) 20", "wait 2", "show GameOverWindow(Clone)", "quit"), "--devices", "TD-11");
@@ -71,14 +47,14 @@ public class PlayJobTests
     [Fact]
     public void Job8PromotionPauseStopsTheSongAndContinueResumesAfterTheCountdown()
     {
-        string output = Run(LogIn + Library + string.Join("\n",
+        string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/promotion", "until SpeedWindow(Clone)", "wait 1.48", "key F", "wait 0.5",
             "click btn/Pause", "show PauseWindow(Clone)", "show Game_Head", "wait 2", "show Game_Head",
             "click 1/Continue", "wait 3", "show Game_Head",
             "until GameOverWindow(Clone) 20", "wait 2", "show GameOverWindow(Clone)/result", "quit"));
         NoFault(output);
         Assert.Equal("PauseWindow(Clone)\n  1\n    New\n    Continue\n    Exit\n", Shown(output, "PauseWindow(Clone)"));
-        string paused = Shown(output, "Game_Head"), later = Shown(output, "Game_Head", 2), resumed = Shown(output, "Game_Head", 3);
+        string paused = Shown(output, "Game_Head"), later = Shown(output, "Game_Head", 1), resumed = Shown(output, "Game_Head", 2);
         Assert.Contains("textTitle \"晋升模式\"", paused);
         Assert.Contains("Perfect \"0002\"", paused);
         Assert.Equal(Count(paused, "Miss"), Count(later, "Miss"));   // no note passes while paused
@@ -90,7 +66,7 @@ public class PlayJobTests
     [Fact]
     public void Job8DrumOnAndroidTakesKitHitsPaysThePauseAndSavesTheRecordOnQuit()
     {
-        string output = Run("until Context\nclick Context/close\n" + LogIn + Library + string.Join("\n",
+        string output = Run("until Context\nclick Context/close\n" + LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/drum", "until SpeedWindow(Clone)", "wait 1.48", "midi 36 100", "wait 0.85", "midi 38 100",
             "show Game_Head", "click btn/Pause", "show PauseWindow(Clone)", "click 1/Exit", "wait 2", "show Normal", "quit"),
             "--platform", "Android", "--devices", "TD-11");
@@ -109,7 +85,7 @@ public class PlayJobTests
     [Fact]
     public void Job8WithoutCoinsThePlayEndsAtTheNotEnoughCoinsTip()
     {
-        string output = PlayerTests.RunPlayer(LogIn + Library + "click BtnList/drum\nwait 1\nshow TipsWindow(Clone)\nshow Normal\nquit");
+        string output = PlayerTests.RunPlayer(LogIn("13900000002") + Library + "click BtnList/drum\nwait 1\nshow TipsWindow(Clone)\nshow Normal\nquit");
         NoFault(output);
         Assert.Contains("tip \"账户余额不足，请前往商城进行充值购买律动币或者VIP套餐\"", Shown(output, "TipsWindow(Clone)"));
         Assert.StartsWith("Normal\n  SongLibraryWindow(Clone)\n", Shown(output, "Normal"));
@@ -119,7 +95,7 @@ public class PlayJobTests
     public void Job16SlowerSpeedSlowsTheChartClockAndTheShownTempo()
     {
         // At 0.7 the clock is about 1490 ms after 2.1 s: kick 1333 is perfect (at full speed it would be 2120, too late).
-        string output = Run(LogIn + Library + string.Join("\n",
+        string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/taste", "until SpeedWindow(Clone)", "click 2/grid/0", "show Game_Head/speed",
             "wait 1.62", "key F", "show Game_Head", "quit"));
         NoFault(output);
@@ -132,7 +108,7 @@ public class PlayJobTests
     {
         // Bars 2-3 (2667-8000 ms, 24 notes) from the clock's start: kick 2667 is hit 150 ms late; the pass ends
         // 1 s after bar 3 and the next one starts from zero.
-        string output = Run(LogIn + Library + string.Join("\n",
+        string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/taste", "until SpeedWindow(Clone)", "wait 1", "click btn/ABDan", "show ABWindow(Clone)/select/maxCount",
             "click select/Number/5", "show ABWindow(Clone)/Toast", "click select/Input/Start", "click select/Number/2",
             "click select/Input/End", "click select/Number/3", "click select/btn_start", "show showPage",
@@ -144,8 +120,8 @@ public class PlayJobTests
         Assert.Equal("showPage\n  start \"2\"\n  end \"3\"\n  tip \"3\"\n", Shown(output, "showPage"));
         string pass = Shown(output, "Game_Head");
         Assert.Contains("Perfect \"0002\"\n  Good \"0000\"\n  Miss \"0023\"", pass);
-        Assert.Contains("Perfect \"0000\"\n  Good \"0000\"\n  Miss \"0000\"", Shown(output, "Game_Head", 2));
-        Assert.Equal("showPage\n  start \"2\"\n  end \"3\"\n  tip \"3\"\n", Shown(output, "showPage", 2));
+        Assert.Contains("Perfect \"0000\"\n  Good \"0000\"\n  Miss \"0000\"", Shown(output, "Game_Head", 1));
+        Assert.Equal("showPage\n  start \"2\"\n  end \"3\"\n  tip \"3\"\n", Shown(output, "showPage", 1));
         Assert.Contains("ABDan_Count====2", output);
         Assert.Contains("{\"code\":\"200\",\"message\":\"success\",\"integral\":2,\"totalIntegral\":2}", output);   // abDan/saveAB
         Assert.StartsWith("Normal\n  SongLibraryWindow(Clone)\n", Shown(output, "Normal"));
@@ -154,7 +130,7 @@ public class PlayJobTests
     [Fact]
     public void Job18PerformShowsTheKitFromTheMainWindowAndScoresPadTapsInTheGame()
     {
-        string output = Run(LogIn + string.Join("\n",
+        string output = Run(LogIn("13900000002") + string.Join("\n",
             "click Title/Perform", "midi 38 100", "midi 36 90", "wait 0.2", "show PerformWindow(Clone)", "click btn_close",
             Library, "click BtnList/taste", "until SpeedWindow(Clone)", "click btn/Perform", "wait 0.98",
             "click PerformWindow(Clone)/Btn/3", "show PerformWindow(Clone)/allText", "click btn_close", "show PopUp", "quit"),

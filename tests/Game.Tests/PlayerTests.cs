@@ -1,8 +1,14 @@
+// The usings the test files share, and the helpers below (LogIn, Shown, After, NoFault, Post, Token) by their bare names.
+global using System.Collections.Generic;
+global using System.IO;
+global using System.Linq;
+global using MidaFenServer;
+global using Xunit;
+global using static PlayerTests;
 using System;
 using System.Diagnostics;
-using System.IO;
-using MidaFenServer;
-using Xunit;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 
 /// <summary>The start as a user runs it: the Player in its own process with a console script, the server stand-in here.</summary>
 public class PlayerTests
@@ -55,6 +61,62 @@ public class PlayerTests
         }
     }
 
+    /// <summary>
+    /// The console lines that log in from the start window, then wait 3 s or until the main window shows,
+    /// and close the sign-in page the first log-in of the day opens if asked.
+    /// </summary>
+    internal static string LogIn(string account, string password = "123456", bool untilMainWindow = false, bool closeDailyTask = false) =>
+        "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + account + "\ntype InputFieldPassword " + password + "\nclick Btn_Sure\n"
+        + (untilMainWindow ? "until MainWindow(Clone)\n" : "wait 3\n") + (closeDailyTask ? "click DailyTaskWindow(Clone)/Btn_Back\n" : "");
+
+    /// <summary>
+    /// The lines the nth `show PATH` printed (up to the next command; "" for a plain `show`); nth -1 is the last.
+    /// lastLineEnd false leaves out the end of the last line.
+    /// </summary>
+    internal static string Shown(string output, string path, int nth = 0, bool lastLineEnd = true)
+    {
+        string echo = ("> show " + path).TrimEnd() + "\n";
+        int start = nth < 0 ? output.LastIndexOf(echo, StringComparison.Ordinal) : -1;
+        for (int i = 0; i <= nth; i++)
+        {
+            start = output.IndexOf(echo, start + 1, StringComparison.Ordinal);
+            if (start < 0) break;
+        }
+        Assert.True(start >= 0, "no show " + path);
+        start = output.IndexOf('\n', start) + 1;
+        int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
+        return output.Substring(start, (end < 0 ? output.Length : end + (lastLineEnd ? 1 : 0)) - start);
+    }
+
+    /// <summary>What the last (or first) run of the command printed: from its echo to the next command.</summary>
+    internal static string After(string output, string command, bool last = true)
+    {
+        int at = last ? output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal) : output.IndexOf("> " + command + "\n", StringComparison.Ordinal);
+        Assert.True(at >= 0, "no command " + command);
+        int end = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
+        return end < 0 ? output.Substring(at) : output.Substring(at, end + 1 - at);
+    }
+
+    /// <summary>No exception and no fault the Player reports ("!! "); orNullReply: no request left without a reply ("Error: NULL") either.</summary>
+    internal static void NoFault(string output, bool orNullReply = false)
+    {
+        Assert.DoesNotContain("Exception", output);
+        Assert.DoesNotContain("!! ", output);
+        if (orNullReply) Assert.DoesNotContain("Error: NULL", output);
+    }
+
+    /// <summary>Posts a form to the server stand-in as the client does (data a test makes before or after the Player runs).</summary>
+    internal static JsonNode Post(GameServer server, string path, params string[] fields)
+    {
+        var form = new List<KeyValuePair<string, string>>();
+        for (int i = 0; i < fields.Length; i += 2) form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
+        using (var http = new HttpClient())
+            return JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + server.Port + "/midafen/" + path + ".htmls", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
+    }
+
+    /// <summary>The token a log-in with the seed password gets.</summary>
+    internal static string Token(GameServer server, string account) => (string)Post(server, "login/login", "userAccount", account, "passWord", "123456")["serviceInfo"]["token"];
+
     [Fact]
     public void StartWindowUpdatesThenLoginRejectsAnEmptyAccount()
     {
@@ -74,7 +136,6 @@ public class PlayerTests
         Assert.Contains("\n  InputFieldAccount [input \"\"]\n", output);
         Assert.Contains("\n  InputFieldPassword [input \"123456\"]\n", output);
         Assert.Contains("Toast\n  Text \"请输入正确账号\"\n", output);
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        NoFault(output);
     }
 }

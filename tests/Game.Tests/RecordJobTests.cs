@@ -1,13 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using LitJson;
-using MidaFenServer;
 using UnityEngine;
 using UnityEngine.UI;
-using Xunit;
 
 /// <summary>
 /// Jobs 22 (favourites), 23 (study records and report card), 24 (daily sign-in and notes) and 30 (error
@@ -18,19 +12,15 @@ public class RecordJobTests
 {
     const string Student = "13900000002", Teacher = "13900000001";
 
-    static string LogIn(string account) => "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + account
-        + "\ntype InputFieldPassword 123456\nclick Btn_Sure\nuntil MainWindow(Clone)\nwait 1\n";
-
     /// <summary>Logs in on Windows; the first log-in opens the version notes, which are closed first.</summary>
     static string Run(string account, Action<GameServer> setup, params string[] lines)
     {
-        string output = PlayerTests.RunPlayer(LogIn(account) + "click DailyTaskWindow(Clone)/Btn_Back\n" + string.Join("\n", lines) + "\nquit", setup);
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        string output = PlayerTests.RunPlayer(LogIn(account, untilMainWindow: true) + "wait 1\nclick DailyTaskWindow(Clone)/Btn_Back\n" + string.Join("\n", lines) + "\nquit", setup);
+        NoFault(output);
         return output;
     }
 
-    /// <summary>What was printed from the last time the command ran.</summary>
+    /// <summary>What was printed from the last time the command ran, to the end (the shared After stops at the next command).</summary>
     static string After(string output, string command)
     {
         int at = output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal);
@@ -38,29 +28,15 @@ public class RecordJobTests
         return output.Substring(at);
     }
 
-    /// <summary>A form post to the server stand-in, as the client's MidaFenGameNet makes it.</summary>
-    static JsonNode Post(GameServer server, string path, params (string, string)[] form)
-    {
-        using (HttpClient http = new HttpClient())
-        {
-            var body = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-            string reply = http.PostAsync("http://127.0.0.1:" + server.Port + "/midafen/" + path + ".htmls", body).Result.Content.ReadAsStringAsync().Result;
-            return JsonNode.Parse(reply);
-        }
-    }
-
-    static string Token(GameServer server, string account) =>
-        Post(server, "login/login", ("userAccount", account), ("passWord", "123456"))["serviceInfo"]["token"].ToString();
-
     /// <summary>A play saved as the game saves one: the start, then the end with the scores and the hit notes.</summary>
     static void Played(GameServer server, string account, int songId, int studyType, int score, int totalScore, string correct)
     {
         string token = Token(server, account);
-        string id = Post(server, "records/saveRecord", ("token", token), ("songId", songId.ToString()), ("studyType", studyType.ToString()),
-            ("songSpeed", "80"), ("upLevelId", "48"), ("state", "0"))["serviceInfo"].ToString();
-        Post(server, "records/saveRecord", ("token", token), ("studyRecordId", id), ("songScore", score.ToString()), ("perfectCount", score.ToString()),
-            ("goodCount", "0"), ("missCount", ((totalScore - score) / 2).ToString()), ("comboCount", "2"), ("totleScore", totalScore.ToString()),
-            ("correct", correct), ("state", "1"));
+        string id = Post(server, "records/saveRecord", "token", token, "songId", songId.ToString(), "studyType", studyType.ToString(),
+            "songSpeed", "80", "upLevelId", "48", "state", "0")["serviceInfo"].ToString();
+        Post(server, "records/saveRecord", "token", token, "studyRecordId", id, "songScore", score.ToString(), "perfectCount", score.ToString(),
+            "goodCount", "0", "missCount", ((totalScore - score) / 2).ToString(), "comboCount", "2", "totleScore", totalScore.ToString(),
+            "correct", correct, "state", "1");
     }
 
     const string KickAndHiHatHit = "[{\"noteId\":36,\"time\":0.0},{\"noteId\":42,\"time\":0.0}]";
@@ -101,7 +77,7 @@ public class RecordJobTests
         lines.AddRange(new[] { "wait 1", "click Btn/AddMenu", "show CollectCount", "show Normal",
             "click CollectWindow/grid/1002", "wait 1", "click DeleteMenu", "click confirm", "wait 1", "show CollectWindow/grid/1001",
             "show CollectCount", "click 小星星/collect", "wait 1", "show MyCollectWindow(Clone)/SongWindow", "show MyCollectWindow(Clone)/NoWindow" });
-        string output = Run(Student, s => Post(s, "collect/getCollectInfo", ("token", Token(s, Student)), ("songId", "101"), ("type", "0")), lines.ToArray());
+        string output = Run(Student, s => Post(s, "collect/getCollectInfo", "token", Token(s, Student), "songId", "101", "type", "0"), lines.ToArray());
         // The default folder can be neither renamed nor deleted.
         Assert.DoesNotContain("popWindow", After(output, "show MyCollectWindow(Clone)").Split("> click")[0]);
         Assert.Contains("Tip \"内容不能为空\"", output);
@@ -170,12 +146,11 @@ public class RecordJobTests
     public void Job24SignInAfterLogInAddsTheDaysRewardOnceADay()
     {
         // On Android a user not signed in today gets the sign-in page at log-in (the agreement first).
-        string output = PlayerTests.RunPlayer("click Context/close\n" + LogIn(Student) + string.Join("\n",
+        string output = PlayerTests.RunPlayer("click Context/close\n" + LogIn(Student, untilMainWindow: true) + "wait 1\n" + string.Join("\n",
             "show DailyTaskWindow(Clone)", "click pageSign/sign", "wait 0.5", "show DailyTaskWindow(Clone)/pageSign", "show Toast", "show Title/IntegralFrame",
             "wait 2", "click pageSign/sign", "wait 1", "show MainWindow(Clone)/Title/IntegralFrame", "show MainWindow(Clone)/Title/MidafenFrame",
             "click DailyTaskWindow(Clone)/Btn_Back", "click left/dailytask", "wait 1", "show Fixed", "quit"), (Action<GameServer>)null, "--platform", "Android");
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        NoFault(output);
         string first = After(output, "show DailyTaskWindow(Clone)");
         Assert.Contains("  toggle\n    sign [on]\n", first);
         Assert.Contains("      grid\n        1\n          day \"1\"\n          info \"+5积分\"\n        2\n", first);
@@ -195,11 +170,10 @@ public class RecordJobTests
     [Fact]
     public void VersionThenContentNotesOpenOnceAfterLogInAsOtherLdRemembersThem()
     {
-        string again = "click Title/Btn_Set\nclick SetBg/ExitAccount\nwait 1\n" + LogIn(Student);
-        string output = PlayerTests.RunPlayer(LogIn(Student) + "show Fixed\nclick DailyTaskWindow(Clone)/Btn_Back\n" + again
+        string again = "click Title/Btn_Set\nclick SetBg/ExitAccount\nwait 1\n" + LogIn(Student, untilMainWindow: true) + "wait 1\n";
+        string output = PlayerTests.RunPlayer(LogIn(Student, untilMainWindow: true) + "wait 1\nshow Fixed\nclick DailyTaskWindow(Clone)/Btn_Back\n" + again
             + "show Fixed\nclick DailyTaskWindow(Clone)/Btn_Back\n" + again + "show Fixed\nclick Title/Btn_Notice\nwait 1\nshow Fixed\nquit");
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        NoFault(output);
         string[] shown = output.Split("> show Fixed\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
         Assert.Contains("    pageUpdate\n      version \"V0.0\"\n      window\n        content \"修复了已知问题。\"\n", shown[0]);
         Assert.DoesNotContain("pageContent", shown[0]);

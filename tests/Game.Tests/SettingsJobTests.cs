@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using Xunit;
 
 /// <summary>
 /// Jobs 35 (settings: sound module and custom pad table, background, beat, drum kit, delay, sound on/off) and
@@ -13,29 +9,11 @@ using Xunit;
 [Collection("Devices")]
 public class SettingsJobTests
 {
-    const string LogIn = "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount 13900000002\ntype InputFieldPassword 123456\nclick Btn_Sure\nwait 3\n";
-
     /// <summary>From the main window: song 101 (snare on every second beat, 8 in all) in Taste mode, hitting NOTE every 0.1 s to the end.</summary>
     static string PlaySnareSpam(int note) =>
         "click mode/pop\nwait 1\nclick grid/library\nwait 2\nclick Style/48\nwait 2\nclick grid/小星星\nclick BtnList/taste\nwait 2\n"
         + string.Concat(Enumerable.Repeat("midi " + note + " 100\nwait 0.1\n", 120))
         + "show GameOverWindow(Clone)/result\n";
-
-    /// <summary>The lines `show PATH` printed (up to the next command).</summary>
-    static string Shown(string output, string path)
-    {
-        int start = output.IndexOf("> show " + path + "\n", StringComparison.Ordinal);
-        Assert.True(start >= 0, "no show " + path);
-        start = output.IndexOf('\n', start) + 1;
-        int end = output.IndexOf("\n> ", start, StringComparison.Ordinal);
-        return output.Substring(start, (end < 0 ? output.Length : end + 1) - start);
-    }
-
-    static void NoFault(string output)
-    {
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
-    }
 
     [Fact]
     public void Job35SettingsChosenInTheMenuAreInForceAfterANewStart()
@@ -43,13 +21,14 @@ public class SettingsJobTests
         string persistent = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
         try
         {
-            // The custom table: the kit's note 40 recorded on pad 2 (the snare), module 3, beat 1, delay saved, sound off.
-            string first = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+            // The custom table: the kit's note 40 recorded on pad 2 (the snare), module 3, beat 1, background 2, kit 3, delay saved, sound off.
+            string first = PlayerTests.RunPlayer(LogIn("13900000002") + string.Join("\n",
                 "click Title/Btn_Set", "click SetBg/Module", "click MoudleBG/define", "wait 1",
                 "click SetModulerWindow(Clone)/Window/grid/2", "midi 40 100", "show SetModulerWindow(Clone)/Window/grid/2",
                 "click save", "click Tip/confirm", "click ModleSet/3", "click MoudleBG/close",
                 "click SetBg/BeatSet", "click BeatSet/1", "click BeatSet/close",
-                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click btn_back",
+                "click SetBg/BGSet", "click BGSet/BGSet/2", "click BGSet/close",
+                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click DrumSetWindow(Clone)/Window/grid/3", "click btn_back",
                 "click SetBg/DelaySet", "wait 1", "click btn_save", "show DelaySetWindow(Clone)/time", "click btn_back",
                 "click Title/Voice_Set", "quit"), "--persistent", persistent);
             NoFault(first);
@@ -61,12 +40,16 @@ public class SettingsJobTests
             string second = PlayerTests.RunPlayer(string.Join("\n",
                 "until clickScreen", "click clickScreen", "wait 3", "show Title/Voice_Set",
                 "click Title/Btn_Set", "click SetBg/Module", "show MoudleBG/ModleSet", "click MoudleBG/close",
-                "click SetBg/BeatSet", "show Title/Bounced/BeatSet", "click BeatSet/close", "click BouncedBtn",
+                "click SetBg/BeatSet", "show Title/Bounced/BeatSet", "click BeatSet/close",
+                "click SetBg/BGSet", "show BGSet/BGSet", "click BGSet/close",
+                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click btn_back", "click BouncedBtn",
                 PlaySnareSpam(40), "quit"), s => s.GrantCoins("13900000002", 10), "--persistent", persistent);
             NoFault(second);
             Assert.Equal("Voice_Set [on]\n", Shown(second, "Title/Voice_Set"));
             Assert.Equal("ModleSet\n  1 [off]\n  2 [off]\n  3 [on]\n", Shown(second, "MoudleBG/ModleSet"));
             Assert.Contains("  1 [on]\n  2 [off]\n", Shown(second, "Title/Bounced/BeatSet"));
+            Assert.Equal("BGSet\n  1 [off]\n  2 [on]\n  3 [off]\n", Shown(second, "BGSet/BGSet"));
+            Assert.StartsWith("grid\n  1 [off]\n  2 [off]\n  3 [on]\n", Shown(second, "DrumSetWindow(Clone)/Window/grid"));
             // Note 40 is on no built-in module's table: only the recorded one maps it.
             Assert.Matches("  Perfect \"[1-9][0-9]*\"\n", Shown(second, "GameOverWindow(Clone)/result"));
         }
@@ -80,7 +63,7 @@ public class SettingsJobTests
     public void Job36BluetoothKitIsFoundConnectedAndPlaysOnAndroid()
     {
         // The placeholder row's "on" marker starts shown (the prefab hides it), so the first tap takes the disconnect branch.
-        string output = PlayerTests.RunPlayer("until Context\nclick Context/close\n" + LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer("until Context\nclick Context/close\n" + LogIn("13900000002") + string.Join("\n",
             "click Title/Btn_Set", "click SetBg/BluetoothSet", "wait 1", "show BlueToothWindow(Clone)/Window/grid",
             "click connect", "click connect", "show BlueToothWindow(Clone)/Window/grid", "click btn_back", "click BouncedBtn",
             PlaySnareSpam(38), "quit"), s => s.GrantCoins("13900000002", 10), "--platform", "Android", "--devices", "BLE drum");
@@ -95,7 +78,7 @@ public class SettingsJobTests
     [Fact]
     public void CustomTableWarnsWhenEmptyKeepsANoteOnItsFirstPadAndClearDropsAPad()
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n",
+        string output = PlayerTests.RunPlayer(LogIn("13900000002") + string.Join("\n",
             "click Title/Btn_Set", "click SetBg/Module", "click ModleSet/3", "show TipsWindow(Clone)/ToastBG",
             "click MoudleBG/define", "wait 1",
             "midi 38 100", "click SetModulerWindow(Clone)/Window/grid/3", "midi 38 100", "midi 40 100", "show SetModulerWindow(Clone)/Toast",

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
-using Xunit;
 
 /// <summary>Jobs 25 (shared song library), 31 (screenshot sharing to WeChat) and 32 (score-sheet export as PNG), run from the start.</summary>
 public class ShareJobTests
@@ -11,34 +8,20 @@ public class ShareJobTests
     const string Student = "13900000002";
     const string Agreement = "until Context\nclick Context/close\n";
 
-    static string LogIn(string account) => "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + account
-        + "\ntype InputFieldPassword 123456\nclick Btn_Sure\nuntil MainWindow(Clone)\n";
-
     /// <summary>The share library, then the teacher's own category (song 106, 12 lines of score, not shared yet).</summary>
     const string OwnSongs = "click mode/pop\nwait 1\nclick grid/share\nwait 2\nclick toggle/toggleSelf\nwait 2\n";
 
     static string Run(string script, Action<MidaFenServer.GameServer> setup, params string[] flags)
     {
         string output = PlayerTests.RunPlayer(script + "\nquit", setup, flags);
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        NoFault(output);
         return output;
-    }
-
-    /// <summary>What the last "show PATH" printed (up to the next command).</summary>
-    static string Shown(string output, string path)
-    {
-        int at = output.LastIndexOf("> show " + path + "\n", StringComparison.Ordinal);
-        Assert.True(at >= 0, "no show " + path);
-        at = output.IndexOf('\n', at) + 1;
-        int end = output.IndexOf("\n> ", at, StringComparison.Ordinal);
-        return output.Substring(at, (end < 0 ? output.Length : end) - at);
     }
 
     [Fact]
     public void Job25AnOwnSongSharedShowsInThePublicListAndSearchAndPlaysAsAShare()
     {
-        string output = Run(LogIn(Teacher) + OwnSongs + string.Join("\n",
+        string output = Run(LogIn(Teacher, untilMainWindow: true) + OwnSongs + string.Join("\n",
             "show PageSelf", "click 106/share", "click ShareTip/ok", "wait 2", "show PageSelf/WindowSelf",
             "click togglePublic", "click togglePublic", "wait 2", "show WindowPublic",
             // back to the own category: it comes from the cache, now marked shared
@@ -50,16 +33,16 @@ public class ShareJobTests
             "click ShareLibraryWindow(Clone)/Btn_Back", "wait 1", "click TrainSelectWindow(Clone)/Btn_Back", "wait 1",
             "click right/myresult", "wait 1", "click Btn_Record", "wait 2", "show StudyRecordWindow(Clone)/Window"),
             s => s.GrantCoins(Teacher, 100));
-        Assert.Contains("      106 [off]\n        nameMask\n          name \"我的第一首鼓谱\"\n        share\n", Shown(output, "PageSelf"));
-        Assert.DoesNotContain("share", Shown(output, "PageSelf/WindowSelf"));
-        Assert.Contains("    106 [off]\n      nameMask\n        name \"我的第一首鼓谱\"\n      authorName \"王老师\"\n", Shown(output, "WindowPublic"));
+        Assert.Contains("      106 [off]\n        nameMask\n          name \"我的第一首鼓谱\"\n        share\n", Shown(output, "PageSelf", -1, lastLineEnd: false));
+        Assert.DoesNotContain("share", Shown(output, "PageSelf/WindowSelf", -1, lastLineEnd: false));
+        Assert.Contains("    106 [off]\n      nameMask\n        name \"我的第一首鼓谱\"\n      authorName \"王老师\"\n", Shown(output, "WindowPublic", -1, lastLineEnd: false));
         Assert.Contains("    我的第一首鼓谱 [off]\n      nameMask\n        name \"我的第一首鼓谱\"\n      author \"王老师\"\n",
-            Shown(output, "ShareSearchWindow(Clone)/Window"));
-        Assert.Contains("Text \"我的第一首鼓谱\"", Shown(output, "GameOverWindow(Clone)/songName"));
+            Shown(output, "ShareSearchWindow(Clone)/Window", -1, lastLineEnd: false));
+        Assert.Contains("Text \"我的第一首鼓谱\"", Shown(output, "GameOverWindow(Clone)/songName", -1, lastLineEnd: false));
         // the play was saved as song 106 (the "G" stripped) with its whole score: 240 notes, 2 points each
         Assert.Contains("\"songName\":\"我的第一首鼓谱\"", output);
         Assert.Contains("\"totalScore\":480,\"recordId\":0,\"songId\":106,\"speed\":\"-1\",\"share\":1}", output);
-        Assert.Contains("Songname \"我的第一首鼓谱\"", Shown(output, "StudyRecordWindow(Clone)/Window"));
+        Assert.Contains("Songname \"我的第一首鼓谱\"", Shown(output, "StudyRecordWindow(Clone)/Window", -1, lastLineEnd: false));
     }
 
     /// <summary>
@@ -70,36 +53,36 @@ public class ShareJobTests
     [Fact]
     public void EmptyListsAndSearchShowTheirPlaceholdersAndTheTutorialVideoPlays()
     {
-        string output = Run(LogIn(Student) + OwnSongs + string.Join("\n",
+        string output = Run(LogIn(Student, untilMainWindow: true) + OwnSongs + string.Join("\n",
             "show PageSelf/WindowSelf", "click togglePublic", "click togglePublic", "wait 1", "show WindowPublic",
             "click Btn_Serach", "wait 1", "click Num/Q", "click Search", "wait 1", "click Search", "wait 1",
             "show ShareSearchWindow(Clone)", "click Num/NULL", "show ShareSearchWindow(Clone)/Text",
             "click ShareSearchWindow(Clone)/Btn_Back", "wait 1", "click Btn_video", "wait 2", "click BtnList/BtnPlay", "wait 3",
             "show UploadVideoWindow(Clone)/BtnList", "click BtnBack", "wait 1", "show Normal"), null);
-        Assert.Equal("WindowSelf\n  noWindow\n  grid\n  bar", Shown(output, "PageSelf/WindowSelf"));
-        Assert.Equal("WindowPublic\n  noWindow\n  grid\n  bar", Shown(output, "WindowPublic"));
+        Assert.Equal("WindowSelf\n  noWindow\n  grid\n  bar", Shown(output, "PageSelf/WindowSelf", -1, lastLineEnd: false));
+        Assert.Equal("WindowPublic\n  noWindow\n  grid\n  bar", Shown(output, "WindowPublic", -1, lastLineEnd: false));
         string again = output.Substring(output.LastIndexOf("> click Search\n", StringComparison.Ordinal));
         Assert.DoesNotContain("sumPage", again.Substring(0, again.IndexOf("> show", StringComparison.Ordinal)));
-        Assert.Contains("  Window\n    grid\n    bar\n", Shown(output, "ShareSearchWindow(Clone)"));
-        Assert.EndsWith("  Text\n    Text \"Q\"\n  noWindow", Shown(output, "ShareSearchWindow(Clone)"));
-        Assert.Equal("Text\n  Text", Shown(output, "ShareSearchWindow(Clone)/Text"));
-        Assert.Contains("  BtnPause\n  Time \"00:03/00:30\"\n", Shown(output, "UploadVideoWindow(Clone)/BtnList"));
-        Assert.Contains("Normal\n  ShareLibraryWindow(Clone)\n", Shown(output, "Normal"));
+        Assert.Contains("  Window\n    grid\n    bar\n", Shown(output, "ShareSearchWindow(Clone)", -1, lastLineEnd: false));
+        Assert.EndsWith("  Text\n    Text \"Q\"\n  noWindow", Shown(output, "ShareSearchWindow(Clone)", -1, lastLineEnd: false));
+        Assert.Equal("Text\n  Text", Shown(output, "ShareSearchWindow(Clone)/Text", -1, lastLineEnd: false));
+        Assert.Contains("  BtnPause\n  Time \"00:03/00:30\"\n", Shown(output, "UploadVideoWindow(Clone)/BtnList", -1, lastLineEnd: false));
+        Assert.Contains("Normal\n  ShareLibraryWindow(Clone)\n", Shown(output, "Normal", -1, lastLineEnd: false));
     }
 
     [Fact]
     public void Job31GameOverSharesItsScreenshotToWeChat()
     {
-        string output = Run(Agreement + LogIn(Student) + string.Join("\n",
+        string output = Run(Agreement + LogIn(Student, untilMainWindow: true) + string.Join("\n",
             "click mode/pop", "wait 1", "click grid/library", "wait 2", "click Style/48", "wait 2", "click grid/小星星", "wait 1",
             "click BtnList/taste", "until GameOverWindow(Clone) 30", "wait 2", "show GameOverWindow(Clone)/level",
             "click level/share", "wait 1", "show PopUp", "click btn_friend", "wait 1", "show PopUp"),
             s => s.GrantCoins(Student, 100), "--platform", "Android");
-        Assert.Contains("  share\n", Shown(output, "GameOverWindow(Clone)/level"));
+        Assert.Contains("  share\n", Shown(output, "GameOverWindow(Clone)/level", -1, lastLineEnd: false));
         Assert.Contains("  ShareWindow(Clone)\n    shadow\n    btn_friend\n    btn_online\n", output);
         // the 1280x720 capture, handed to the plug-in; the share window then closes
         Assert.Matches("\n> click btn_friend\nWeChat share to scene 0: image of [1-9][0-9]* bytes, 160x90\n", output);
-        Assert.Equal("PopUp", Shown(output, "PopUp"));
+        Assert.Equal("PopUp", Shown(output, "PopUp", -1, lastLineEnd: false));
     }
 
     /// <summary>The report card's share: hidden on Windows; on Android the card's capture goes to the timeline.</summary>
@@ -107,11 +90,11 @@ public class ShareJobTests
     public void ReportCardShareIsHiddenOnWindowsAndSharesTheCardOnAndroid()
     {
         const string Card = "click right/myresult\nwait 1\nclick Btn_Result\nwait 2\nshow ReportCardWindow(Clone)\n";
-        string windows = Run(LogIn(Student) + Card, null);
-        Assert.DoesNotContain("\n  share", Shown(windows, "ReportCardWindow(Clone)"));
-        string android = Run(Agreement + LogIn(Student) + Card + "click ReportCardWindow(Clone)/share\nwait 1\nclick btn_online\nwait 1",
+        string windows = Run(LogIn(Student, untilMainWindow: true) + Card, null);
+        Assert.DoesNotContain("\n  share", Shown(windows, "ReportCardWindow(Clone)", -1, lastLineEnd: false));
+        string android = Run(Agreement + LogIn(Student, untilMainWindow: true) + Card + "click ReportCardWindow(Clone)/share\nwait 1\nclick btn_online\nwait 1",
             null, "--platform", "Android");
-        Assert.EndsWith("\n  share", Shown(android, "ReportCardWindow(Clone)"));
+        Assert.EndsWith("\n  share", Shown(android, "ReportCardWindow(Clone)", -1, lastLineEnd: false));
         Assert.Matches("\n> click btn_online\nWeChat share to scene 1: image of [1-9][0-9]* bytes, 160x90\n", android);
     }
 
@@ -123,16 +106,16 @@ public class ShareJobTests
         Directory.CreateDirectory(dir + "/Data");
         try
         {
-            string output = Run(LogIn(Teacher) + OwnSongs + string.Join("\n",
+            string output = Run(LogIn(Teacher, untilMainWindow: true) + OwnSongs + string.Join("\n",
                 "click PageSelf/WindowSelf/grid/106", "click BtnList/drum", "until SpeedWindow(Clone)", "click Game_Head/preview", "wait 1",
                 "show PreviewWindow/window", "click PreviewWindow/BtnList/downloadDrum", "wait 0.1", "show DrumGameWindow(Clone)/page",
                 "wait 3", "show DrumGameWindow(Clone)/DownloadTip"),
                 s => { s.GrantCoins(Teacher, 100); File.WriteAllText(dir + "/Data/ip.txt", "http://127.0.0.1:" + s.Port + "/"); },
                 "--data", dir + "/Data");
             // 12 score lines and the header row: pages of 12 rows and 1 row
-            Assert.Equal(12, Regex.Matches(Shown(output, "PreviewWindow/window"), "\n      par\n").Count);
-            Assert.EndsWith("\n  page \"- 2 -\"", Shown(output, "DrumGameWindow(Clone)/page"));
-            Assert.Equal("DownloadTip\n  close", Shown(output, "DrumGameWindow(Clone)/DownloadTip"));
+            Assert.Equal(12, Regex.Matches(Shown(output, "PreviewWindow/window", -1, lastLineEnd: false), "\n      par\n").Count);
+            Assert.EndsWith("\n  page \"- 2 -\"", Shown(output, "DrumGameWindow(Clone)/page", -1, lastLineEnd: false));
+            Assert.Equal("DownloadTip\n  close", Shown(output, "DrumGameWindow(Clone)/DownloadTip", -1, lastLineEnd: false));
             string[] pages = Directory.GetFiles(dir + "/LDAssetFile/DownloadFile/我的第一首鼓谱").Select(Path.GetFileName).OrderBy(n => n).ToArray();
             Assert.Equal(new[] { "1.png", "2.png" }, pages);
             byte[] png = File.ReadAllBytes(dir + "/LDAssetFile/DownloadFile/我的第一首鼓谱/2.png");

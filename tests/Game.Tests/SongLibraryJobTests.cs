@@ -1,7 +1,4 @@
 using System;
-using System.Linq;
-using MidaFenServer;
-using Xunit;
 
 /// <summary>
 /// Jobs 6, 7, 9, 10 and 11: the song library, search, free trial, grades and courses, run from the start as
@@ -10,19 +7,17 @@ using Xunit;
 public class SongLibraryJobTests
 {
     const string Student = "13900000002";
-    const string LogIn = "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + Student + "\ntype InputFieldPassword 123456\nclick Btn_Sure\nuntil MainWindow(Clone)\n";
     const string Library = "click mode/pop\nclick grid/library\nwait 1\n";
     const string NoCoinsTip = "tip \"账户余额不足，请前往商城进行充值购买律动币或者VIP套餐\"";
 
     static string Run(Action<GameServer> setup, params string[] lines)
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n", lines) + "\nquit", setup);
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        string output = PlayerTests.RunPlayer(LogIn(Student, untilMainWindow: true) + string.Join("\n", lines) + "\nquit", setup);
+        NoFault(output);
         return output;
     }
 
-    /// <summary>What each run of the command printed, in order.</summary>
+    /// <summary>What each run of the command printed, in order (all of them, where the shared Shown gives one).</summary>
     static string[] Shown(string output, string command) =>
         output.Split("> " + command + "\n").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n> ", StringComparison.Ordinal) + 1)).ToArray();
 

@@ -1,47 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using MidaFenServer;
-using Xunit;
 
 /// <summary>Jobs 27, 28 and 29: the teacher's classes and homework, the live classroom with a drum per student, class records (Windows).</summary>
 public class TeacherJobTests
 {
     const string Teacher = "13900000001";
-    const string LogIn = "until Btn_Login\nclick Btn_Login\ntype InputFieldAccount " + Teacher + "\ntype InputFieldPassword 123456\nclick Btn_Sure\nuntil MainWindow(Clone)\n"
-        + "click DailyTaskWindow(Clone)/Btn_Back\nclick mode/wisdomClassRoom\n";
     const string TwoStudents = "[{\"account\":\"13900000002\"},{\"account\":\"13900000003\"}]";
 
     static string Run(Action<GameServer> setup, params string[] lines)
     {
-        string output = PlayerTests.RunPlayer(LogIn + string.Join("\n", lines) + "\nquit", setup, "--devices", "KitA,KitB,KitC");
-        Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("!! ", output);
+        string output = PlayerTests.RunPlayer(LogIn(Teacher, untilMainWindow: true, closeDailyTask: true) + "click mode/wisdomClassRoom\n"
+            + string.Join("\n", lines) + "\nquit", setup, "--devices", "KitA,KitB,KitC");
+        NoFault(output);
         return output;
     }
-
-    /// <summary>What the last run of the command printed.</summary>
-    static string After(string output, string command)
-    {
-        int at = output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal);
-        Assert.True(at >= 0, command);
-        int end = output.IndexOf("\n> ", at + 2, StringComparison.Ordinal);
-        return end < 0 ? output.Substring(at) : output.Substring(at, end + 1 - at);
-    }
-
-    /// <summary>Posts a form to the server stand-in as the client does (data a test makes before the Player starts).</summary>
-    static JsonNode Post(GameServer server, string path, params string[] fields)
-    {
-        var form = new List<KeyValuePair<string, string>>();
-        for (int i = 0; i < fields.Length; i += 2) form.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-        using (var http = new HttpClient())
-            return JsonNode.Parse(http.PostAsync("http://127.0.0.1:" + server.Port + "/midafen/" + path + ".htmls", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
-    }
-
-    static string Token(GameServer server, string account) => (string)Post(server, "login/login", "userAccount", account, "passWord", "123456")["serviceInfo"]["token"];
 
     static string Class(GameServer server)
     {
@@ -74,15 +47,17 @@ public class TeacherJobTests
     }
 
     [Fact]
-    public void Job27HomeworkSongsArePickedFromTheLibraryAndEdited()
+    public void Job27HomeworkSongsArePickedFromTheLibraryEditedAndSent()
     {
-        // The hour cells (Time/HourContain/Contain/grid) and their "HH..." labels are the prefab's content, which is not here:
-        // no hour can be picked, so the editor ends at its own "fill in everything" tip and sends nothing.
-        string output = Run(s => Class(s), "click grid/setHomework", "wait 1", "click Btn/assign", "click Btn/library", "wait 1", "click Style/48", "wait 1",
+        // A date without an hour ends at the editor's "fill in everything" tip; then the 1st of next month at 20:00 is sent.
+        GameServer server = null;
+        string output = Run(s => { Class(s); server = s; }, "click grid/setHomework", "wait 1", "click Btn/assign", "click Btn/library", "wait 1", "click Style/48", "wait 1",
             "click SongWindow/grid/小星星", "click SongWindow/grid/两只老虎", "show SelectSongWindow(Clone)", "click Page/Add", "wait 5",
             "click Window/grid/101/edit", "type inputField_number 150", "show inputField_number",
             "click condition/0", "type inputField_number 150", "show inputField_number", "type inputField_number 20", "click studyType/2", "click btn_confirm", "wait 1",
-            "click Window/grid/102/delete", "click Time/Data", "click Calendar/OK", "click Btn/assignHomework", "show EditHomeworkWindow(Clone)");
+            "click Window/grid/102/delete", "click Time/Data", "click Calendar/OK", "click Btn/assignHomework", "show EditHomeworkWindow(Clone)", "wait 3",
+            "click Time/Data", "click Calendar/Title/Next", "click Calendar/OK", "click Time/Hour", "click HourContain/Contain/grid/#20",
+            "click Btn/assignHomework", "wait 1", "show EditHomeworkWindow(Clone)/Toast", "wait 3", "show TeaHomeworkWindow(Clone)");
         Assert.Contains("        小星星\n          name \"小星星\"\n          delete\n        两只老虎\n", After(output, "show SelectSongWindow(Clone)"));
         // Condition 3 is a percentage: 150 is cut to 100; a combo (condition 1) is cut to the song's score, 96.
         Assert.Contains("inputField_number [input \"100\"]", After(output.Substring(0, output.LastIndexOf("> show inputField_number", StringComparison.Ordinal)), "show inputField_number"));
@@ -92,6 +67,21 @@ public class TeacherJobTests
         Assert.DoesNotContain("两只老虎", editor);
         Assert.Contains("className \"一班\"", editor);
         Assert.Contains("Toast\n    Text \"请完整填写作业信息\"", editor);
+        Assert.Contains("Text \"作业发送成功\"", After(output, "show EditHomeworkWindow(Clone)/Toast"));
+        Assert.Contains("homeworkCount \"1\"", After(output, "show TeaHomeworkWindow(Clone)"));
+        // A student of the class has it, as the editor sent it.
+        server.Start();
+        try
+        {
+            string student = Token(server, "13900000002");
+            JsonNode homework = Post(server, "stuHomework/homeworkList", "token", student, "page", "1", "pageSize", "10")["serviceInfo"][0];
+            DateTime next = DateTime.Now.AddMonths(1);
+            Assert.Equal(new DateTime(next.Year, next.Month, 1).ToString("yyyy.MM.dd") + " 20:00", (string)homework["completedTime"]);
+            Assert.Equal("请同学们按照老师要求和规定的时间完成家庭作业！", (string)homework["homeworkDescribe"]);
+            JsonNode song = Post(server, "stuHomework/homeworkDetail", "token", student, "homeworkId", homework["homeworkId"].ToString())["serviceInfo"].AsArray().Single();
+            Assert.Equal("小星星 1 20 3", song["songName"] + " " + song["condition"] + " " + song["conditionNumber"] + " " + song["studyMode"]);
+        }
+        finally { server.Stop(); }
     }
 
     [Fact]
@@ -99,7 +89,7 @@ public class TeacherJobTests
     {
         string output = Run(s =>
         {
-            // The homework as the editor above would send it, had it an hour to pick.
+            // The homework as the editor above sends it.
             string classId = Class(s);
             Post(s, "homework/setHomework", "token", Token(s, Teacher), "classId", classId, "sendword", "练习", "completedTime", DateTime.Now.AddDays(3).ToString("yyyy.MM.dd") + " 20:00",
                 "homeworkSongInfo", "[{\"score\":96,\"songName\":\"小星星\",\"songId\":101,\"professModeState\":1,\"speed\":90,\"studyMode\":1,\"conditions\":3,\"conditionNumber\":90}]");

@@ -43,11 +43,7 @@ public class BaseUIWindow : MonoBehaviour, IMsgReceiver, IMsgSender
     /// </summary>
     public void ReVisible()
     {
-        gameObject.SetActive(true);
-        if (CurrentUIType.uiWindowType == UIWindowType.PopUp)
-        {
-            UIMaskManager.GetInstance().SetMaskWindow(gameObject, CurrentUIType.uiFormLucencyType);
-        }
+        Visible();
     }
 
     /// <summary>

@@ -156,28 +156,6 @@ public class GameManager : Singleton<GameManager>
     public Dictionary<string, string> bluetoothDeviceList = new Dictionary<string, string>();
     #endregion
 
-    #region 旧版本（v1）使用的数据
-    public bool isAB;
-    public bool isABExercise;
-    public bool isBarLine;
-    public bool isOneMore;
-    public bool isHomework;
-    public bool isLogin;
-    public bool isFocus;
-    public bool isSendHeart;
-    public float OverTime = 2f;
-    public ChooseMode mode;
-    public TipStyle tipStyle;
-    public StartOrPause startOrPaus;
-    public ConfirmInfo confirmInfo = new ConfirmInfo();
-    public ConfirmSongInfo confirmSongInfo = new ConfirmSongInfo();
-    public ClassRoomInfo classRoomInfo = new ClassRoomInfo();
-    public ClassSongInfo classSongInfo = new ClassSongInfo();
-    public SocketClassInfo socketClassInfo = new SocketClassInfo();
-    public List<StudentClassScore> studentClassScore = new List<StudentClassScore>();
-    public Dictionary<int, ProxyExamInfo> examInfo = new Dictionary<int, ProxyExamInfo>();
-    public Dictionary<int, List<GradeInfo>> gradeInfo = new Dictionary<int, List<GradeInfo>>();
-    #endregion
 
     /// <summary>
     /// 每升一级所需积分的基数: level n needs n * levelIntegral more points to reach n + 1.

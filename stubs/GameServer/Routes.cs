@@ -76,13 +76,10 @@ namespace MidaFenServer
                 // plays, fee, records, correction
                 ["records/saveRecord"] = q => q.S("studyRecordId") == null ? StartPlay(q, 0) : EndPlay(q, q.I("studyRecordId"), q.I("totleScore")),
                 ["records/fee"] = q => q.I("type") == 1 ? Ok(new { ldCoin = q.User.ldCoin, state = PlayState(q.User) }) : Ok(new { ldCoin = q.User.ldCoin }),
-                ["records/recordsInfo"] = q => Ok(new
+                ["records/recordsInfo"] = q => Paged(Ended(q.User).Where(r => r.classId == 0).OrderByDescending(r => r.end), q, (r, i) => new
                 {
-                    serviceInfo = Ended(q.User).Where(r => r.classId == 0).OrderByDescending(r => r.end).Skip((q.Page - 1) * q.PageSize).Take(q.PageSize).Select(r => new
-                    {
-                        songName = SongName(r.songId, r.studyType), studyTime = Time(r.start), timeLength = (r.end.Value - r.start).ToString(@"mm\:ss"), learnType = r.studyType,
-                        score = r.score, totalScore = r.totalScore, recordId = r.correct.Count > 0 ? r.id : 0, songId = r.songId, speed = r.speed.ToString(), share = r.share
-                    })
+                    songName = SongName(r.songId, r.studyType), studyTime = Time(r.start), timeLength = (r.end.Value - r.start).ToString(@"mm\:ss"), learnType = r.studyType,
+                    score = r.score, totalScore = r.totalScore, recordId = r.correct.Count > 0 ? r.id : 0, songId = r.songId, speed = r.speed.ToString(), share = r.share
                 }),
                 ["records/reportCard"] = ReportCard,
                 ["records/errorCorrection"] = q => Ok(new { serviceInfo = Corrections(records.FirstOrDefault(r => r.id == q.I("recordId"))?.correct) }),

@@ -41,7 +41,7 @@ public class ABShowWindow : BaseUIWindow
     {
         // The countdown starts at 3 each time the window is enabled.
         temp = 3;
-        if (Singleton<MusicGameManager>.Instance.MGMode == LGameMode.DrumMode)
+        if (Singleton<GameLogicManager>.Instance.currentMode == LGameMode.DrumMode)
         {
             GObject_showInfo.Hide();
             GObject_showProInfo.Hide();
@@ -53,12 +53,12 @@ public class ABShowWindow : BaseUIWindow
             GObject_tipInfo.Show();
             GObject_showInfo.Show();
         }
-        text_startNumber.text = ResoursePath.ABStart.ToString();
-        text_endNumber.text = ResoursePath.ABEnd.ToString();
-        text_startPro.text = ResoursePath.ABStart.ToString();
-        text_endPro.text = ResoursePath.ABEnd.ToString();
-        tipStart.text = ResoursePath.ABStart.ToString();
-        tipEnd.text = ResoursePath.ABEnd.ToString();
+        text_startNumber.text = Singleton<GameManager>.Instance.int_ABStart.ToString();
+        text_endNumber.text = Singleton<GameManager>.Instance.int_ABEnd.ToString();
+        text_startPro.text = Singleton<GameManager>.Instance.int_ABStart.ToString();
+        text_endPro.text = Singleton<GameManager>.Instance.int_ABEnd.ToString();
+        tipStart.text = Singleton<GameManager>.Instance.int_ABStart.ToString();
+        tipEnd.text = Singleton<GameManager>.Instance.int_ABEnd.ToString();
         // Each tick lasts 1/runSpeed seconds. Example: at runSpeed 2 a tick takes 0.5 s, so the
         // countdown takes 1.5 s.
         float tempTime = 1 / GameManager.Instance.runSpeed;

@@ -45,6 +45,10 @@ public class ClassMidiGameObject : MonoBehaviour, IMsgReceiver, IMsgSender
         currentNoteInfo.timeValue = data.timeValue;
 
         currentDrum = ValrerelDrumNoteSignal.MIDIFileNoteSignal(currentNoteInfo.noteId);
+        if (currentDrum == DrumNoteSignal.OPENHIHAT || currentDrum == DrumNoteSignal.CLOSEHIHAT)
+        {
+            currentDrum = DrumNoteSignal.HIHAT;
+        }
         root.localScale = Vector3.one;
 
         currentToken = tempToken;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using PEUtils;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +14,7 @@ public class LoadDataTipWindow : BaseUIWindow
     {
 	    CurrentUIType.uiWindowType = UIWindowType.PopUp;
         loadPic = transform.Find("loadPic").gameObject;
-        MsgDispatcher.RegisterEvent(this, WindowName.LoadDataTipWindow, "ResetTime",ResetTime);
+        MsgDispatcher.RegisterEvent(this, WindowName.WaitWindow, "ResetTime",ResetTime);
     }
 
     void OnEnable()
@@ -37,7 +36,7 @@ public class LoadDataTipWindow : BaseUIWindow
 	    closeTime -= Time.unscaledDeltaTime;
 	    if (closeTime<0)
 	    {
-		    UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+		    UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
 	    }
     }
 

@@ -296,14 +296,6 @@ namespace UnityMidi
             return noteOnList.Count;
         }
 
-        /// <summary>
-        /// Full score of the chart last loaded: two points a note.
-        /// </summary>
-        public int GetSongScore()
-        {
-            return GetMidiCount() * 2;
-        }
-
         #region 声音开关
         /// <summary>
         /// Chart drum sound on or off.

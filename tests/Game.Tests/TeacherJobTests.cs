@@ -113,17 +113,29 @@ public class TeacherJobTests
         Assert.Contains("        speed \"90\"\n        score \"80\"\n        miss \"3\"\n", After(output, "show TeaHomeworkDetailWindow(Clone)"));
     }
 
+    // The lesson begun: kits bound (0 the teacher, 1 小明, 2 小红), 小星星 picked, 小红's notes shown.
+    static readonly string[] LessonBegun = {
+        "click grid/classRoom", "wait 1", "click Btn/startClass", "wait 1", "click btn_next", "show SetClassRoomWindow(Clone)/tip", "click tip/btn_close",
+        "click teacher", "midi 38 100 0", "click popWindow/btn_save", "click grid/#0", "midi 38 100 0", "midi 38 100 1", "click popWindow/btn_save",
+        "click grid/#1", "midi 38 100 2", "click popWindow/btn_save", "show SetClassRoomWindow(Clone)", "click btn_next",
+        "click grid/song", "wait 1", "click Style/48", "wait 1", "click SongWindow/grid/小星星",
+        "click ClassSelectWindow(Clone)/select", "click close/window/grid/#1" };
+
+    [Fact]
+    public void Job28InTasteModeAStudentNotShownScoresHiHats()
+    {
+        // 小星星's hi-hats are closed ones in the chart; a kit's hit is a plain hi-hat. Only 小明, not shown, plays.
+        string output = Run(s => { Class(s); s.GrantCoins(Teacher, 10); }, LessonBegun.Concat(new[] { "click BtnList/taste", "wait 1" })
+            .Concat(Enumerable.Range(0, 40).Select(i => "midi 42 100 1\nwait 0.3")).Concat(new[] { "wait 8", "show ClassEndWindow(Clone)/grid" }).ToArray());
+        Assert.True(int.Parse(Regex.Match(After(output, "show ClassEndWindow(Clone)/grid"), "name \"Lv.1 小明\"\n *score \"(\\d+)\"").Groups[1].Value) > 0, output);
+    }
+
     [Fact]
     public void Job28And29ALessonWithADrumPerStudentIsRankedAndKeptInTheClassRecords()
     {
         // Kit 0 the teacher, kit 1 小明 (snare every other beat), kit 2 小红 (hi-hat), whose notes are shown.
         IEnumerable<string> hits = Enumerable.Range(0, 40).Select(i => "midi 42 100 2\n" + (i % 2 == 1 ? "midi 38 100 1\n" : "") + "wait 0.3");
-        string output = Run(s => { Class(s); s.GrantCoins(Teacher, 10); }, new[] {
-            "click grid/classRoom", "wait 1", "click Btn/startClass", "wait 1", "click btn_next", "show SetClassRoomWindow(Clone)/tip", "click tip/btn_close",
-            "click teacher", "midi 38 100 0", "click popWindow/btn_save", "click grid/#0", "midi 38 100 0", "midi 38 100 1", "click popWindow/btn_save",
-            "click grid/#1", "midi 38 100 2", "click popWindow/btn_save", "show SetClassRoomWindow(Clone)", "click btn_next",
-            "click grid/song", "wait 1", "click Style/48", "wait 1", "click SongWindow/grid/小星星",
-            "click ClassSelectWindow(Clone)/select", "click close/window/grid/#1", "show ClassSelectWindow(Clone)", "click BtnList/drum", "wait 1" }
+        string output = Run(s => { Class(s); s.GrantCoins(Teacher, 10); }, LessonBegun.Concat(new[] { "show ClassSelectWindow(Clone)", "click BtnList/drum", "wait 1" })
             .Concat(hits).Concat(new[] {
             "wait 8", "show ClassEndWindow(Clone)/grid",
             // the A/B loop over the whole song, in class

@@ -37,7 +37,7 @@ namespace MidaFenServer
         public class Discount { public int discountId, type = 1, days; public string account, number, useRange; public List<int> productIds = new List<int>(); }
         public class Reward { public string content; public int integral; }
         public class Message { public string information, type = "0"; }
-        public class Notice { public string contentTime = ""; public List<Message> messages = new List<Message>(); public List<string> versionNotes = new List<string>(), contentNotes = new List<string>(), forcedNotes = new List<string>(); }
+        public class Notice { public string apkVersion, contentTime = ""; public List<Message> messages = new List<Message>(); public List<string> versionNotes = new List<string>(), contentNotes = new List<string>(), forcedNotes = new List<string>(); }
         public class Classify { public int classifyId; public string classifyName; }
         /// <summary>A level of the level mode: its song, game mode (1-3), bar lines (prompt "1") and the score rate that passes it.</summary>
         public class LevelMode { public int num, songId, state = 1, passRate = 60; public string prompt = "0"; }

@@ -19,10 +19,10 @@ namespace MidaFenServer
             routes = new Dictionary<string, Func<Req, JsonObject>>
             {
                 // notice / login / heartbeat
-                // state "2": a notice that lets no one start (forcedNotes), shown instead of the version notes
+                // apkVersion: the current build (seed.json); state "2": a notice that lets no one start (forcedNotes), shown instead of the version notes
                 ["notice/apkVersionInfo"] = q => Ok(new
                 {
-                    apkVersion = q.S("version") ?? "0.0", state = seed.notice.forcedNotes.Count > 0 ? "2" : "1",
+                    apkVersion = seed.notice.apkVersion, state = seed.notice.forcedNotes.Count > 0 ? "2" : "1",
                     noticeContent = (seed.notice.forcedNotes.Count > 0 ? seed.notice.forcedNotes : seed.notice.versionNotes).Select(c => new { content = c })
                 }),
                 ["notice/contentUpdateInfo"] = q => Ok(new { contentTime = seed.notice.contentTime, noticeContent = seed.notice.contentNotes.Select(c => new { content = c }) }),

@@ -92,6 +92,33 @@ public class AccountJobTests
     }
 
     [Fact]
+    public void Job01AnOlderVersionDownloadsTheZipAndStartsAutoUpdateWhichThisHostCannotRun()
+    {
+        // The server announces 1.0 (seed.json); this build says 0.9.
+        string root = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            Directory.CreateDirectory(root + "/Data");
+            string output = PlayerTests.RunPlayer("until /3\"\nshow StartWindow(Clone)/displayUpdate\nwait 3\nshow Normal\nquit",
+                s => File.WriteAllText(root + "/Data/ip.txt", "http://127.0.0.1:" + s.Port + "/"), "--data", root + "/Data", "--version", "0.9");
+            Assert.Matches("^displayUpdate \"[0-9]/3\"\n$", Shown(output, "StartWindow(Clone)/displayUpdate"));
+            string cloud = Path.Combine(Environment.GetEnvironmentVariable("OSS_STUB_ROOT") is string r && r != ""
+                ? r : typeof(OssClient).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "OssStubRoot").Value,
+                "lvdongdaren2", "MidaFenDaRen", "WindowsUpdate", "MidaFenDaRen.zip");
+            Assert.Equal(File.ReadAllBytes(cloud), File.ReadAllBytes(root + "/MidaFenDaRen.zip"));
+            // The start of the downloaded AutoUpdate.exe fails here; the Player logs it as Unity does and goes on.
+            Assert.Contains("Exception: System.ComponentModel.Win32Exception (13): An error occurred trying to start process '" + root + "/AutoUpdate.exe'",
+                After(output, "wait 3"));
+            Assert.StartsWith("Normal\n  StartWindow(Clone)\n", Shown(output, "Normal"));
+            Assert.Contains("> quit\nApplication.Quit()", output);
+        }
+        finally
+        {
+            Directory.Delete(root, true);
+        }
+    }
+
+    [Fact]
     public void ForcedNoticeStopsTheStartAndItsButtonQuits()
     {
         string output = PlayerTests.RunPlayer("wait 2\nshow newVersion\nclick newVersion/sure",

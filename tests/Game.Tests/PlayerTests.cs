@@ -8,6 +8,7 @@ global using static PlayerTests;
 using System;
 using System.Diagnostics;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.Json.Nodes;
 
 /// <summary>The start as a user runs it: the Player in its own process with a console script, the server stand-in here.</summary>
@@ -42,6 +43,9 @@ public class PlayerTests
                 RedirectStandardError = true,
                 RedirectStandardInput = true,
             };
+            // The Windows programs the game starts (cmd.exe, explorer.exe): their stand-ins first on the PATH, as stubs/start puts them.
+            start.Environment["PATH"] = typeof(PlayerTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "WindowsPrograms").Value
+                + ":" + Environment.GetEnvironmentVariable("PATH");
             foreach (string a in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", dir + "/Data",
                 "--persistent", android ? dir + "/storage/Android/data/com.lantarex.cn/files" : dir + "/Persistent",
                 "--script", dir + "/script.txt" }) start.ArgumentList.Add(a);

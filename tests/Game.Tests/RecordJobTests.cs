@@ -175,7 +175,7 @@ public class RecordJobTests
             + "show Fixed\nclick DailyTaskWindow(Clone)/Btn_Back\n" + again + "show Fixed\nclick Title/Btn_Notice\nwait 1\nshow Fixed\nquit");
         NoFault(output);
         string[] shown = output.Split("> show Fixed\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        Assert.Contains("    pageUpdate\n      version \"V0.0\"\n      window\n        content \"修复了已知问题。\"\n", shown[0]);
+        Assert.Contains("    pageUpdate\n      version \"V1.0\"\n      window\n        content \"修复了已知问题。\"\n", shown[0]);
         Assert.DoesNotContain("pageContent", shown[0]);
         Assert.Contains("    pageContent\n      time \"2024-06-01\"\n      window\n        content \"新增曲目：欢乐颂、铃儿响叮当。\"\n", shown[1]);
         Assert.DoesNotContain("pageUpdate", shown[1]);

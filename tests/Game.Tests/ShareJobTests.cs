@@ -109,7 +109,7 @@ public class ShareJobTests
             string output = Run(LogIn(Teacher, untilMainWindow: true) + OwnSongs + string.Join("\n",
                 "click PageSelf/WindowSelf/grid/106", "click BtnList/drum", "until SpeedWindow(Clone)", "click Game_Head/preview", "wait 1",
                 "show PreviewWindow/window", "click PreviewWindow/BtnList/downloadDrum", "wait 0.1", "show DrumGameWindow(Clone)/page",
-                "wait 3", "show DrumGameWindow(Clone)/DownloadTip"),
+                "wait 3", "show DrumGameWindow(Clone)/DownloadTip", "click PreviewWindow/BtnList/openFile", "wait 1"),
                 s => { s.GrantCoins(Teacher, 100); File.WriteAllText(dir + "/Data/ip.txt", "http://127.0.0.1:" + s.Port + "/"); },
                 "--data", dir + "/Data");
             // 12 score lines and the header row: pages of 12 rows and 1 row
@@ -118,6 +118,8 @@ public class ShareJobTests
             Assert.Equal("DownloadTip\n  close", Shown(output, "DrumGameWindow(Clone)/DownloadTip", -1, lastLineEnd: false));
             string[] pages = Directory.GetFiles(dir + "/LDAssetFile/DownloadFile/我的第一首鼓谱").Select(Path.GetFileName).OrderBy(n => n).ToArray();
             Assert.Equal(new[] { "1.png", "2.png" }, pages);
+            // The open-folder button shows them through explorer.exe (the stand-in prints it).
+            Assert.Contains("\nexplorer.exe: would open " + dir + "/LDAssetFile/DownloadFile/\n", output);
             byte[] png = File.ReadAllBytes(dir + "/LDAssetFile/DownloadFile/我的第一首鼓谱/2.png");
             Assert.Equal("\x89PNG", string.Concat(png.Take(4).Select(b => (char)b)));
             // IHDR: the page size DrumGameWindow asks for, 1487x2105

@@ -37,7 +37,7 @@ public class ShopJobTests
         string output = AccountJobTests.RunWithSms(Inviter, s => s.GrantReward("13900000003", 25.5),
             LogIn(Inviter) + string.Join("\n", "click right/myinvitation", "show MyInvitationWindow(Clone)/TextList",
                 "show MyInvitationWindow(Clone)/Window/grid", "click Btn/btn_two", "show MyInvitationWindow(Clone)/noWindow",
-                "click Btn/btn_invitation", "show InvitationShareWindow(Clone)", "click InvitationShareWindow(Clone)/shadow",
+                "click Btn/btn_invitation", "show InvitationShareWindow(Clone)", "click InvitationShareWindow(Clone)/Button", "click InvitationShareWindow(Clone)/shadow",
                 "click Btn/btn_ruler", "click btn_join", "click InvitationRulerWindow(Clone)/Btn_Back",
                 "click Btn/btn_money", "show WithDrawWindow(Clone)/money", "click Btn_confirm", "show WithDrawWindow(Clone)/Toast", "wait 3",
                 "click getCode", "show tryCode", ""),
@@ -56,6 +56,8 @@ public class ShopJobTests
         Assert.Equal("noWindow \"您的好友还没有邀请\"\n", Shown(output, "MyInvitationWindow(Clone)/noWindow"));
         // On Windows the share page offers saving the picture instead of WeChat.
         Assert.Equal("InvitationShareWindow(Clone)\n  shadow\n  qrCode\n    qrCode\n  Button\n", Shown(output, "InvitationShareWindow(Clone)"));
+        // Its save writes the picture and opens its folder through cmd.exe (the stand-in prints it).
+        Assert.Matches("\ncmd\\.exe: start would open /\\S+/Persistent/share\n", output);
         Assert.Contains("> click btn_join\nApplication.OpenURL: http://www.baidu.com\n", output);
         Assert.Equal("money \"25.5\"\n", Shown(output, "WithDrawWindow(Clone)/money"));
         Assert.Equal("Toast\n  Text \"请填写完整信息再提交\"\n", Shown(output, "WithDrawWindow(Clone)/Toast"));

@@ -103,10 +103,9 @@ namespace MidaFenServer
         public string LastSmsCode { get; private set; }
         public int Port { get; private set; }
 
-        public GameServer(string seedPath = null)
+        public GameServer()
         {
-            seedPath = seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
-            seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), JsonOptions);
+            seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), JsonOptions);
             accounts = seed.accounts;
             foreach (Account a in accounts)
             {

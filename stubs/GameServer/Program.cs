@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the console start (flags --port N, --seed FILE) of GameServer.
+// Stand-in for the game's server: the console start (flag --port N) of GameServer.
 using System;
 using System.Threading;
 
@@ -9,13 +9,11 @@ namespace MidaFenServer
         public static int Main(string[] args)
         {
             int port = 8099;
-            string seed = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--port") port = int.Parse(args[++i]);
-                else if (args[i] == "--seed") seed = args[++i];
             }
-            var server = new GameServer(seed);
+            var server = new GameServer();
             server.Start(port);
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };

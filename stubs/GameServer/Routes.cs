@@ -626,7 +626,7 @@ namespace MidaFenServer
             if (p == null) return Fail("400", "failure");
             p.ended = true;
             p.score = q.I("songScore"); p.perfect = q.I("perfect"); p.good = q.I("good"); p.miss = q.I("miss"); p.combo = q.I("combo");
-            p.result = p.score >= (p.opponentBest?.score ?? 0) ? 1 : 2;
+            p.result = p.score > (p.opponentBest?.score ?? 0) ? 1 : 2;
             AddIntegral(u, p.score);
             return Ok(new { serviceInfo = new { integral = u.integral, totalIntegral = u.totalIntegral, ldCoin = u.ldCoin, result = p.result } });
         }
@@ -644,9 +644,9 @@ namespace MidaFenServer
             }.Where(x => x.a != null).OrderByDescending(x => x.score).ToList();
             return Ok(new
             {
-                serviceInfo = rows.Select((x, i) => new
+                serviceInfo = rows.Select(x => new
                 {
-                    rank = i + 1, token = x.a.token, level = Level(x.a.totalIntegral), headNumber = x.a.headNumber, name = x.a.name,
+                    rank = rows.Count(y => y.score >= x.score), token = x.a.token, level = Level(x.a.totalIntegral), headNumber = x.a.headNumber, name = x.a.name,
                     score = x.score, perfect = x.perfect, good = x.good, miss = x.miss, combo = x.combo
                 })
             });

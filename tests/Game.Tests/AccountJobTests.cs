@@ -150,12 +150,14 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void LogInFormRejectsAShortPasswordAndShowsTheServersWrongPasswordTip()
+    public void LogInFormRejectsAnEmptyAccountAndAShortPasswordAndShowsTheServersWrongPasswordTip()
     {
-        string output = PlayerTests.RunPlayer(LogIn("13900000002", "12345").Replace("wait 3\n", "show Toast\nwait 3\n")
+        string output = PlayerTests.RunPlayer("until Btn_Login\nclick Btn_Login\nclick Btn_Sure\nshow Toast\nwait 3\n"
+            + "type InputFieldAccount 13900000002\ntype InputFieldPassword 12345\nclick Btn_Sure\nshow Toast\nwait 3\n"
             + "type InputFieldPassword 654321\nclick Btn_Sure\nshow TipsWindow(Clone)\nwait 3\nshow Normal\nquit");
         NoFault(output);
-        Assert.Equal("Toast\n  Text \"请输入正确密码\"\n", Shown(output, "Toast"));
+        Assert.Equal("Toast\n  Text \"请输入正确账号\"\n", Shown(output, "Toast"));
+        Assert.Equal("Toast\n  Text \"请输入正确密码\"\n", Shown(output, "Toast", 1));
         Assert.Contains("ToastBG \"账号密码错误,请重新输入\"", Shown(output, "TipsWindow(Clone)"));
         Assert.DoesNotContain("MainWindow", Shown(output, "Normal"));
     }
@@ -169,12 +171,15 @@ public class AccountJobTests
             code => string.Join("\n", "type content/code " + code, "type content/password 654321", "type content/surePassword 654321",
                 "click btn_sure", "show Tip", "wait 60", "show RegisterWindow(Clone)/btn_getCode", "click Tip/sure",
                 "type InputFieldAccount 13900000009", "type InputFieldPassword 654321", "click Btn_Sure", "wait 3",
-                "show Title/Frame/Name", "quit", ""));
+                "show Title/Frame/Name", "show Title/MidafenFrame", "show Title/Frame/UseType", "quit", ""));
         NoFault(output);
         Assert.Equal("againGet\n  time \"59\"\n", Shown(output, "againGet"));
         Assert.Equal("Tip\n  sure\n  registContent\n", Shown(output, "Tip"));
         Assert.Equal("btn_getCode\n", Shown(output, "RegisterWindow(Clone)/btn_getCode"));
         Assert.Equal("Name \"小李\"\n", Shown(output, "Title/Frame/Name"));
+        // a new account has no coins and no VIP
+        Assert.Equal("MidafenFrame\n  Midafen \"0\"\n", Shown(output, "Title/MidafenFrame"));
+        Assert.Equal("UseType \"普通用户\"\n", Shown(output, "Title/Frame/UseType"));
     }
 
     [Fact]

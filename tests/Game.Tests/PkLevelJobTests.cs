@@ -34,7 +34,7 @@ public class PkLevelJobTests
         Assert.Contains("mode \"鼓谱模式\"", history);
     }
 
-    /// <summary>A favourite picked for PK, the paid start's fake matching, the refused cancel, then the game.</summary>
+    /// <summary>A favourite picked for PK, the paid start's fake matching, the refused cancel, the game, then leaving it.</summary>
     [Fact]
     public void PkFromFavouritesMatchesAndCannotBeCancelled()
     {
@@ -44,7 +44,7 @@ public class PkLevelJobTests
             "click mode/athletic", "wait 1", "click grid/pk", "wait 1", "click Btn/1V1", "wait 1", "click Btn/collect", "wait 1",
             "click grid/两只老虎", "wait 1", "click PK/confirm", "wait 1", "click Btn/startPk", "wait 1", "show PKNormalWindow(Clone)",
             "click Btn/cancelPk", "wait 1", "show PKNormalWindow(Clone)/Toast", "until TasteGameWindow 20", "show TasteGameWindow(Clone)/Game_Head",
-            "quit"), s => s.GrantCoins("13900000002", 100));
+            "click Game_Head/btn/Exit", "click ExitPK/confirm", "wait 1", "show PKWindow(Clone)/Text", "quit"), s => s.GrantCoins("13900000002", 100));
         NoFault(output);
         string matching = Shown(output, "PKNormalWindow(Clone)");
         Assert.Contains("songName \"两只老虎\"", matching);
@@ -54,6 +54,10 @@ public class PkLevelJobTests
         string game = Shown(output, "TasteGameWindow(Clone)/Game_Head");
         Assert.Contains("textTitle \"对战模式\"", game);
         Assert.Contains("SongName \"两只老虎\"", game);
+        // left with 0 points against an opponent with no record of the song: a tie, not a win
+        string left = Shown(output, "PKWindow(Clone)/Text");
+        Assert.Contains("successCount \"0\"", left);
+        Assert.Contains("totalCount \"1\"", left);
     }
 
     /// <summary>Without coins both paid starts, a PK match and a level, end at the shop tip and start nothing.</summary>

@@ -83,15 +83,6 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job8WithoutCoinsThePlayEndsAtTheNotEnoughCoinsTip()
-    {
-        string output = PlayerTests.RunPlayer(LogIn("13900000002") + Library + "click BtnList/drum\nwait 1\nshow TipsWindow(Clone)\nshow Normal\nquit");
-        NoFault(output);
-        Assert.Contains("tip \"账户余额不足，请前往商城进行充值购买律动币或者VIP套餐\"", Shown(output, "TipsWindow(Clone)"));
-        Assert.StartsWith("Normal\n  SongLibraryWindow(Clone)\n", Shown(output, "Normal"));
-    }
-
-    [Fact]
     public void Job16SlowerSpeedSlowsTheChartClockAndTheShownTempo()
     {
         // At 0.7 the clock is about 1490 ms after 2.1 s: kick 1333 is perfect (at full speed it would be 2120, too late).

@@ -116,26 +116,4 @@ public class PlayerTests
 
     /// <summary>The token a log-in with the seed password gets.</summary>
     internal static string Token(GameServer server, string account) => (string)Post(server, "login/login", "userAccount", account, "passWord", "123456")["serviceInfo"]["token"];
-
-    [Fact]
-    public void StartWindowUpdatesThenLoginRejectsAnEmptyAccount()
-    {
-        string output = RunPlayer(string.Join("\n",
-            "until Btn_Login",
-            "show",
-            "click Btn_Login",
-            "type InputFieldAccount",
-            "type InputFieldPassword 123456",
-            "click Btn_Sure",
-            "show LoginBg",
-            "show Toast",
-            "quit"));
-        string login = output.Substring(output.IndexOf("> show\n", StringComparison.Ordinal));
-        Assert.Contains("\n    LoginWindow(Clone)\n", login);
-        Assert.Contains("\n      Btn_Login\n", login);
-        Assert.Contains("\n  InputFieldAccount [input \"\"]\n", output);
-        Assert.Contains("\n  InputFieldPassword [input \"123456\"]\n", output);
-        Assert.Contains("Toast\n  Text \"请输入正确账号\"\n", output);
-        NoFault(output);
-    }
 }

@@ -167,7 +167,6 @@ public class ShopPaymentTests
         GameServer server = new GameServer { Log = TextWriter.Null };
         server.Start();
         FieldInfo address = typeof(MidaFenGameNet).GetField("serverAddress", BindingFlags.NonPublic | BindingFlags.Static);
-        object oldAddress = address.GetValue(null);
         RuntimePlatform oldPlatform = Application.platform;
         GameManager game = GameManager.Instance;
         UserInfo oldUser = game.userInfo;
@@ -211,8 +210,6 @@ public class ShopPaymentTests
             SharePayUtil.PayNext = false;
             ui.CloseAllWindow();
             Application.platform = oldPlatform;
-            address.SetValue(null, oldAddress);
-            MidaFenGameNet.GetInstance().InitAddress();
             game.userInfo = oldUser;
             if (android != null) UnityEngine.Object.DestroyImmediate(android.gameObject);
             server.Stop();

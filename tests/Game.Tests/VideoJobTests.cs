@@ -16,7 +16,9 @@ public class VideoJobTests
             "click right/benefits", "wait 2", "show VideoClassWindow(Clone)/Window/grid", "click grid/4001", "wait 5",
             "click BtnList/BtnPause", "wait 1", "show VideoWindow(Clone)/BtnList", "click BtnList/BtnPlay", "wait 30",
             "show VideoWindow(Clone)", "click EndPage/Btn/Continue", "wait 3", "show VideoWindow(Clone)/BtnList",
-            "click BtnList/BtnBack", "wait 1", "show Normal"), s => s.GrantCoins(Student, 100));
+            "click BtnList/BtnBack", "wait 1", "show Normal", "click VideoClassWindow(Clone)/Btn_Back", "wait 1", "show Normal",
+            "click mode/course", "wait 1", "click video/#0", "wait 2", "show VideoClassWindow(Clone)/Window/grid",
+            "click VideoClassWindow(Clone)/Btn_Back", "wait 1", "show Normal"), s => s.GrantCoins(Student, 100));
         NoFault(output, orNullReply: true);
         Assert.Contains("grid\n  4001\n    mask\n      content\n  4004\n", After(output, "show VideoClassWindow(Clone)/Window/grid", false));
         Assert.Contains("> click grid/4001\nError: {\"code\":\"200\",\"message\":\"success\",\"ldCoin\":100,\"state\":1,\"serviceInfo\":1001}\n", output);
@@ -30,6 +32,10 @@ public class VideoJobTests
         Assert.Contains("  BtnPause\n  BtnBack\n  Time \"00:03/00:30\"", After(output, "show VideoWindow(Clone)/BtnList"));
         Assert.Contains("\"integral\":0", After(output, "click BtnList/BtnBack", false));
         Assert.Contains("Normal\n  VideoClassWindow(Clone)\n", After(output, "show Normal", false));
+        // Back from the benefits goes to the hub; from LessonWindow's first video course (not the benefits), back there
+        Assert.Contains("Normal\n  MainWindow(Clone)\n", Shown(output, "Normal", 1));
+        Assert.Contains("grid\n  4002\n", After(output, "show VideoClassWindow(Clone)/Window/grid"));
+        Assert.Contains("Normal\n  LessonWindow(Clone)\n", After(output, "show Normal"));
     }
 
     [Fact]

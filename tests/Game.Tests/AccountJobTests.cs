@@ -112,7 +112,7 @@ public class AccountJobTests
         Assert.Equal("Context\n  close\n  no\n", Shown(output, "StartWindow(Clone)/Context"));
         Assert.DoesNotContain("LoginWindow", Shown(output, "Normal"));
         string login = Shown(output, "LoginWindow(Clone)");
-        Assert.StartsWith("LoginWindow(Clone)\n  Logo\n  Btn_Login\n  Btn_Register\n", login);
+        Assert.StartsWith("LoginWindow(Clone)\n  Btn_Register\n  Logo\n  Btn_Login\n", login);
         Assert.DoesNotContain("\n  Context\n", login);
     }
 

@@ -23,6 +23,7 @@ public class PkLevelJobTests
         NoFault(output);
         Assert.Contains("successCount \"0\"", Shown(output, "PKWindow(Clone)"));
         Assert.Contains("cancelPk", Shown(output, "PKNormalWindow(Clone)"));
+        Assert.Contains("Mode\n    name \"鼓谱模式\"\n", Shown(output, "PKNormalWindow(Clone)"));
         Assert.Contains("textTitle \"对战模式\"", Shown(output, "DrumGameWindow(Clone)/Game_Head"));
         string end = Shown(output, "PKEndWindow(Clone)");
         Assert.Contains("songName \"小星星\"", end);

@@ -38,6 +38,8 @@ public class PlayJobTests
         Assert.Contains("Good \"0001\"", head);
         string over = Shown(output, "GameOverWindow(Clone)");
         Assert.Contains("MaxCombo \"2\"\n    Perfect \"4\"\n    Good \"1\"\n    Miss \"45\"", over);
+        // 45 of 50 missed: the lowest result, one star.
+        Assert.Contains("Star\n      0\n        star\n        ani\n      1\n        ani\n", over);
         // The rank is the server's, from the record saved with score 5 = 2 + 2 + 1.
         Assert.Contains("Self\n      Name \"Lv.1 小明\"\n      Rank \"1\"\n      Score \"5\"", over);
         Assert.Contains("scoreRank(Clone)\n          Name \"Lv.1 小明\"\n          Score \"5\"\n          Rank \"1\"", over);
@@ -97,9 +99,10 @@ public class PlayJobTests
         // At 0.7 the clock is about 1490 ms after 2.1 s: kick 1333 is perfect (at full speed it would be 2120, too late).
         string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/taste", "until SpeedWindow(Clone)", "click 2/grid/0", "show Game_Head/speed",
-            "wait 1.62", "key F", "show Game_Head", "quit"));
+            "wait 1.62", "key F", "show Game_Head", "click 2/grid/2", "show Game_Head/speed", "quit"));
         NoFault(output);
         Assert.Equal("speed\n  Text \"63\"\n", Shown(output, "Game_Head/speed"));
+        Assert.Equal("speed\n  Text \"90\"\n", Shown(output, "Game_Head/speed", 1));
         Assert.Contains("Perfect \"0002\"", Shown(output, "Game_Head"));
     }
 

@@ -62,13 +62,12 @@ public class SettingsJobTests
     [Fact]
     public void Job36BluetoothKitIsFoundConnectedAndPlaysOnAndroid()
     {
-        // The placeholder row's "on" marker starts shown (the prefab hides it), so the first tap takes the disconnect branch.
         string output = PlayerTests.RunPlayer("until Context\nclick Context/close\n" + LogIn("13900000002") + string.Join("\n",
             "click Title/Btn_Set", "click SetBg/BluetoothSet", "wait 1", "show BlueToothWindow(Clone)/Window/grid",
-            "click connect", "click connect", "show BlueToothWindow(Clone)/Window/grid", "click btn_back", "click BouncedBtn",
+            "click connect", "show BlueToothWindow(Clone)/Window/grid", "click btn_back", "click BouncedBtn",
             PlaySnareSpam(38), "quit"), s => s.GrantCoins("13900000002", 10), "--platform", "Android", "--devices", "BLE drum");
         NoFault(output);
-        Assert.Equal("grid\n  02:00:00:00:00:01\n    name \"BLE drum\"\n    connect\n", Shown(output, "BlueToothWindow(Clone)/Window/grid"));
+        Assert.Equal("grid\n  02:00:00:00:00:01\n    connect\n    name \"BLE drum\"\n", Shown(output, "BlueToothWindow(Clone)/Window/grid"));
         string connected = output.Substring(output.LastIndexOf("> show BlueToothWindow", StringComparison.Ordinal));
         Assert.Contains("    connect\n      on\n", Shown(connected, "BlueToothWindow(Clone)/Window/grid"));
         // The game scene closes MIDI and reconnects the kit a second later: the snares from then on score.
@@ -90,7 +89,7 @@ public class SettingsJobTests
         // Reopened from the saved file: 38 was cleared with pad 0; 40 stays on pad 3.
         string grid = Shown(output, "SetModulerWindow(Clone)/Window/grid");
         Assert.DoesNotContain("#38", grid);
-        Assert.Matches(@"\n  3 \[\w+\]\n    clear\n    midi\n      midi\n        40 ""midi\\n#40""\n", grid);
+        Assert.Matches(@"\n  3 \[\w+\]\n    name ""低音鼓""\n    clear\n    midi\n      midi\n        40 ""midi\\n#40""\n", grid);
     }
 
     static GameManager Game => Singleton<GameManager>.Instance;

@@ -138,7 +138,7 @@ public class ShopJobTests
         string output = Run(LogIn("13900000002") + string.Join("\n", "click left/shop", "click PageTopUp/PageTopUp/#0", "show PayWindow(Clone)/btnList",
             "show PayWindow(Clone)/discountname", "click btnList/btn_Pay", "wait 1", "show Fixed", "click PayWindow(Clone)/Btn_Back",
             "click OrderForm", "wait 1", "show OrderformWindow(Clone)/Window/grid", ""), null);
-        Assert.Equal("btnList\n  btn_Pay\n  ali [off]\n  weixin [on]\n", Shown(output, "PayWindow(Clone)/btnList"));
+        Assert.Equal("btnList\n  ali [off]\n  weixin [on]\n  btn_Pay\n", Shown(output, "PayWindow(Clone)/btnList"));
         Assert.Equal("discountname \"无可使用\"\n", Shown(output, "PayWindow(Clone)/discountname"));
         Assert.DoesNotContain("pay: order", output);
         Assert.Equal("Fixed\n  Text\n", Shown(output, "Fixed"));

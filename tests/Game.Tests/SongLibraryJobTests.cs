@@ -93,8 +93,8 @@ public class SongLibraryJobTests
     {
         string output = Run(null, "click mode/course", "wait 1", "show Btn/course", "click course/202", "show Normal", "click course/201", "wait 1",
             "show LDCourseWindow(Clone)/grade/grid", "show LDCourseWindow(Clone)/window/grid",
-            "click grade/grid/0", "click grade/grid/1", "wait 1", "show LDCourseWindow(Clone)/window/grid",
-            "click baseAndsong/0", "click baseAndsong/1", "wait 1", "show LDCourseWindow(Clone)/window/grid");
+            "click grade/grid/1", "wait 1", "show LDCourseWindow(Clone)/window/grid",
+            "click baseAndsong/1", "wait 1", "show LDCourseWindow(Clone)/window/grid");
         // videoCatalog: 201 open, 202 for VIPs only.
         Assert.Equal("course\n  201\n  202\n    lock\n", Shown(output, "show Btn/course")[0]);
         Assert.Contains("  LessonWindow(Clone)\n", Shown(output, "show Normal")[0]);

@@ -47,17 +47,23 @@ namespace UnityEngine
                 GameObject prefab = new GameObject(name, false) { m_IsAsset = true };
                 // A prefab's fixed children that its scripts count on: "Folder/path.hierarchy", a child path a
                 // line, optionally ": Component" for a project component that the prefab holds there and
-                // " = text" for the label its Text shows.
+                // " = text" for the label its Text shows; a leading "!" for a child that starts inactive, and a leading
+                // "*" for a parent whose children (listed before it) are Toggles sharing a ToggleGroup it holds.
                 string hierarchy = Path.Combine(Folder, path + ".hierarchy");
                 if (File.Exists(hierarchy))
                     foreach (string line in File.ReadAllLines(hierarchy))
                     {
                         string[] text = line.Split(" = ", 2);
                         string[] part = text[0].Split(':');
+                        string mark = part[0].Trim();
+                        part[0] = mark.TrimStart('!', '*');
                         if (part[0].Trim().Length == 0) continue;
                         Transform child = prefab.transform.Find(part[0].Trim());
                         if (part.Length > 1) child.gameObject.AddComponent(ProjectType(part[1].Trim()));
                         if (text.Length > 1) child.gameObject.GetComponent<UI.Text>().text = text[1];
+                        if (mark.StartsWith('!')) child.gameObject.SetActive(false);
+                        if (mark.StartsWith('*'))
+                            foreach (Transform toggle in child) toggle.GetComponent<UI.Toggle>().group = child.GetComponent<UI.ToggleGroup>();
                     }
                 return prefab;
             }

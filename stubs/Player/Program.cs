@@ -16,7 +16,7 @@ public static class Player
     public static Action<int, int, int> MidiHit = (device, note, velocity) => Console.WriteLine("!! midi: no device");
 
     const string Usage = "flags: --platform WindowsPlayer|Android --data DIR --persistent DIR --version X --screen WxH --script FILE --devices NAME,NAME\n"
-        + "commands: show [PATH] | click PATH | type PATH TEXT | key KEY | midi NOTE VELOCITY [DEVICE] | wait SECONDS | until TEXT [SECONDS] | quit";
+        + "commands: show [PATH] | click PATH | type PATH TEXT | key KEY | midi NOTE VELOCITY [DEVICE] | drag PATH [VALUE] | wait SECONDS | until TEXT [SECONDS] | quit";
 
     const float Settle = 0.5f;   // simulated seconds a click or typing takes, so its effects (tweens, windows) show
 
@@ -207,8 +207,17 @@ public static class Player
             case "midi":
                 if (Need(a, 3))
                 {
+                    float fixedTime = Time.fixedTime;
                     MidiHit(a.Count > 3 ? int.Parse(a[3]) : 0, int.Parse(a[1]), int.Parse(a[2]));
                     Frame();
+                    if (Time.fixedTime == fixedTime) Frame();   // the game takes a hit in FixedUpdate, which not every frame has
+                }
+                break;
+            case "drag":
+                if (Need(a, 2) && Resolve(a[1]) is GameObject dragged)
+                {
+                    Drag(dragged, a.Count > 2 ? float.Parse(a[2]) : 0f);
+                    Run(Settle);
                 }
                 break;
             case "wait":
@@ -230,6 +239,7 @@ public static class Player
                         }
                         Frame();
                     }
+                    Frame();   // a user sees a window after its first frame, when its Start has run
                 }
                 break;
             case "quit":
@@ -347,6 +357,37 @@ public static class Player
         Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
         Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
         Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+    }
+
+    /// <summary>
+    /// A finger's drag on go: a Slider or Scrollbar there moves to value (a Slider fires onValueChanged); else
+    /// it is a scrolled list pulled past its end: its scrollbar (the nearest one from go upwards) goes to 0
+    /// and its ScrollRect's y below 0, firing onValueChanged, and after the release springs back to 0.
+    /// </summary>
+    static void Drag(GameObject go, float value)
+    {
+        PointerEventData data = new PointerEventData(EventSystem.current);
+        ScrollRect list = go.GetComponents<ScrollRect>().FirstOrDefault();
+        Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+        Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+        Slider slider = go.GetComponents<Slider>().FirstOrDefault();
+        Scrollbar scrollbar = go.GetComponents<Scrollbar>().FirstOrDefault();
+        if (slider != null) slider.value = value;
+        else if (scrollbar != null) scrollbar.value = value;
+        else
+        {
+            // The lists load a page at most every 2 whole seconds of the wall clock (DateTime.Now), which simulated
+            // time does not move: the pull takes them in real time, so a script pages the same on every machine.
+            Thread.Sleep(2000);
+            for (Transform t = go.transform; t != null && scrollbar == null; t = t.parent)
+                scrollbar = ActiveTree(t).SelectMany(d => d.GetComponents<Scrollbar>()).FirstOrDefault();
+            if (scrollbar != null) scrollbar.value = 0;
+            if (list != null) list.normalizedPosition = new Vector2(list.normalizedPosition.x, -0.1f);
+        }
+        Send<IDragHandler>(go, h => h.OnDrag(data));
+        Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
+        Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+        if (list != null && list.normalizedPosition.y < 0) list.normalizedPosition = new Vector2(list.normalizedPosition.x, 0);
     }
 
     static T[] Handlers<T>(Transform t) => t.GetComponents<T>().Where(h => ((Behaviour)(object)h).isActiveAndEnabled).ToArray();

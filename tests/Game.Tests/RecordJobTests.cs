@@ -68,6 +68,22 @@ public class RecordJobTests
     }
 
     [Fact]
+    public void Job22MyCollectLoadsItsNextPageWhenPulledPastTheEnd()
+    {
+        // 14 favourites in the default folder: pages of 10 and 4.
+        string output = Run(Student, s =>
+            {
+                string token = Token(s, Student);
+                foreach (int song in new[] { 101, 102, 107 }.Concat(Enumerable.Range(108, 11)))
+                    Post(s, "collect/getCollectInfo", "token", token, "songId", song.ToString(), "type", "0");
+            },
+            "click right/collect", "wait 1", "show MyCollectWindow(Clone)/SongWindow/grid",
+            "drag MyCollectWindow(Clone)/SongWindow", "show MyCollectWindow(Clone)/SongWindow/grid");
+        string[] grids = output.Split("> show MyCollectWindow(Clone)/SongWindow/grid\n");
+        Assert.Equal(new[] { 10, 14 }, grids.Skip(1).Select(g => g.Split('\n').Count(l => l.EndsWith(" [off]"))));
+    }
+
+    [Fact]
     public void FolderNamesMustBeNewAndNonEmptyTwentyIsTheLimitAndTheDefaultStays()
     {
         List<string> lines = new List<string> { "click right/collect", "wait 1", "click RenameMenu", "show MyCollectWindow(Clone)",

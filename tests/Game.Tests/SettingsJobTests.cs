@@ -21,7 +21,7 @@ public class SettingsJobTests
         string persistent = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
         try
         {
-            // The custom table: the kit's note 40 recorded on pad 2 (the snare), module 3, beat 1, background 2, kit 3, delay saved, sound off.
+            // The custom table: the kit's note 40 recorded on pad 2 (the snare), module 3, beat 1, background 2, kit 3, delay 250 ms, sound off.
             string first = PlayerTests.RunPlayer(LogIn("13900000002") + string.Join("\n",
                 "click Title/Btn_Set", "click SetBg/Module", "click MoudleBG/define", "wait 1",
                 "click SetModulerWindow(Clone)/Window/grid/2", "midi 40 100", "show SetModulerWindow(Clone)/Window/grid/2",
@@ -29,20 +29,21 @@ public class SettingsJobTests
                 "click SetBg/BeatSet", "click BeatSet/1", "click BeatSet/close",
                 "click SetBg/BGSet", "click BGSet/BGSet/2", "click BGSet/close",
                 "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click DrumSetWindow(Clone)/Window/grid/3", "click btn_back",
-                "click SetBg/DelaySet", "wait 1", "click btn_save", "show DelaySetWindow(Clone)/time", "click btn_back",
+                "click SetBg/DelaySet", "wait 1", "drag DelaySetWindow(Clone)/Slider 250", "click btn_save", "show DelaySetWindow(Clone)/time", "click btn_back",
                 "click Title/Voice_Set", "quit"), "--persistent", persistent);
             NoFault(first);
             Assert.Contains("40 \"midi\\n#40\"", Shown(first, "SetModulerWindow(Clone)/Window/grid/2"));
             Assert.Contains("1 [on]", Shown(first, "DrumSetWindow(Clone)/Window/grid"));
-            Assert.Equal("time \"0\"\n", Shown(first, "DelaySetWindow(Clone)/time"));
+            Assert.Equal("time \"0.25\"\n", Shown(first, "DelaySetWindow(Clone)/time"));
 
-            // A new start (saved account): the choices are shown again and the kit's 40 scores on the snare.
+            // A new start (saved account): the choices are shown again (the delay saved again as it stands) and the kit's 40 scores on the snare.
             string second = PlayerTests.RunPlayer(string.Join("\n",
                 "until clickScreen", "click clickScreen", "wait 3", "show Title/Voice_Set",
                 "click Title/Btn_Set", "click SetBg/Module", "show MoudleBG/ModleSet", "click MoudleBG/close",
                 "click SetBg/BeatSet", "show Title/Bounced/BeatSet", "click BeatSet/close",
                 "click SetBg/BGSet", "show BGSet/BGSet", "click BGSet/close",
-                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click btn_back", "click BouncedBtn",
+                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click btn_back",
+                "click SetBg/DelaySet", "wait 1", "click btn_save", "show DelaySetWindow(Clone)/time", "click btn_back", "click BouncedBtn",
                 PlaySnareSpam(40), "quit"), s => s.GrantCoins("13900000002", 10), "--persistent", persistent);
             NoFault(second);
             Assert.Equal("Voice_Set [on]\n", Shown(second, "Title/Voice_Set"));
@@ -50,6 +51,7 @@ public class SettingsJobTests
             Assert.Contains("  1 [on]\n  2 [off]\n", Shown(second, "Title/Bounced/BeatSet"));
             Assert.Equal("BGSet\n  1 [off]\n  2 [on]\n  3 [off]\n", Shown(second, "BGSet/BGSet"));
             Assert.StartsWith("grid\n  1 [off]\n  2 [off]\n  3 [on]\n", Shown(second, "DrumSetWindow(Clone)/Window/grid"));
+            Assert.Equal("time \"0.25\"\n", Shown(second, "DelaySetWindow(Clone)/time"));
             // Note 40 is on no built-in module's table: only the recorded one maps it.
             Assert.Matches("  Perfect \"[1-9][0-9]*\"\n", Shown(second, "GameOverWindow(Clone)/result"));
         }

@@ -34,11 +34,15 @@ public class SongLibraryJobTests
     {
         string output = Run(s => s.GrantVip(Student), Library + "show SongWindow/grid", "click grid/摇滚节拍练习", "show BtnList",
             "click Level/2", "wait 1", "show SongWindow/grid", "click Style/52", "wait 1", "click grid/架子鼓独奏", "show BtnList",
+            "click Level/1", "wait 1", "drag SongWindow", "show SongWindow/grid",
             "click Style/184", "wait 1", "click grid/铃儿响叮当", "show BtnList", "click BtnList/taste", "wait 3", "show Normal");
         string[] grids = Shown(output, "show SongWindow/grid"), modes = Shown(output, "show BtnList");
         // Opened on the first rank list (130); then difficulty 2. Level 2 and 3 are above the user's, but a VIP has no lock.
         Assert.Equal(Grid(Row("小星星", 1, 1, false), Row("欢乐颂", 2, 2, false), Row("摇滚节拍练习", 3, 4, false)), grids[0]);
         Assert.Equal(Grid(Row("欢乐颂", 2, 2, false), Row("铃儿响叮当", 2, 3, false)), grids[1]);
+        // Difficulty 1 holds 14 songs: the pull past the end loads the second page of 10.
+        Assert.Equal(14, grids[2].Split('\n').Count(l => l.EndsWith(" [off]")));
+        Assert.Contains("\n  小手拍拍 [off]\n", grids[2]);
         // tasteState 0: no Taste. No chart in the update list (架子鼓独奏): no mode. drumState 0: no Promotion or Drum.
         Assert.Equal("BtnList\n  taste [off]\n    shadow\n  promotion [off]\n  drum [off]\n", modes[0]);
         Assert.Equal("BtnList\n  taste [off]\n    shadow\n  promotion [off]\n    shadow\n  drum [off]\n    shadow\n", modes[1]);
@@ -52,7 +56,8 @@ public class SongLibraryJobTests
     {
         string output = Run(null, Library + "click Btn_Serach", "click Search", "show SearchWindow(Clone)", "click Num/H", "click Search",
             "show SearchWindow(Clone)/Window/grid", "click Num/NULL", "click Num/Q", "click Search", "show SearchWindow(Clone)/Window/grid",
-            "show SearchWindow(Clone)/noWindow", "click Num/BACK", "click Num/H", "click Search", "click grid/两只老虎", "click BtnList/taste", "wait 1", "show PopUp");
+            "show SearchWindow(Clone)/noWindow", "click Num/NULL", "click Num/X", "click Search", "drag SearchWindow(Clone)/Window",
+            "show SearchWindow(Clone)/Window/grid", "click Num/BACK", "click Num/H", "click Search", "click grid/两只老虎", "click BtnList/taste", "wait 1", "show PopUp");
         // Nothing typed: the prompt stays and nothing is asked (the game logs each reply).
         Assert.DoesNotContain("sumPage", Shown(output, "click Search")[0]);
         string empty = Shown(output, "show SearchWindow(Clone)")[0];
@@ -64,6 +69,8 @@ public class SongLibraryJobTests
         Assert.Equal(Grid(Row("两只老虎", 1, 2, false, false) + "  collect\n", Row("欢乐颂", 2, 2, true, false) + "  collect\n"), grids[0]);
         Assert.Equal("grid\n", grids[1]);
         Assert.Equal("noWindow\n", Shown(output, "show SearchWindow(Clone)/noWindow")[0]);
+        // X: 14 songs; the pull past the end loads the second page of 10.
+        Assert.Equal(14, grids[2].Split('\n').Count(l => l.EndsWith(" [off]")));
         Assert.Contains(NoCoinsTip, Shown(output, "show PopUp")[0]);
     }
 

@@ -52,6 +52,16 @@ namespace UnityEngine
                 if (File.Exists(hierarchy))
                     foreach (string line in File.ReadAllLines(hierarchy))
                     {
+                        // "path ~ MIN MAX": the range of the Slider there; the rest of the line says where it comes from.
+                        string[] range = line.Split(" ~ ", 2);
+                        if (range.Length > 1)
+                        {
+                            string[] figures = range[1].Split(' ');
+                            UI.Slider slider = prefab.transform.Find(range[0].Trim()).gameObject.GetComponent<UI.Slider>();
+                            slider.minValue = float.Parse(figures[0]);
+                            slider.maxValue = float.Parse(figures[1]);
+                            continue;
+                        }
                         string[] text = line.Split(" = ", 2);
                         string[] part = text[0].Split(':');
                         if (part[0].Trim().Length == 0) continue;

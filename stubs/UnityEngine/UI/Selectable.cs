@@ -160,6 +160,7 @@ namespace UnityEngine.UI
         public float value { get { return m_Value; } set { Set(value); } }
 
         /// <summary>As Unity: a new range clamps the value again, firing onValueChanged if that changes it.</summary>
+        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
 
         void Set(float input)

@@ -1,11 +1,9 @@
 using System;
 using System.Net.Http;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Aliyun.OSS;
 
 /// <summary>
 /// Jobs 1 (start-up: update check, bundles, the forced notice), 2 (log in, saved account and auto-login, log out),
@@ -79,11 +77,8 @@ public class AccountJobTests
             Assert.Contains("\n    LoginWindow(Clone)\n", login);
             Assert.Contains("\n      version \"V1.0\"\n", login);
             Assert.DoesNotContain("StartWindow", login);
-            string cloud = Path.Combine(Environment.GetEnvironmentVariable("OSS_STUB_ROOT") is string r && r != ""
-                ? r : typeof(OssClient).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "OssStubRoot").Value,
-                "lvdongdaren2", "MidaFenDaRen", "WindowsUpdate");
             foreach (string file in new[] { "AutoUpdate.exe", "LDAssetFile/Effect/starboom", "LDAssetFile/Effect/androidfruithitanim" })
-                Assert.Equal(File.ReadAllBytes(Path.Combine(cloud, Path.GetFileName(file))), File.ReadAllBytes(Path.Combine(root, file)));
+                Assert.Equal(File.ReadAllBytes(AliYunManagerTests.Cloud("WindowsUpdate/" + Path.GetFileName(file))), File.ReadAllBytes(Path.Combine(root, file)));
         }
         finally
         {
@@ -102,10 +97,7 @@ public class AccountJobTests
             string output = PlayerTests.RunPlayer("until /3\"\nshow StartWindow(Clone)/displayUpdate\nwait 3\nshow Normal\nquit",
                 s => File.WriteAllText(root + "/Data/ip.txt", "http://127.0.0.1:" + s.Port + "/"), "--data", root + "/Data", "--version", "0.9");
             Assert.Matches("^displayUpdate \"[0-9]/3\"\n$", Shown(output, "StartWindow(Clone)/displayUpdate"));
-            string cloud = Path.Combine(Environment.GetEnvironmentVariable("OSS_STUB_ROOT") is string r && r != ""
-                ? r : typeof(OssClient).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "OssStubRoot").Value,
-                "lvdongdaren2", "MidaFenDaRen", "WindowsUpdate", "MidaFenDaRen.zip");
-            Assert.Equal(File.ReadAllBytes(cloud), File.ReadAllBytes(root + "/MidaFenDaRen.zip"));
+            Assert.Equal(File.ReadAllBytes(AliYunManagerTests.Cloud("WindowsUpdate/MidaFenDaRen.zip")), File.ReadAllBytes(root + "/MidaFenDaRen.zip"));
             // The start of the downloaded AutoUpdate.exe fails here; the Player logs it as Unity does and goes on.
             Assert.Contains("Exception: System.ComponentModel.Win32Exception (13): An error occurred trying to start process '" + root + "/AutoUpdate.exe'",
                 After(output, "wait 3"));

@@ -29,7 +29,7 @@ public class AliYunManagerTests
             : typeof(OssClient).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "OssStubRoot").Value,
         "lvdongdaren2", "MidaFenDaRen");
 
-    private static string Cloud(string key) => Path.Combine(cloud, key);
+    internal static string Cloud(string key) => Path.Combine(cloud, key);
 
     private static AliYunManager NewManager(string root)
     {

@@ -92,7 +92,7 @@ namespace MidaFenServer
                 ["collect/collectClassInfo"] = q => Ok(new { serviceInfo = FoldersOf(q.User).Select(f => new { collectClassName = f.name, collectClassId = f.id }) }),
                 ["collect/addOrDeleteCollectClass"] = EditFolder,
                 ["collect/collectSongInfo"] = q => Paged(favourites.Where(f => f.account == q.User.account && f.folderId == q.I("collectClassId")).Select(f => SongOf(f.songId)).Where(s => s != null),
-                    q, (s, i) => SongRow(s, q.User, s.levels.FirstOrDefault()), "songSumPage"),
+                    q, (s, i) => SongRow(s, q.User, q.I("collectClassId")), "songSumPage"),   // courseId: the folder, which the game pages by
                 ["collect/editSongCollectClassInfo"] = q =>
                 {
                     Favourite f = favourites.FirstOrDefault(x => x.account == q.User.account && x.songId == q.I("songId"));

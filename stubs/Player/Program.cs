@@ -177,7 +177,7 @@ public static class Player
                 if (Need(a, 2) && Resolve(a[1]) is GameObject clicked)
                 {
                     Click(clicked);
-                    Run(Settle);
+                    Settled();
                 }
                 break;
             case "type":
@@ -192,7 +192,7 @@ public static class Player
                         string text = string.Join(" ", a.Skip(2));
                         field.text = "";
                         for (int i = 1; i <= text.Length; i++) field.text = text.Substring(0, i);
-                        Run(Settle);
+                        Settled();
                     }
                 }
                 break;
@@ -217,7 +217,7 @@ public static class Player
                 if (Need(a, 2) && Resolve(a[1]) is GameObject dragged)
                 {
                     Drag(dragged, a.Count > 2 ? float.Parse(a[2]) : 0f);
-                    Run(Settle);
+                    Settled();
                 }
                 break;
             case "wait":
@@ -249,6 +249,16 @@ public static class Player
                 Fail("unknown command " + a[0] + "\n" + Usage);
                 break;
         }
+    }
+
+    /// <summary>
+    /// After an input: what it destroyed goes first, as at the end of the frame the input came in (so no reply to
+    /// what it sent is handled before), then the input's settle.
+    /// </summary>
+    static void Settled()
+    {
+        Engine.RunDestroys();
+        Run(Settle);
     }
 
     static void Fail(string message)

@@ -85,16 +85,20 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job16SlowerSpeedSlowsTheChartClockAndTheShownTempo()
+    public void Job16SlowerSpeedSlowsTheChartClockAndTheShownTempoAndAChangeRetimesTheNotesInFlight()
     {
         // At 0.7 the clock is about 1490 ms after 2.1 s: kick 1333 is perfect (at full speed it would be 2120, too late).
+        // Then 1.0 for 0.5 s and 1.5: the hi-hat hit near 3415 ms is perfect on note 3333, as the notes shown at the
+        // older speeds (2333, 2667 ...) are re-timed and missed on time rather than still falling and taking the hit.
         string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/taste", "until SpeedWindow(Clone)", "click 2/grid/0", "show Game_Head/speed",
-            "wait 1.62", "key F", "show Game_Head", "click 2/grid/2", "show Game_Head/speed", "quit"));
+            "wait 1.62", "key F", "show Game_Head", "click 2/grid/2", "show Game_Head/speed",
+            "click 2/grid/4", "wait 0.45", "key S", "show Game_Head", "quit"));
         NoFault(output);
         Assert.Equal("speed\n  Text \"63\"\n", Shown(output, "Game_Head/speed"));
         Assert.Equal("speed\n  Text \"90\"\n", Shown(output, "Game_Head/speed", 1));
         Assert.Contains("Perfect \"0002\"", Shown(output, "Game_Head"));
+        Assert.Contains("Perfect \"0004\"", Shown(output, "Game_Head", 1));
     }
 
     [Fact]

@@ -51,7 +51,8 @@ public class RecordJobTests
             "click Btn/AddMenu", "type popWindow/Add/InputField 练习曲", "click confirm", "wait 1",
             "click 小星星/move", "show popWindow", "click confirm", "wait 1", "show MyCollectWindow(Clone)/SongWindow",
             "click CollectWindow/grid/1002", "wait 1", "click RenameMenu", "type popWindow/Rename/InputField 周末练习", "click confirm", "wait 1",
-            "click 小星星", "show MyCollectWindow(Clone)/CollectWindow", "click BtnList/taste", "wait 3", "show Normal");
+            "click 小星星", "show MyCollectWindow(Clone)/CollectWindow", "click BtnList/taste", "wait 3", "show Normal",
+            "until GameOverWindow(Clone) 20", "wait 2", "click GameOverWindow(Clone)/back", "wait 1", "show MyCollectWindow(Clone)/CollectWindow");
         Assert.Contains("PopUp\n  CollectTipWindow(Clone)\n    tip\n", After(output, "show PopUp"));
         string mine = After(output, "show MyCollectWindow(Clone)");
         Assert.Contains("    grid\n      小星星 [off]\n        nameMask\n          name \"小星星\"\n", mine);
@@ -61,26 +62,29 @@ public class RecordJobTests
         Assert.Contains("  Move\n    CollectWindow\n      grid\n        1002 [on]\n          name \"练习曲\"\n", After(output, "show popWindow"));
         Assert.DoesNotContain("小星星", After(output, "show MyCollectWindow(Clone)/SongWindow").Split("> click")[0]);
         // The renamed folder holds the moved song, which plays from there.
-        Assert.Contains("    1002 [on]\n      name \"周末练习\"\n", After(output, "show MyCollectWindow(Clone)/CollectWindow"));
+        Assert.Contains("    1002 [on]\n      name \"周末练习\"\n", Shown(output, "MyCollectWindow(Clone)/CollectWindow"));
         string game = After(output, "show Normal");
         Assert.Contains("TasteGameWindow(Clone)", game);
         Assert.Contains("SongName \"小星星\"", game);
+        // Back from the game over, the rebuilt folder list ticks its first folder.
+        Assert.Equal("CollectWindow\n  grid\n    1001 [on]\n      name \"默认分类\"\n    1002 [off]\n      name \"周末练习\"\n",
+            Shown(output, "MyCollectWindow(Clone)/CollectWindow", 1));
     }
 
     [Fact]
     public void Job22MyCollectLoadsItsNextPageWhenPulledPastTheEnd()
     {
-        // 14 favourites in the default folder: pages of 10 and 4.
+        // 14 favourites in the default folder: pages of 10 and 4; the next page is still the folder's after a song was picked.
         string output = Run(Student, s =>
             {
                 string token = Token(s, Student);
                 foreach (int song in new[] { 101, 102, 107 }.Concat(Enumerable.Range(108, 11)))
                     Post(s, "collect/getCollectInfo", "token", token, "songId", song.ToString(), "type", "0");
             },
-            "click right/collect", "wait 1", "show MyCollectWindow(Clone)/SongWindow/grid",
+            "click right/collect", "wait 1", "show MyCollectWindow(Clone)/SongWindow/grid", "click grid/小星星",
             "drag MyCollectWindow(Clone)/SongWindow", "show MyCollectWindow(Clone)/SongWindow/grid");
         string[] grids = output.Split("> show MyCollectWindow(Clone)/SongWindow/grid\n");
-        Assert.Equal(new[] { 10, 14 }, grids.Skip(1).Select(g => g.Split('\n').Count(l => l.EndsWith(" [off]"))));
+        Assert.Equal(new[] { 10, 14 }, grids.Skip(1).Select(g => g.Split('\n').Count(l => l.EndsWith(" [off]") || l.EndsWith(" [on]"))));
     }
 
     [Fact]

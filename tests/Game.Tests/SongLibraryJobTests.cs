@@ -86,13 +86,17 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job10EachGradeListsItsSongsAndLocksThoseAboveTheUsersLevel()
+    public void Job10EachGradeListsItsSongsAndLocksThoseAboveTheUsersLevelAndOpensAgainOnTheFirst()
     {
         string output = Run(null, "click mode/pop", "click grid/grade", "wait 1", "show GradeWindow(Clone)/window/grid", "click gradeBtn/262", "wait 1",
+            "show GradeWindow(Clone)/window/grid", "click GradeWindow(Clone)/Btn_Back", "wait 1", "click grid/grade", "wait 1", "show gradeBtn",
             "show GradeWindow(Clone)/window/grid");
         string[] grids = Shown(output, "show GradeWindow(Clone)/window/grid");
         Assert.Equal(Grid(Row("小星星", 1, 1, false)), grids[0]);
         Assert.Equal(Grid(Row("两只老虎", 1, 2, false), Row("欢乐颂", 2, 2, true)), grids[1]);
+        // Opened again: 261 alone is ticked, over 261's list.
+        Assert.Equal("gradeBtn\n  261 [on]\n  262 [off]\n", Shown(output, "show gradeBtn")[0]);
+        Assert.Equal(grids[0], grids[2]);
     }
 
     [Fact]
@@ -109,6 +113,16 @@ public class SongLibraryJobTests
         Assert.Equal("grid\n  0 [on]\n    name \"第一课 四分音符\"\n  1 [off]\n    name \"第二课 八分音符\"\n", Shown(output, "show LDCourseWindow(Clone)/grade/grid")[0]);
         string[] grids = Shown(output, "show LDCourseWindow(Clone)/window/grid");
         Assert.Equal(new[] { Grid(Row("小星星", 1, 1, false)), Grid(Row("两只老虎", 1, 2, false)), Grid(Row("铃儿响叮当", 2, 3, true)) }, grids);
+    }
+
+    [Fact]
+    public void Job11AVipOpensTheVipCourseOnItsOwnItemsAndPlaysOne()
+    {
+        string output = Run(s => s.GrantVip(Student), "click mode/course", "wait 1", "click course/202", "wait 1",
+            "show LDCourseWindow(Clone)/grade/grid", "show LDCourseWindow(Clone)/window/grid", "click grid/欢乐颂", "click BtnList/taste", "wait 3", "show Normal");
+        Assert.Equal("grid\n  0 [on]\n    name \"第一课 十六分音符\"\n  1 [off]\n    name \"第二课 切分节奏\"\n", Shown(output, "show LDCourseWindow(Clone)/grade/grid")[0]);
+        Assert.Equal(Grid(Row("欢乐颂", 2, 2, false)), Shown(output, "show LDCourseWindow(Clone)/window/grid")[0]);
+        Assert.Contains("SongName \"欢乐颂\"", Shown(output, "show Normal")[0]);
     }
 
     [Fact]

@@ -198,7 +198,8 @@ namespace UnityEngine
             else s_Destroys.Add(obj);
         }
 
-        static void RunDestroys()
+        /// <summary>The destroys asked for so far (a frame's last step; the Player's console also runs it after an input).</summary>
+        public static void RunDestroys()
         {
             foreach (KeyValuePair<Object, double> d in s_DelayedDestroys.ToArray())
                 if (Time.s_Time + 1e-6 >= d.Value)

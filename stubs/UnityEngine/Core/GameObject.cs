@@ -9,7 +9,8 @@ namespace UnityEngine
     /// <summary>
     /// Every GameObject's transform is a RectTransform (the UI needs one nearly everywhere, and a
     /// transform is never replaced). GetComponent of an engine component type (one declared in this
-    /// assembly) that is not there adds it; a project component is never added by itself.
+    /// assembly) that is not there adds it, as a prefab would hold it; a Rigidbody (the game adds its
+    /// own where a body falls) and a project component are never added by themselves.
     /// </summary>
     public sealed class GameObject : Object
     {
@@ -106,7 +107,7 @@ namespace UnityEngine
         {
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c)) return c;
-            return Engine.IsEngineComponent(type) ? AddComponent(type) : null;
+            return Engine.IsEngineComponent(type) && type != typeof(Rigidbody) ? AddComponent(type) : null;
         }
 
         public T GetComponent<T>() => GetComponent(typeof(T)) is T t ? t : default;

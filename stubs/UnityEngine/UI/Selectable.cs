@@ -51,7 +51,7 @@ namespace UnityEngine.UI
             if (m_Group != null) m_Group.UnregisterToggle(this);
             if (setMemberValue) m_Group = newGroup;
             if (newGroup != null && IsActive()) newGroup.RegisterToggle(this);
-            if (newGroup != null && m_IsOn && IsActive()) newGroup.NotifyToggleOn(this);
+            if (newGroup != null && m_IsOn && IsActive()) newGroup.EnsureValidState();
         }
 
         /// <summary>
@@ -88,6 +88,14 @@ namespace UnityEngine.UI
         internal void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         internal void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
         internal bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
+
+        /// <summary>As Unity, when a toggle comes back on: of the toggles on, the first in the group's order stays on.</summary>
+        internal void EnsureValidState()
+        {
+            Toggle first = m_Toggles.Find(t => t.isOn);
+            foreach (Toggle t in m_Toggles.ToArray())
+                if (t != first && t.isOn) t.isOn = false;
+        }
 
         internal void NotifyToggleOn(Toggle toggle)
         {

@@ -72,7 +72,8 @@ public class AccountJobTests
             string output = PlayerTests.RunPlayer("wait 0.1\nshow StartWindow(Clone)\nuntil Btn_Login\nshow\nquit",
                 s => File.WriteAllText(root + "/Data/ip.txt", "http://127.0.0.1:" + s.Port + "/"), "--data", root + "/Data");
             NoFault(output);
-            Assert.Contains("\n  Process\n", Shown(output, "StartWindow(Clone)"));
+            // On Windows: Logo1, and none of the iOS tips, the forced notice or the Android agreement.
+            Assert.Equal("StartWindow(Clone)\n  Logo1\n  loadTime\n  Process\n  output\n  quit\n", Shown(output, "StartWindow(Clone)"));
             string login = Shown(output, "");
             Assert.Contains("\n    LoginWindow(Clone)\n", login);
             Assert.Contains("\n      version \"V1.0\"\n", login);

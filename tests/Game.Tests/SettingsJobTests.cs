@@ -28,12 +28,14 @@ public class SettingsJobTests
                 "click save", "click Tip/confirm", "click ModleSet/3", "click MoudleBG/close",
                 "click SetBg/BeatSet", "click BeatSet/1", "click BeatSet/close",
                 "click SetBg/BGSet", "click BGSet/BGSet/2", "click BGSet/close",
-                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click DrumSetWindow(Clone)/Window/grid/3", "click btn_back",
+                "click SetBg/DrumSet", "wait 1", "show DrumSetWindow(Clone)/Window/grid", "click DrumSetWindow(Clone)/Window/grid/3",
+                "show DrumSetWindow(Clone)/Window/grid", "click btn_back",
                 "click SetBg/DelaySet", "wait 1", "drag DelaySetWindow(Clone)/Slider 250", "click btn_save", "show DelaySetWindow(Clone)/time", "click btn_back",
                 "click Title/Voice_Set", "quit"), "--persistent", persistent);
             NoFault(first);
             Assert.Contains("40 \"midi\\n#40\"", Shown(first, "SetModulerWindow(Clone)/Window/grid/2"));
             Assert.Contains("1 [on]", Shown(first, "DrumSetWindow(Clone)/Window/grid"));
+            Assert.StartsWith("grid\n  1 [off]\n  2 [off]\n  3 [on]\n", Shown(first, "DrumSetWindow(Clone)/Window/grid", 1));
             Assert.Equal("time \"0.25\"\n", Shown(first, "DelaySetWindow(Clone)/time"));
 
             // A new start (saved account): the choices are shown again (the delay saved again as it stands) and the kit's 40 scores on the snare.

@@ -78,9 +78,10 @@ public class SongLibraryJobTests
     public void Job9FreeTrialListsTheTrialSongsAndWithoutCoinsEndsAtTheTip()
     {
         // Drum before a song is chosen does nothing; with one chosen, a user with no coins gets the tip.
-        string output = Run(null, "click left/freetrial", "wait 1", "show FreeWindow(Clone)/SongWindow/grid", "click BtnList/drum", "wait 1", "show PopUp",
+        string output = Run(null, "click left/freetrial", "wait 1", "show FreeWindow(Clone)", "show FreeWindow(Clone)/SongWindow/grid", "click BtnList/drum", "wait 1", "show PopUp",
             "click grid/小星星", "click BtnList/drum", "wait 1", "show PopUp");
         Assert.Equal(Grid(Row("小星星", 1, 1, false, false), Row("两只老虎", 1, 2, false, false)), Shown(output, "show FreeWindow(Clone)/SongWindow/grid")[0]);
+        Assert.DoesNotContain("NoWindow", Shown(output, "show FreeWindow(Clone)")[0]);
         Assert.Equal(new[] { "PopUp\n" }, Shown(output, "show PopUp").Take(1));
         Assert.Contains(NoCoinsTip, Shown(output, "show PopUp")[1]);
     }

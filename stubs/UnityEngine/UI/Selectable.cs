@@ -90,12 +90,7 @@ namespace UnityEngine.UI
         internal bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
 
         /// <summary>As Unity, when a toggle comes back on: of the toggles on, the first in the group's order stays on.</summary>
-        internal void EnsureValidState()
-        {
-            Toggle first = m_Toggles.Find(t => t.isOn);
-            foreach (Toggle t in m_Toggles.ToArray())
-                if (t != first && t.isOn) t.isOn = false;
-        }
+        internal void EnsureValidState() { NotifyToggleOn(m_Toggles.Find(t => t.isOn)); }
 
         internal void NotifyToggleOn(Toggle toggle)
         {

@@ -417,9 +417,11 @@ public class AliYunDownload : Singleton<AliYunDownload>
                 string path = xmlNodeListLoacl.Item(i).Attributes["Name"].Value.Trim();
                 string fileName = path.Substring(path.LastIndexOf("\\") + 1);
                 string MD5 = xmlNodeListLoacl.Item(i).Attributes["Ver"].Value.Trim();
-                // Unlike the first list, this list has no duplicate check. A name already present
-                // makes Add throw, and the catch below queues error.
-                allFileMd5.Add(fileName, MD5);
+                // As in the first list, a name already present keeps its first value.
+                if (!allFileMd5.ContainsKey(fileName))
+                {
+                    allFileMd5.Add(fileName, MD5);
+                }
             }
             #endregion
 

@@ -393,8 +393,14 @@ public class AliYunManager : Singleton<AliYunManager>
 		}
 		catch (Exception ex)
 		{
-			this.outPut.text = ex.ToString();
 			RunWithUnity.GetInstance(null).handleQueue.Enqueue(ResultType.error);
+			try
+			{
+				this.outPut.text = ex.ToString();
+			}
+			catch
+			{
+			}
 		}
 	}
 
@@ -459,6 +465,7 @@ public class AliYunManager : Singleton<AliYunManager>
 		catch (Exception)
 		{
 			RunWithUnity.GetInstance(null).handleQueue.Enqueue(ResultType.error);
+			return;
 		}
 		RunWithUnity.GetInstance(null).handleQueue.Enqueue(ResultType.dowanload);
 	}

@@ -198,7 +198,6 @@ public class AnimalGameWindow : BaseUIWindow {
         {
             isTipExit = true;
             ShowExitTip();
-            ShowExitContent();
         };
         EventTriggerListener.Get(abDan).onClick = (GameObject go) =>
         {
@@ -340,7 +339,7 @@ public class AnimalGameWindow : BaseUIWindow {
             // here before the spin starts.
             end_pos.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
             // Loops forever, two full turns every 6 s. It must be killed in ResetSomething.
-            end_pos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.Fast).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
+            end_pos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
             MIDIGlobalSetting.MidiObj_EndPos.Add(end.GetChild(i));
         }
         animal = transform.Find("Drum");

@@ -56,7 +56,7 @@ namespace AudioSynthesis.Bank.Components.Effects
             int bufferCount = this.buffer1.Length - 1;
             while (sourcePosition < source.Length)
             {
-                if (source.Length - sourcePosition >= bufferCount)
+                if (source.Length - sourcePosition > bufferCount - this.position1)
                 {
                     while (this.position1 < bufferCount)
                     {
@@ -97,7 +97,7 @@ namespace AudioSynthesis.Bank.Components.Effects
             int bufferCount = this.buffer1.Length - 1;
             while (sourcePosition < source1.Length)
             {
-                if (source1.Length - sourcePosition >= bufferCount)
+                if (source1.Length - sourcePosition > bufferCount - this.position1)
                 {
                     while (this.position1 < bufferCount)
                     {
@@ -125,7 +125,7 @@ namespace AudioSynthesis.Bank.Components.Effects
             bufferCount = this.buffer2.Length - 1;
             while (sourcePosition < source2.Length)
             {
-                if (source2.Length - sourcePosition >= bufferCount)
+                if (source2.Length - sourcePosition > bufferCount - this.position2)
                 {
                     while (this.position2 < bufferCount)
                     {

@@ -647,7 +647,7 @@ public class BaseSkillWindow : BaseUIWindow
             {
                 if (chooseMode == ChooseMode.ChooseSpeed)
                 {
-                    if (speedValue > endspeedValue)
+                    if (speedValue >= endspeedValue)
                     {
                         ToastTip("开始速度需要小于最大速度！");
                         return;

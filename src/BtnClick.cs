@@ -88,7 +88,7 @@ public class BtnClick : MonoBehaviour
         // Invoke finds the method by name at run time, so renaming it breaks the call silently.
         // The 0.1 s delay lets the scene load, which Unity finishes in a later frame, happen
         // first.
-        Invoke("Testmidi1", 0.1f);
+        Invoke("Testmidi", 0.1f);
     }
 
     public void Testmidi()

@@ -38,10 +38,11 @@ public class ClassRoomWindow : BaseUIWindow
         {
             // Requests the next page only when the bar is at 0 and pages remain. currentPage
             // advances only after a non-empty reply, so repeated drags before a reply ask for the
-            // same page again.
+            // same page again; only a reply for the still-current page is used, so it is added once.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().GetClassInfoList(currentPage, ClassInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetClassInfoList(requestPage, data => { if (requestPage == currentPage) ClassInfoServer(data); });
             }
         };
     }
@@ -57,7 +58,7 @@ public class ClassRoomWindow : BaseUIWindow
 
         // sumPage stays 0 until this reply arrives, so the drag handler cannot request further
         // pages before then.
-        MidaFenGameNet.GetInstance().GetClassInfoList(1, ClassInfoServer);
+        MidaFenGameNet.GetInstance().GetClassInfoList(1, data => { if (currentPage == 1) ClassInfoServer(data); });
 
         //保存选择窗口返回管理的窗口
         GameManager.Instance.ChooseWindowName = WindowName.ClassRoomWindow;

@@ -51,7 +51,7 @@ public class ConfirmPrizeWindow : BaseUIWindow
         tipBg.SetActive(false);
         tipShow.SetActive(false);
 
-        MidaFenGameNet.GetInstance().GetPrizeInfo(page, GetPrizeInfoServer);
+        MidaFenGameNet.GetInstance().GetPrizeInfo(page, data => { if (page == 1) GetPrizeInfoServer(data); });
     }
 
     void Start()
@@ -65,7 +65,8 @@ public class ConfirmPrizeWindow : BaseUIWindow
                  {
                      if (page <= sumPage)
                      {
-                         MidaFenGameNet.GetInstance().GetPrizeInfo(page, GetPrizeInfoServer);
+                         int requestPage = page;
+                         MidaFenGameNet.GetInstance().GetPrizeInfo(requestPage, data => { if (requestPage == page) GetPrizeInfoServer(data); });
                      }
                  }
              };

@@ -273,18 +273,20 @@ public class ConfirmRoleWindow : BaseUIWindow
                     // Removing the locked-role listener first keeps the buy notice from opening
                     // again when the bought role is picked.
                     clickObj.GetComponent<Toggle>().onValueChanged.RemoveAllListeners();
+                    GameObject boughtObj = clickObj;
+                    int boughtId = id;
                     clickObj.GetComponent<Toggle>().onValueChanged.AddListener((value2) =>
                     {
                         if (value2)
                         {
-                            clickObj.transform.Find("light").gameObject.SetActive(true);
-                            clickObj.transform.Find("use").gameObject.SetActive(true);
-                            MidaFenGameNet.GetInstance(null).RoleUse(id, RoleUseServer);
+                            boughtObj.transform.Find("light").gameObject.SetActive(true);
+                            boughtObj.transform.Find("use").gameObject.SetActive(true);
+                            MidaFenGameNet.GetInstance(null).RoleUse(boughtId, RoleUseServer);
                         }
                         else
                         {
-                            clickObj.transform.Find("light").gameObject.SetActive(false);
-                            clickObj.transform.Find("use").gameObject.SetActive(false);
+                            boughtObj.transform.Find("light").gameObject.SetActive(false);
+                            boughtObj.transform.Find("use").gameObject.SetActive(false);
                         }
                     });
                 }

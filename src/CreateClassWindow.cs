@@ -248,6 +248,7 @@ public class CreateClassWindow : BaseUIWindow
     {
         if (str.Length == 0)
         {
+            isSearch = false;
             // Destroy is deferred to end of frame, so iterating childCount forward here still
             // visits every child.
             for (int i = 0; i < grid.childCount; i++)

@@ -60,7 +60,7 @@ public class DailyTaskWindow : BaseUIWindow
         toastTip = transform.Find("Toast").gameObject;
         signGrid = transform.Find("pageSign/window/grid");
 
-        EventTriggerListener.Get(btn_sign).onClick = delegate { MidaFenGameNet.GetInstance(null).UserSignInfo(SignInfoServer); };
+        EventTriggerListener.Get(btn_sign).onClick = delegate { if (signDay >= 0) MidaFenGameNet.GetInstance(null).UserSignInfo(SignInfoServer); };
         EventTriggerListener.Get(btn_back).onClick = delegate { CloseUIWindow(); };
         toggle_sign.onValueChanged.AddListener(delegate (bool isOn)
         {

@@ -99,9 +99,14 @@ public class ErrorCorrectionWindow: BaseUIWindow
 				correctionInfoList = normalCorrect [int_currentId];
 				CreateCorrectPage ();
 			} else {
-				// ServerInfo reads int_currentType and int_currentId when the reply comes, so
-				// opening another item before then files the result under the newer id.
-				MidaFenGameNet.GetInstance ().CorrectInfo (1, int_currentId, ServerInfo);
+				// ServerInfo reads int_currentType and int_currentId when the reply comes, so a
+				// reply is passed on only while the same item is still open.
+				int requestId = int_currentId;
+				MidaFenGameNet.GetInstance ().CorrectInfo (1, int_currentId, (data) => {
+					if (int_currentType == 1 && int_currentId == requestId) {
+						ServerInfo (data);
+					}
+				});
 			}
 
 		} else if (int_currentType == 2) {
@@ -114,7 +119,12 @@ public class ErrorCorrectionWindow: BaseUIWindow
 				correctionInfoList = homeworkCorrect [int_currentId];
 				CreateCorrectPage ();
 			} else {
-				MidaFenGameNet.GetInstance ().CorrectInfo (2, int_currentId, ServerInfo);
+				int requestId = int_currentId;
+				MidaFenGameNet.GetInstance ().CorrectInfo (2, int_currentId, (data) => {
+					if (int_currentType == 2 && int_currentId == requestId) {
+						ServerInfo (data);
+					}
+				});
 			}
 		} else if(int_currentType==3){
 			int_currentSongId = Singleton<GameManager>.Instance.currentSongInfo.songId;
@@ -474,6 +484,7 @@ public class ErrorCorrectionWindow: BaseUIWindow
 				}
 			}
 			correctionInfoList = info;
+			GameObjectExtension.DestroyChild (tra_par.gameObject);
 			CreateCorrectPage ();
 		}
 	}

@@ -54,15 +54,16 @@ public class FreeWindow : BaseUIWindow
             //滚动条值越小 说明越向下拖动
             if (this.scrollbar.GetComponent<Scrollbar>().value == 0)
             {
-                // The catalogue entry for the current level must already exist; a drag that ends
-                // at the bottom before any page has loaded throws on this lookup.
-                ProxySongInfo curTrain = manager.songInfo[manager.currentSongInfo.levelId];
+                // Nothing is requested while the current level has no catalogue entry yet (no page
+                // loaded, or the first page was empty).
+                ProxySongInfo curTrain;
                 //当前页小于总页数
-                if (curTrain.page <= curTrain.SumPage)
+                if (manager.songInfo.TryGetValue(manager.currentSongInfo.levelId, out curTrain) && curTrain.page <= curTrain.SumPage)
                 {
-                    // Nothing blocks a second request while one is in flight, so two quick drags
-                    // can append the same page twice.
-                    MidaFenGameNet.GetInstance().GetSongInfo(GetSongServer);
+                    // Two quick drags still request the same page twice, but only a reply for the
+                    // still-current page is appended.
+                    int requestPage = curTrain.page;
+                    MidaFenGameNet.GetInstance().GetSongInfo(data => { if (requestPage == curTrain.page) GetSongServer(data); });
                 }
             }
         };
@@ -127,7 +128,7 @@ public class FreeWindow : BaseUIWindow
         else
         {
             //联网获取新的曲子信息
-            MidaFenGameNet.GetInstance().GetSongInfo(GetSongServer);
+            MidaFenGameNet.GetInstance().GetSongInfo(data => { if (!manager.songInfo.ContainsKey(manager.currentSongInfo.levelId)) GetSongServer(data); });
         }
     }
     private void OnDisable()

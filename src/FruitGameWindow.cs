@@ -365,7 +365,7 @@ public class FruitGameWindow : BaseUIWindow
             end_pos.transform.localRotation = new Quaternion(0, 0, 0, 0);
             // Six turns of 120 degrees (720 in all) over 6 seconds, repeated forever at a steady
             // speed on the fixed update.
-            end_pos.DORotate(new Vector3(0, 0, -120 * 6), 6f, RotateMode.Fast).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
+            end_pos.DORotate(new Vector3(0, 0, -120 * 6), 6f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
 			end_pos1 = transform.Find ("EndPos/" + i);
 			// The shared drum and end position lists are filled only while they hold fewer than
 			// nine entries; Exit clears them, so a window shown again fills them once more and the

@@ -990,7 +990,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         UIManager.GetInstance().ShowUIWindow(WindowName.ABShowInfoWindow.ToString());
         if (MusicGameManager.Instance.MGMode == EGameMode.ProMode)
         {
-            GameModeManager.gameModeManager.CreatProABPractice(ResPath.ABStart, ResPath.ABEnd, EGameMode.AnimalMode);
+            GameModeManager.gameModeManager.CreatProABPractice(ResPath.ABStart, ResPath.ABEnd, EGameMode.ProMode);
         }
         else if (MusicGameManager.Instance.MGMode == EGameMode.FruitMode)
         {

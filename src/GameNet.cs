@@ -184,6 +184,10 @@ public class GameNet   {
                 {
                     byte[] result = new byte[1024 * 1024 * 1];
                     int length = mTcpSocket.Receive(result);
+                    if (length == 0)
+                    {
+                        throw new InvalidOperationException("connection closed by server");
+                    }
                     byte[] data = new byte[length];
                     Array.Copy(result, 0, data, 0, data.Length);
 

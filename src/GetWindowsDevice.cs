@@ -28,6 +28,7 @@ public class GetWindowsDevice : MonoBehaviour
 
     public static List<string> deviceIdList;
     private static bool isEnqueue;
+    private static readonly object queueLock = new object();
 
     private WindowsMidiInfo objDrum;
 
@@ -49,15 +50,18 @@ public class GetWindowsDevice : MonoBehaviour
     /// </summary>
     public void ClearDeviceMidiInfo()
     {
-        DrumNoteSignalList.Clear();
+        lock (queueLock) DrumNoteSignalList.Clear();
     }
 
     protected static void AddDeviceDrumInfo(WindowsMidiInfo info)
     {
         // Signals FixedUpdate to skip dequeuing while the callback writes.
-        isEnqueue = true;
-        DrumNoteSignalList.Enqueue(info);
-        isEnqueue = false;
+        lock (queueLock)
+        {
+            isEnqueue = true;
+            DrumNoteSignalList.Enqueue(info);
+            isEnqueue = false;
+        }
     }
 
     public static int lastDeviceCount;
@@ -121,7 +125,7 @@ public class GetWindowsDevice : MonoBehaviour
                 }
             }
             // Drops hits buffered before or during reconnection.
-            GetWindowsDevice.DrumNoteSignalList.Clear();        
+            lock (GetWindowsDevice.queueLock) GetWindowsDevice.DrumNoteSignalList.Clear();        
         }
         /// <summary>
         /// 检测管线异常
@@ -202,7 +206,7 @@ public class GetWindowsDevice : MonoBehaviour
             {
                 Debug.LogError(wMsg.ToString());
                 // 963 (0x3C3) is MIM_DATA, a short MIDI message.
-                if (wMsg == 963)
+                if (wMsg == 963 && (dwParam1 & 0xF0) == 0x90)
                 {
                     dwParam1 = dwParam1 & 0x00FFFFFF;
 
@@ -321,6 +325,7 @@ public class GetWindowsDevice : MonoBehaviour
     {
         // At most one hit is handled per physics step, so a burst of hits drains over several
         // steps.
+        lock (queueLock)
         if (DrumNoteSignalList.Count > 0 && !isEnqueue)
         {
             if (Singleton<GameManager>.Instance.currentMidiState == MidiState.Play)

@@ -84,6 +84,16 @@ public class HandleDrumSpectrum: Singleton<HandleDrumSpectrum>
 	public T DeepCopyByReflection<T>(T obj) {
 		//如果是字符串或值类型则直接返回
 		if (obj is string || obj.GetType().IsValueType) return obj;
+		if (obj is Array) {
+			Array array = (Array)((Array)(object)obj).Clone();
+			if (array.Rank == 1) {
+				for (int i = array.GetLowerBound(0); i <= array.GetUpperBound(0); i++) {
+					object item = array.GetValue(i);
+					if (item != null) array.SetValue(DeepCopyByReflection(item), i);
+				}
+			}
+			return (T)(object)array;
+		}
 		// Needs a parameterless constructor on the runtime type; every field, including private
 		// and static ones, is copied recursively.
 		object retval = Activator.CreateInstance(obj.GetType());
@@ -368,7 +378,7 @@ public class HandleDrumSpectrum: Singleton<HandleDrumSpectrum>
                     per.realPos.y = everyLine.posY;
                     per.realPos.z = 0;
                     //计算进度条
-                    if (i < param.Count - 2)
+                    if (i < param.Count - 1)
                     {
                         shortCValue = param[i + 1].startTime - everyLine.startTime;
                     }

@@ -196,7 +196,7 @@ public class LDCourseWindow:BaseUIWindow {
     {
         for (int i = 0; i < tra_btnList.childCount; i++)
         {
-            tra_btnList.GetChild(i).Find("shadow").gameObject.Hide();
+            tra_btnList.GetChild(i).Find("shadow").gameObject.SetActive(GameManager.Instance.IsPKMode || GameManager.Instance.IsAssignHomework);
             tra_btnList.GetChild(i).GetComponent<Toggle>().interactable = true;
             tra_btnList.GetChild(i).GetComponent<Toggle>().isOn=false;
 
@@ -241,7 +241,7 @@ public class LDCourseWindow:BaseUIWindow {
                 {
                     if (j > 0)
                     {
-                        if (manager.ldCourseInfo.ContainsKey(manager.currentSongInfo.courseId))
+                        if (manager.ldCourseInfo.ContainsKey(manager.currentSongInfo.courseId) && manager.ldCourseInfo[manager.currentSongInfo.courseId].songInfo != null && i < manager.ldCourseInfo[manager.currentSongInfo.courseId].songInfo.courseInfo.Count)
                         {
                             int itemId = manager.ldCourseInfo[manager.currentSongInfo.courseId].songInfo.courseInfo[i].itemId;
                             manager.SetCurrentSongInfo(4, itemId);
@@ -250,7 +250,7 @@ public class LDCourseWindow:BaseUIWindow {
                     }
                     else
                     {
-                        if (manager.ldCourseInfo.ContainsKey(manager.currentSongInfo.courseId))
+                        if (manager.ldCourseInfo.ContainsKey(manager.currentSongInfo.courseId) && i < manager.ldCourseInfo[manager.currentSongInfo.courseId].baseInfo.courseInfo.Count)
                         {
                             int itemId = manager.ldCourseInfo[manager.currentSongInfo.courseId].baseInfo.courseInfo[i].itemId;
                             manager.SetCurrentSongInfo(4, itemId);

@@ -22,7 +22,7 @@ public class LoadDataTipWindow : BaseUIWindow
 	    closeTime = 15;
 	    // Runs on unscaled time and loops forever, so it keeps spinning when timeScale is zero
 	    // until killed in OnDisable.
-	    tempTween = loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.Fast).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
+	    tempTween = loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
     }
 
     public void ResetTime(object[] obj)

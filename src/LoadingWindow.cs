@@ -29,6 +29,11 @@ public class LoadingWindow : BaseUIWindow
     private int int_current;
 
     /// <summary>
+    /// 已执行加载方法的进度
+    /// </summary>
+    private int int_handled = -1;
+
+    /// <summary>
     /// 更新标志位
     /// </summary>
     private bool bool_update;
@@ -68,6 +73,7 @@ public class LoadingWindow : BaseUIWindow
         RunWithUnity.GetInstance().Gaming();
         AudioManager.GetInstance().StopBGM();
         int_current = 0;
+        int_handled = -1;
         // Kills leftover tweens first so showing the window again does not stack a second
         // ping-pong.
         objGame.transform.DOKill();
@@ -118,9 +124,12 @@ public class LoadingWindow : BaseUIWindow
             {
                 image_fill.fillAmount = int_current / 100f;
             }
-            // Called every frame, so a step registered at a percent runs again on each frame the
-            // bar stays there; a step at 100 keeps running until the scene switches.
-            handleLoadFuntion(int_current);
+            // A step registered at a percent runs once when the bar first reaches that percent.
+            if (int_handled != int_current)
+            {
+                int_handled = int_current;
+                handleLoadFuntion(int_current);
+            }
             // Activation is held back until the bar shows 100, so the new scene never appears
             // before the bar is full.
             if (int_current == 100)
@@ -187,6 +196,7 @@ public class LoadingWindow : BaseUIWindow
     void LoadingNextScene(LGameMode param, Dictionary<int, LoadingFunction> dic = null)
     {
         funcDic = dic;
+        int_handled = -1;
         StartCoroutine(LoadSceneAsync(param));
     }
 

@@ -983,6 +983,15 @@ public class MidaFenGameNet : MonoBehaviour
                     UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 }
             }
+            else
+            {
+                Debug.LogError(tempUnityWebRequest.responseCode);
+                UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
+                if (exception != null)
+                {
+                    exception(JsonMapper.ToObject("{\"code\":700}"));
+                }
+            }
             tempUnityWebRequest.Dispose();
         }
     }

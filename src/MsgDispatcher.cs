@@ -216,13 +216,18 @@ internal static class MsgDispatcher
             }
 
             List<LocalMsgHandler> handerList = mMsgHandlerDict[msgName];
-            int Count = handerList.Count;
-            // Runs from last to first, so the newest handlers run first. Removing index i does not
-            // shift entries not yet visited. Handlers added during the send are not called this
-            // time.
+            LocalMsgHandler[] snapshot = handerList.ToArray();
+            int Count = snapshot.Length;
+            // Runs from last to first, so the newest handlers run first. A copy of the list is
+            // walked, and handlers removed during the send are skipped. Handlers added during the
+            // send are not called this time.
             for (int i = Count - 1; i >= 0; i--)
             {
-                var item = handerList[i];
+                var item = snapshot[i];
+                if (!handerList.Contains(item))
+                {
+                    continue;
+                }
                 // Entries stored with a null receiver are removed on the next send instead of
                 // being called.
                 if (item.Receiver != null)

@@ -98,7 +98,7 @@ public class MusicGameManager : Singleton<MusicGameManager>, IMsgReceiver, IMsgS
     void HitDrum(DrumSignal drum, EGameMode mode) {
 
         var signal = (int)drum;
-        if (signal == 9 && signal == 10) {//如果双底鼓，击打鼓只有第一个
+        if (signal == 9 || signal == 10) {//如果双底鼓，击打鼓只有第一个
             signal = 1;
         }
         // The enum value is used directly as an index into MidiObj_ClickDrum, so that array must

@@ -280,9 +280,9 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis> {
                     temp.Pos.y = sortLine.lineY;
                     temp.Pos.z = 0;
                     // beginTime holds the duration until the next line starts. It is only updated
-                    // while two or more lines follow, so the last lines reuse the earlier value (0
-                    // if there are fewer than three lines).
-                    if (sortLineIndex < obj.Count - 2)
+                    // while a next line follows, so the last line reuses the earlier value (0
+                    // if there is only one line).
+                    if (sortLineIndex < obj.Count - 1)
                     {
                         beginTime = obj[sortLineIndex + 1].beginTime - sortLine.beginTime;
                     }
@@ -301,8 +301,12 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis> {
         }
 
         // The closing mark goes 20 units before the end of the last line, at the time the last
-        // note of the last bar ends. This expects at least one line, and a final bar containing
-        // notes.
+        // note of the last bar ends. With no lines nothing is added; otherwise this expects a
+        // final bar containing notes.
+        if (obj.Count == 0)
+        {
+            return obj;
+        }
         SortLine finallyLine;
         if (obj.Count>1)
         {

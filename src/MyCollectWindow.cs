@@ -105,13 +105,13 @@ public class MyCollectWindow : BaseUIWindow {
                 int int_num = (DateTime.Now - lastTime).Seconds;
                 if (int_num > 1) {
                     lastTime = System.DateTime.Now;
-                    // The dictionary indexer throws if the current folder has no cached entry yet,
-                    // which is the case while its first page is still loading or came back empty.
-                    ProxySongInfo tempProxyData = collectSongList[tempCollectClass.collectClassId];
+                    // The current folder has no cached entry yet while its first page is still
+                    // loading or came back empty, so nothing is requested then.
+                    ProxySongInfo tempProxyData;
                     // page is the next page to fetch. CollectSongServer moves it to 2 after the
                     // first load, so with SumPage = 3 the scroll requests pages 2 and 3 and then
                     // stops.
-                    if (tempProxyData.page <= tempProxyData.SumPage) {
+                    if (collectSongList.TryGetValue(tempCollectClass.collectClassId, out tempProxyData) && tempProxyData.page <= tempProxyData.SumPage) {
                         MidaFenGameNet.GetInstance().GetCollectSong(tempProxyData.page, CollectSongServer);
                     }
                 }

@@ -87,6 +87,13 @@ public class RecordJobTests
         Assert.Equal(new[] { 10, 14 }, grids.Skip(1).Select(g => g.Split('\n').Count(l => l.EndsWith(" [off]") || l.EndsWith(" [on]"))));
     }
 
+    /// <summary>A student with no favourites: the default folder's empty list pulled past its end asks for nothing.</summary>
+    [Fact]
+    public void Job22AnEmptyFolderPulledPastItsEndAsksForNothing()
+    {
+        Run(Student, null, "click right/collect", "wait 1", "drag MyCollectWindow(Clone)/SongWindow");
+    }
+
     [Fact]
     public void FolderNamesMustBeNewAndNonEmptyTwentyIsTheLimitAndTheDefaultStays()
     {

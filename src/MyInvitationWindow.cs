@@ -39,6 +39,16 @@ public class MyInvitationWindow : BaseUIWindow
     Image qrCode;
     private Dictionary<int, List<AwardInfoDetail>> awardInfoDic;
     private AwardInfo tempInfo;
+    private int detailRequestId;
+
+    private void RequestDetail(int page)
+    {
+        int requestId = ++detailRequestId;
+        MidaFenGameNet.GetInstance().GetInvitataionInfoDetail(page, type, (JsonData data) => {
+            if (requestId != detailRequestId) return;
+            InfoDetailServe(data);
+        });
+    }
 
     private void Awake()
     {
@@ -88,7 +98,7 @@ public class MyInvitationWindow : BaseUIWindow
                     // currentPage is 4 and requests stop.
                     if (currentPage1 <= sumPage1)
                     {
-                        MidaFenGameNet.GetInstance().GetInvitataionInfoDetail(currentPage1, type, InfoDetailServe);
+                        RequestDetail(currentPage1);
                     }
                 }
                 else if (type == 2)
@@ -96,7 +106,7 @@ public class MyInvitationWindow : BaseUIWindow
 
                     if (currentPage2 <= sumPage2)
                     {
-                        MidaFenGameNet.GetInstance().GetInvitataionInfoDetail(currentPage2, type, InfoDetailServe);
+                        RequestDetail(currentPage2);
                     }
                 }
             }
@@ -118,7 +128,7 @@ public class MyInvitationWindow : BaseUIWindow
                 }
                 else
                 {
-                    MidaFenGameNet.GetInstance().GetInvitataionInfoDetail(1, type, InfoDetailServe);
+                    RequestDetail(1);
                 }
             }
         });
@@ -143,11 +153,12 @@ public class MyInvitationWindow : BaseUIWindow
                 }
                 else
                 {
-                    MidaFenGameNet.GetInstance().GetInvitataionInfoDetail(1, type, InfoDetailServe);
+                    RequestDetail(1);
                 }
             }
         });
         EventTriggerListener.Get(btn_withDraw).onClick = delegate (GameObject go) {
+            if (tempInfo == null) return;
             OpenUIWindow(WindowName.WithDrawWindow.ToString());
             MsgDispatcher.SendEvent(this, WindowName.WithDrawWindow, "InitData", tempInfo.totalMoney);
         };
@@ -179,6 +190,7 @@ public class MyInvitationWindow : BaseUIWindow
         sumPage1 = 0;
         currentPage2 = 1;
         sumPage2 = 0;
+        detailRequestId++;
         text_totalldcoin.text = string.Empty;
         text_todayldcoin.text = string.Empty;
         text_totalinvitation.text = string.Empty;

@@ -130,7 +130,7 @@ public class MyShopWindow : BaseUIWindow
                 else
                 {
                     grid.gameObject.DestroyChild();
-                    MidaFenGameNet.GetInstance().GetGoodsInfo(1, GoodsServer);
+                    MidaFenGameNet.GetInstance().GetGoodsInfo(1, data => { if (currentPage == 1) GoodsServer(data); });
                 }
             }
 
@@ -148,7 +148,7 @@ public class MyShopWindow : BaseUIWindow
                 else
                 {
                     tra_discountGrid.gameObject.DestroyChild();
-                    MidaFenGameNet.GetInstance().DiscountInfo(1, DiscountServer);
+                    MidaFenGameNet.GetInstance().DiscountInfo(1, data => { if (discountPage == 1) DiscountServer(data); });
                 }
             }
         });
@@ -159,14 +159,16 @@ public class MyShopWindow : BaseUIWindow
             // sent, since page 3 is past the end.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().GetGoodsInfo(currentPage, GoodsServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetGoodsInfo(requestPage, data => { if (requestPage == currentPage) GoodsServer(data); });
             }
         };
         EventTriggerListener.Get(discountWindow).my_DragEnd = go =>
         {
             if (tra_discountBar.GetComponent<Scrollbar>().value == 0 && discountPage <= discountSumPage)
             {
-                MidaFenGameNet.GetInstance().DiscountInfo(discountPage, DiscountServer);
+                int requestPage = discountPage;
+                MidaFenGameNet.GetInstance().DiscountInfo(requestPage, data => { if (requestPage == discountPage) DiscountServer(data); });
             }
         };
     }

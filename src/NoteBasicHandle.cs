@@ -49,6 +49,10 @@ public class NoteBasicHandle : Singleton<NoteBasicHandle>
 					break;
 				}
 			}
+			if (t_value == 0) {
+				// No multiple within tolerance: use the nearest whole number of beats.
+				t_value = (int)Math.Round(tempValue / levelTempValue, MidpointRounding.AwayFromZero);
+			}
 			tValue = t_value * levelTempValue;
 			if (t_value != 0) {
 				// For multiples 3, 5 to 9 the integer division gives 1 or 0.

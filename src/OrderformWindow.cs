@@ -38,7 +38,8 @@ public class OrderformWindow : BaseUIWindow
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
                 Debug.LogError(currentPage + "##" + sumPage);
-                MidaFenGameNet.GetInstance().GetOrderformInfo(currentPage, InfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetOrderformInfo(requestPage, data => { if (requestPage == currentPage) InfoServer(data); });
             }
         };
     }
@@ -55,7 +56,7 @@ public class OrderformWindow : BaseUIWindow
         bar.GetComponent<Scrollbar>().value = 1f;
         // Paging restarts on every enable; the drag handler only fetches further pages after this
         // reply sets sumPage.
-        MidaFenGameNet.GetInstance().GetOrderformInfo(1, InfoServer);
+        MidaFenGameNet.GetInstance().GetOrderformInfo(1, data => { if (currentPage == 1) InfoServer(data); });
     }
 
     void InfoServer(JsonData data)

@@ -50,6 +50,10 @@ public class PKNormalWindow : BaseUIWindow
     /// Gate for both coroutines. Clearing it stops whichever timer is running at its next tick.
     /// </summary>
     private bool isRun;
+    /// <summary>
+    /// Set while the paid start request is waiting for its reply.
+    /// </summary>
+    private bool isRequesting;
 
     /// <summary>
     /// The label cycles by length, 3 to 5 to 7 to 9 and back to 3, as TimeRunUp switches on
@@ -145,6 +149,8 @@ public class PKNormalWindow : BaseUIWindow
                 }
                 // This is the paid request. InfoServer either reports too few coins or starts the
                 // fake matchmaking.
+                if (isRequesting) { return; }
+                isRequesting = true;
                 MidaFenGameNet.GetInstance().StartSavePkRecord(InfoServer);
             }
             else
@@ -158,6 +164,7 @@ public class PKNormalWindow : BaseUIWindow
             // Matching cannot be cancelled. The running timer is stopped and the match is forced
             // to start once the 2.5 second toast ends.
             isRun = false;
+            btn_cancelPK.Hide();
             ToastTipFunction("无法取消，已在对局中",()=>
             {
                 BeginPK();
@@ -222,6 +229,7 @@ public class PKNormalWindow : BaseUIWindow
         // Set after the check above, so the next OnEnable can tell where it was entered from.
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.PKNormalWindow;
         isRun = false;
+        isRequesting = false;
     }
     void InitPage()
     {
@@ -265,6 +273,7 @@ public class PKNormalWindow : BaseUIWindow
     }
     private void InfoServer(JsonData data)
     {
+        isRequesting = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
 
@@ -365,7 +374,7 @@ public class PKNormalWindow : BaseUIWindow
             }
             // Float steps of 0.1 can drift. The cast truncates, so this becomes true on the first
             // tick at or past objTime, which also ends the loop.
-            if ((int)tempTime == objTime)
+            if (isRun && (int)tempTime == objTime)
             {
                 timeText.text = string.Empty;
                 if (action != null)

@@ -39,10 +39,11 @@ public class PKRecordWindow : BaseUIWindow
         {           
             // A Scrollbar value of 0 is the bottom. currentPage is advanced only after a page with
             // entries arrives, so a drag made before the reply comes back can request the same
-            // page twice.
+            // page twice; only a reply for the still-current page is used, so it is added once.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().GetPKRecordInfo(currentPage, InfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetPKRecordInfo(requestPage, data => { if (requestPage == currentPage) InfoServer(data); });
             }
         };       
 
@@ -59,7 +60,7 @@ public class PKRecordWindow : BaseUIWindow
         sumPage = 0;
         bar.GetComponent<Scrollbar>().value = 1;
         // Page 1 is requested fresh every time the window opens.
-        MidaFenGameNet.GetInstance().GetPKRecordInfo(1, InfoServer);
+        MidaFenGameNet.GetInstance().GetPKRecordInfo(1, data => { if (currentPage == 1) InfoServer(data); });
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.PKRecordWindow;
     }
     private void InfoServer(JsonData data)

@@ -288,6 +288,7 @@ public class ProGameWindow : BaseUIWindow
         {
             Transform child = drumPic.Find(i.ToString());
             MIDIGlobalSetting.MidiObj_ClickDrum.Add(child);
+            drumLight.Add(child.GetComponent<Image>());
         }
 
     }

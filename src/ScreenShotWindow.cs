@@ -81,7 +81,7 @@ public class ScreenShotWindow : BaseUIWindow {
         // The previously active render texture is saved here and restored after ReadPixels, so
         // later rendering still reads from the same target as before.
         RenderTexture prev = RenderTexture.active;RenderTexture.active = render;
-        texture.ReadPixels(myRect, x, y);texture.Apply();RenderTexture.active = prev;byte[] bytes = texture.EncodeToPNG(); //将图片编码为PNG
+        texture.ReadPixels(new Rect(Mathf.Max(x,0), Mathf.Max(y,0), width-num1, height-num2), 0, 0);texture.Apply();RenderTexture.active = prev;byte[] bytes = texture.EncodeToPNG(); //将图片编码为PNG
         FileTool.CreateFile(shareImagePath, bytes);Destroy(texture);Destroy(render);
     }
     /// <summary>

@@ -223,7 +223,15 @@ public class SearchWindow : BaseUIWindow
                 }
                 else
                 {
-                    MidaFenGameNet.GetInstance().SearchSong(string_search, SearchSongServer);
+                    string requestText = string_search;
+                    MidaFenGameNet.GetInstance().SearchSong(requestText, (data) =>
+                    {
+                        // A reply is applied only if its text is still the current search.
+                        if (requestText == string_search)
+                        {
+                            SearchSongServer(data);
+                        }
+                    });
                 }
                 Singleton<GameManager>.Instance.string_searchText = string_search;
             }
@@ -243,7 +251,14 @@ public class SearchWindow : BaseUIWindow
                 // moves it up by one.
                 if (tempInfo.page <= tempInfo.SumPage)
                 {
-                    MidaFenGameNet.GetInstance().SearchSong(string_search, SearchSongServer);
+                    string requestText = string_search;
+                    MidaFenGameNet.GetInstance().SearchSong(requestText, (data) =>
+                    {
+                        if (requestText == string_search)
+                        {
+                            SearchSongServer(data);
+                        }
+                    });
                 }
             }
         };

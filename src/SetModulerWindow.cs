@@ -71,11 +71,11 @@ public class SetModulerWindow : BaseUIWindow
             //保存时更新声音
             ValrerelDrumNoteSignal.UpdateDrumNoteSignal();
             bool istip = false;
-            // A drum counts as unlinked when its "midi" child has no children. The loop assumes
+            // A drum counts as unlinked when its "midi/midi" container has no children. The loop assumes
             // the grid has at least nine children.
             for (int i = 0; i < 9; i++)
             {
-                if (grid.GetChild(i).Find("midi").childCount == 0)
+                if (grid.GetChild(i).Find("midi/midi").childCount == 0)
                 {
                     istip = true;
                     break;

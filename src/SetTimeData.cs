@@ -149,6 +149,7 @@ public class SetTimeData : MonoBehaviour {
             object_noHour.SetActive(true);
             text_hour.text = string.Empty;
             hourStr = string.Empty;
+            completedHour = string.Empty;
         };
 
         // num is copied so each listener keeps its own index rather than the loop variable.

@@ -216,12 +216,18 @@ public class ShareLibraryWindow : BaseUIWindow
                     // levelId holds the current category id, set by SetCurrentSongInfo when a
                     // category toggle turns on. Paging reads that category's cached page counter.
                     int songId = GameManager.Instance.currentSongInfo.levelId;
-                    // This indexer throws if the category has no entry. An entry is added only
-                    // after that category's first response contains at least one song.
-                    ProxyShareSongInfo porxy = GameManager.Instance.shareSongDic[songId];
-                    if (porxy.page <= porxy.SumPage)
+                    // A category has no entry until its first response contains at least one song,
+                    // and then there is nothing to page.
+                    ProxyShareSongInfo porxy = GameManager.Instance.shareSongDic.ContainsKey(songId) ? GameManager.Instance.shareSongDic[songId] : null;
+                    if (porxy != null && porxy.page <= porxy.SumPage)
                     {
-                        MidaFenGameNet.GetInstance(null).ShareSelfSong(porxy.page, songId, ShareSelfServer);
+                        MidaFenGameNet.GetInstance(null).ShareSelfSong(porxy.page, songId, (selfData) =>
+                        {
+                            if (int_lastClickId == songId)
+                            {
+                                ShareSelfServer(selfData);
+                            }
+                        });
                     }
                 }
             }
@@ -341,7 +347,13 @@ public class ShareLibraryWindow : BaseUIWindow
                             }
                             else
                             {
-                                MidaFenGameNet.GetInstance(null).ShareSelfSong(1, int_classifyId, ShareSelfServer);
+                                MidaFenGameNet.GetInstance(null).ShareSelfSong(1, int_classifyId, (selfData) =>
+                                {
+                                    if (int_lastClickId == int_classifyId)
+                                    {
+                                        ShareSelfServer(selfData);
+                                    }
+                                });
                             }
                         }
                     }

@@ -46,7 +46,8 @@ public class ShareJobTests
     }
 
     /// <summary>
-    /// A user with no own songs and nothing shared yet: both lists show their placeholder, a search that finds
+    /// A user with no own songs and nothing shared yet: both lists show their placeholder (pulling the empty own
+    /// list past its end asks for nothing), a search that finds
     /// nothing shows its own, the same text again sends nothing; NULL clears the typed letters. The tutorial video
     /// plays and its back button returns to the library.
     /// </summary>
@@ -54,7 +55,7 @@ public class ShareJobTests
     public void EmptyListsAndSearchShowTheirPlaceholdersAndTheTutorialVideoPlays()
     {
         string output = Run(LogIn(Student, untilMainWindow: true) + OwnSongs + string.Join("\n",
-            "show PageSelf/WindowSelf", "click togglePublic", "click togglePublic", "wait 1", "show WindowPublic",
+            "show PageSelf/WindowSelf", "drag PageSelf/WindowSelf", "click togglePublic", "click togglePublic", "wait 1", "show WindowPublic",
             "click Btn_Serach", "wait 1", "click Num/Q", "click Search", "wait 1", "click Search", "wait 1",
             "show ShareSearchWindow(Clone)", "click Num/NULL", "show ShareSearchWindow(Clone)/Text",
             "click ShareSearchWindow(Clone)/Btn_Back", "wait 1", "click Btn_video", "wait 2", "click BtnList/BtnPlay", "wait 3",

@@ -111,11 +111,13 @@ public class ShareSearchWindow : BaseUIWindow {
             }
         }
 
-        // This always runs, so every level toggle is clickable again on each enable, even before a
-        // song is picked. The toggles' click handlers still require songId != "-1".
-        for (int i = 0; i < tra_btnList.transform.childCount; i++) {
-            tra_btnList.GetChild(i).transform.Find("shadow").gameObject.Hide();
-            tra_btnList.GetChild(i).GetComponent<Toggle>().interactable = true;
+        // When no song is picked, every level toggle is clickable again on enable. A picked song
+        // keeps the toggle states set by ClickSongItem. The click handlers still require songId != "-1".
+        if (manager.currentSongInfo.songId == "-1") {
+            for (int i = 0; i < tra_btnList.transform.childCount; i++) {
+                tra_btnList.GetChild(i).transform.Find("shadow").gameObject.Hide();
+                tra_btnList.GetChild(i).GetComponent<Toggle>().interactable = true;
+            }
         }
 
         // Records this window as the one that was last chosen. Other screens read it to decide
@@ -191,7 +193,12 @@ public class ShareSearchWindow : BaseUIWindow {
                     noWindow.Hide();
                     CreatSongPrefab(manager.shareSearchInfo[string_search].songInfoList);
                 } else {
-                    MidaFenGameNet.GetInstance().ShareSearchSong(string_search, SearchSongServer);
+                    string requestText = string_search;
+                    MidaFenGameNet.GetInstance().ShareSearchSong(requestText, (JsonData data) => {
+                        if (requestText == string_search) {
+                            SearchSongServer(data);
+                        }
+                    });
                 }
                 // Publishes the current search text on GameManager so other code can read it.
                 Singleton<GameManager>.Instance.string_searchText = string_search;
@@ -207,7 +214,12 @@ public class ShareSearchWindow : BaseUIWindow {
                 // page received. Example: SumPage 3, page 4 after three loads, so no more requests
                 // are sent.
                 if (tempShareSongInfo.page <= tempShareSongInfo.SumPage) {
-                    MidaFenGameNet.GetInstance().ShareSearchSong(string_search, SearchSongServer);
+                    string requestText = string_search;
+                    MidaFenGameNet.GetInstance().ShareSearchSong(requestText, (JsonData data) => {
+                        if (requestText == string_search) {
+                            SearchSongServer(data);
+                        }
+                    });
                 }
             }
         };
@@ -255,7 +267,7 @@ public class ShareSearchWindow : BaseUIWindow {
 
     /// <summary>
     /// Handles one page of search results. It is keyed by string_search at the moment the reply
-    /// arrives, so a reply that comes in after the text has changed is stored under the new text.
+    /// arrives; replies for text that is no longer the current search are not passed here.
     /// </summary>
     void SearchSongServer(JsonData data) {
         ProxyShareSongInfo tempShareSongInfo = new ProxyShareSongInfo();

@@ -38,6 +38,8 @@ public class SongInfoLocal
 		this.totleScore = 0;
 		this.comboCount = 0;
 		this.missCount = 0;
+		this.perfectCount = 0;
+		this.goodCount = 0;
 		this.songScore = 0;
 		this.studyRecordId = string.Empty;
 		this.levelId = 0;

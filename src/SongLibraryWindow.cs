@@ -156,6 +156,9 @@ public class SongLibraryWindow : BaseUIWindow
                 tra_btnList.GetChild(i).GetComponent<Toggle>().isOn = false;
             }
             scrollbar.GetComponent<Scrollbar>().value = 1;
+            // Remove any style buttons left from before, so the rebuild does not add a second set.
+            object_style.DestroyChild();
+            object_style.transform.DetachChildren();
             if (Singleton<GameManager>.Instance.songLibrary.Count == 0)
             {
                 // If there is no cached library, the buttons are built later in the MusicStyle

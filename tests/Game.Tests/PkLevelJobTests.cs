@@ -35,6 +35,17 @@ public class PkLevelJobTests
         Assert.Contains("mode \"鼓谱模式\"", history);
     }
 
+    /// <summary>The song library left back to PK and opened again shows each style once.</summary>
+    [Fact]
+    public void PkSongLibraryOpenedAgainShowsEachStyleOnce()
+    {
+        string output = PlayerTests.RunPlayer(LogIn("13900000002", closeDailyTask: true) + "wait 1\n" + string.Join("\n",
+            "click mode/athletic", "wait 1", "click grid/pk", "wait 1", "click Btn/1V1", "wait 1", "click Btn/songLibrary", "wait 1",
+            "click SongLibraryWindow(Clone)/Btn_Back", "wait 1", "click Btn/songLibrary", "wait 1", "show SongStyle/Style", "quit"));
+        NoFault(output);
+        Assert.Equal("Style\n  48 [off]\n  52 [off]\n  184 [off]\n", Shown(output, "SongStyle/Style"));
+    }
+
     /// <summary>A favourite picked for PK, the paid start's fake matching, the refused cancel, the game, then leaving it.</summary>
     [Fact]
     public void PkFromFavouritesMatchesAndCannotBeCancelled()

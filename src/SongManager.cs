@@ -162,16 +162,17 @@ public class SongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     {
                         levelId = difficulty;
                     }
-                    // The indexer throws if this key was never cached, for example when the first
+                    // Nothing is paged if this key was never cached, for example when the first
                     // fetch came back empty.
-                    ProxySongInfo proTemp = manager.songInfo[levelId];
+                    ProxySongInfo proTemp;
+                    manager.songInfo.TryGetValue(levelId, out proTemp);
                     // page counts from 1 and is advanced after each non-empty response, so
                     // fetching goes on until it passes SumPage.
-                    if (proTemp.page <= proTemp.SumPage)
+                    if (proTemp != null && proTemp.page <= proTemp.SumPage)
                     {
                         if (difficulty == 0)
                         {
-                            MidaFenGameNet.GetInstance().GetSongInfo(GetSongServer);
+                            MidaFenGameNet.GetInstance().GetSongInfo(data => { if (levelId == manager.currentSongInfo.levelId) GetSongServer(data); });
                         }
                         else
                         {
@@ -259,7 +260,7 @@ public class SongManager : MonoBehaviour, IMsgReceiver, IMsgSender
         {
             if (difficulty == 0)
             {
-                MidaFenGameNet.GetInstance().GetSongInfo(GetSongServer);
+                MidaFenGameNet.GetInstance().GetSongInfo(data => { if (levelId == manager.currentSongInfo.levelId) GetSongServer(data); });
             }
             else
             {
@@ -269,8 +270,8 @@ public class SongManager : MonoBehaviour, IMsgReceiver, IMsgSender
     }
 
     /// <summary>
-    /// Handles one page of the level list. Results are always filed under currentSongInfo.levelId,
-    /// so a level change before the reply arrives files them under the new level.
+    /// Handles one page of the level list. Results are always filed under currentSongInfo.levelId;
+    /// callers drop replies that arrive after a level change.
     /// </summary>
     private void GetSongServer(JsonData data)
     {

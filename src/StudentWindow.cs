@@ -79,7 +79,15 @@ public class StudentWindow : BaseUIWindow
         else
         {
             // Not cached yet: rows are built when the reply arrives in StudentInfoServer.
-            MidaFenGameNet.GetInstance(null).GetClassStudentInfo(classId, StudentInfoServer);
+            string requestId = classId;
+            MidaFenGameNet.GetInstance(null).GetClassStudentInfo(classId, d =>
+            {
+                // A reply for a class that is no longer shown is dropped.
+                if (requestId == classId)
+                {
+                    StudentInfoServer(d);
+                }
+            });
         }
     }
     private void StudentInfoServer(JsonData data)

@@ -46,7 +46,8 @@ public class StudyRecordWindow : BaseUIWindow {
         EventTriggerListener.Get(window.gameObject).my_DragEnd = delegate (GameObject go) {
             if (scrollbar.GetComponent<Scrollbar>().value == 0 && !bool_endPage)
             {
-                MidaFenGameNet.GetInstance(null).GetUserStudyInfo(int_page, currentToken, RecordServer);
+                int requestPage = int_page;
+                MidaFenGameNet.GetInstance(null).GetUserStudyInfo(requestPage, currentToken, data => { if (requestPage == int_page) RecordServer(data); });
             }
         };
     }
@@ -69,7 +70,8 @@ public class StudyRecordWindow : BaseUIWindow {
             currentToken = (string)param[1];
         }
        
-        MidaFenGameNet.GetInstance(null).GetUserStudyInfo(int_page, currentToken, RecordServer);
+        int requestPage = int_page;
+        MidaFenGameNet.GetInstance(null).GetUserStudyInfo(requestPage, currentToken, data => { if (requestPage == int_page) RecordServer(data); });
     }
 
     /// <summary>

@@ -47,7 +47,8 @@ public class TeaCheckWindow : BaseUIWindow
             // is fetched.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance(null).TeaGetHomeworkList(currentPage, classId, InfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance(null).TeaGetHomeworkList(requestPage, classId, data => { if (requestPage == currentPage) InfoServer(data); });
             }
         };
     }
@@ -64,7 +65,8 @@ public class TeaCheckWindow : BaseUIWindow
         index = 1;
         bar.GetComponent<Scrollbar>().value = 1;
         classId = param[0].ToString();
-        MidaFenGameNet.GetInstance(null).TeaGetHomeworkList(currentPage, classId, InfoServer);
+        int requestPage = currentPage;
+        MidaFenGameNet.GetInstance(null).TeaGetHomeworkList(requestPage, classId, data => { if (requestPage == currentPage) InfoServer(data); });
         // Marks this window as the one to receive a refresh event sent through the chosen-window
         // name.
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.TeaCheckWindow;

@@ -39,7 +39,8 @@ public class TeaHomeworkDetailWindow : BaseUIWindow
              // Loads the next page only once scrolled to the bottom and only while pages remain.
              if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
              {
-                 MidaFenGameNet.GetInstance(null).TeaCheckHomeworkDetail(currentPage, token, homeworkId, InfoServer);
+                 int requestPage = currentPage;
+                 MidaFenGameNet.GetInstance(null).TeaCheckHomeworkDetail(requestPage, token, homeworkId, data => { if (requestPage == currentPage) InfoServer(data); });
              }
          };
     }
@@ -55,7 +56,8 @@ public class TeaHomeworkDetailWindow : BaseUIWindow
         // The unboxing cast requires param[0] to be a boxed int; any other type throws.
         homeworkId = (int)param[0];
         token = param[1].ToString();
-        MidaFenGameNet.GetInstance(null).TeaCheckHomeworkDetail(currentPage, token, homeworkId, InfoServer);
+        int requestPage = currentPage;
+        MidaFenGameNet.GetInstance(null).TeaCheckHomeworkDetail(requestPage, token, homeworkId, data => { if (requestPage == currentPage) InfoServer(data); });
     }
     private void InfoServer(JsonData data)
     {

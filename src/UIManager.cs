@@ -118,7 +118,7 @@ public class UIManager : MonoBehaviour {
             Debug.LogError(uiWindowName + "is not exsist!!!");
             return;
         }
-        // Only empties the stack collection; windows in it are not hidden.
+        // Hides the windows in the stack collection, then empties it.
         if (winNeedShow.CurrentUIType.IsClearStack) {
             ClearStackArray();
         }
@@ -414,6 +414,10 @@ public class UIManager : MonoBehaviour {
     /// <param name="uiWindowName">窗口key</param>
     void PushUIWindowToStack(string uiWindowName) {
         BaseUIWindow baseUIForm;
+        sDicAllUIWindow.TryGetValue(uiWindowName, out baseUIForm);
+        if (baseUIForm != null && sStaCurrentUIWindow.Contains(baseUIForm)) {
+            return;
+        }
         //如果UI栈里面有其他对象存在则把上一过UI暂停才显示下一个UI
         if (sStaCurrentUIWindow.Count > 0) {
             //入栈之前先暂停栈中的其他窗口播放
@@ -555,6 +559,9 @@ public class UIManager : MonoBehaviour {
     bool ClearStackArray() {
         // Returns true only when the stack had entries.
         if (sStaCurrentUIWindow != null && sStaCurrentUIWindow.Count >= 1) {
+            foreach (BaseUIWindow item in sStaCurrentUIWindow) {
+                item.Hiding();
+            }
             sStaCurrentUIWindow.Clear();
             return true;
         }

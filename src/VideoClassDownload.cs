@@ -162,11 +162,17 @@ public class DownloadPicture : MonoBehaviour,IMsgSender
             else
             {
                 Debug.LogError("NULL");
-                // After a failed request, the same index is requested again from a new coroutine.
+                // After a failed request, the chain moves on to the next index from a new coroutine.
+                beginPos++;
                 if (beginPos < rankInfoList.Count)
                 {
                     StartCoroutine(LoadRankPic(rankInfoList, tempDic, obj, action, beginPos));
                     www.Dispose();
+                }
+                if (action != null && beginPos == rankInfoList.Count)
+                {
+                    action();
+                    UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 }
             }
         }
@@ -233,10 +239,16 @@ public class DownloadPicture : MonoBehaviour,IMsgSender
             else
             {
                 Debug.LogError("NULL");
+                beginPos++;
                 if (beginPos < rankInfoList.Count)
                 {
                     StartCoroutine(LoadRankPic2(rankInfoList, tempDic, obj, action, beginPos));
                     www.Dispose();
+                }
+                if (action != null && beginPos == rankInfoList.Count)
+                {
+                    action();
+                    UIManager.GetInstance().CloseUIWindows(WindowName.WaitWindow.ToString());
                 }
             }
         }

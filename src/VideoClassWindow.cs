@@ -19,6 +19,7 @@ public class VideoClassWindow : BaseUIWindow
     private GameObject btn_back;
     private GameObject object_bg1;
     int classId;
+    int replyClassId;
 
     List<GameObject> gameObjectList = new List<GameObject>();
     #endregion
@@ -81,7 +82,12 @@ public class VideoClassWindow : BaseUIWindow
         }
         else
         {
-            MidaFenGameNet.GetInstance(null).VideoClassInfo(classId, InfoServer);
+            int requestId = classId;
+            MidaFenGameNet.GetInstance(null).VideoClassInfo(classId, delegate (JsonData data)
+            {
+                replyClassId = requestId;
+                InfoServer(data);
+            });
         }
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.VideoClassWindow;
     }
@@ -104,11 +110,14 @@ public class VideoClassWindow : BaseUIWindow
             {
                 List<VideoClassInfo> tempInfoList = JsonMapper.ToObject<List<VideoClassInfo>>(jd.ToJson());
                 // Checked again because two requests for one class may come back in any order.
-                if (!Singleton<GameManager>.Instance.videoClassInfo.ContainsKey(classId))
+                if (!Singleton<GameManager>.Instance.videoClassInfo.ContainsKey(replyClassId))
                 {
-                    Singleton<GameManager>.Instance.videoClassInfo.Add(classId, tempInfoList);
+                    Singleton<GameManager>.Instance.videoClassInfo.Add(replyClassId, tempInfoList);
                 }
-                CreatePrefab(tempInfoList);
+                if (replyClassId == classId)
+                {
+                    CreatePrefab(tempInfoList);
+                }
             }
         }
     }

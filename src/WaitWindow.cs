@@ -23,7 +23,7 @@ public class WaitWindow : BaseUIWindow
     void OnEnable()
     {
         float_closeTime = 15;
-        tempTween = object_loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f).SetLoops(-1)
+        tempTween = object_loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.FastBeyond360).SetLoops(-1)
             .SetEase(Ease.Linear).SetUpdate(true);
     }
 

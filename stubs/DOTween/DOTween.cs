@@ -10,7 +10,7 @@ namespace DG.Tweening
 
     public enum Ease { Linear, OutQuad, InExpo }
     public enum LoopType { Restart, Yoyo }
-    public enum RotateMode { Fast }
+    public enum RotateMode { Fast, FastBeyond360 }
     public enum UpdateType { Normal, Late, Fixed }
 
     public abstract class Tween
@@ -163,13 +163,17 @@ namespace DG.Tweening
                 return p => target.localScale = Lerp.V3(s, endValue, p);
             }));
 
-        // Euler angles are interpolated as given, so -720 on z makes two full turns.
+        // FastBeyond360 interpolates the Euler angles as given, so -720 on z makes two full turns;
+        // Fast takes the shortest way to the same end rotation, so -720 on z makes no turn.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
             DOTween.Add(new Tweener(target, duration, () =>
             {
                 var s = target.eulerAngles;
-                return p => target.eulerAngles = Lerp.V3(s, endValue, p);
+                var e = mode == RotateMode.Fast ? s + new Vector3(Shortest(endValue.x - s.x), Shortest(endValue.y - s.y), Shortest(endValue.z - s.z)) : endValue;
+                return p => target.eulerAngles = Lerp.V3(s, e, p);
             }));
+
+        static float Shortest(float delta) => delta - 360f * MathF.Round(delta / 360f);
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
             DOTween.Add(new Tweener(target, duration, () =>

@@ -105,6 +105,12 @@ namespace UnityEngine
             if (wasActive != go.activeInHierarchy) Engine.RefreshTree(go);
         }
 
+        /// <summary>Makes every child a scene root.</summary>
+        public void DetachChildren()
+        {
+            foreach (Transform child in m_Children.ToArray()) child.SetParent(null);
+        }
+
         /// <summary>Links child as the last child, no messages (the caller sends them).</summary>
         internal void AddChild(Transform child)
         {

@@ -274,7 +274,7 @@ public class PromotionGameWindow:BaseUIWindow
             // All-zero quaternion components are used here as the start rotation before the
             // endless linear spin of -720 degrees every 6 seconds. The spin runs on fixed update.
             tra_endPos.transform.localRotation = new Quaternion(0, 0, 0, 0);
-            tra_endPos.DORotate(new Vector3(0, 0, -720), 6f, RotateMode.Fast).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
+            tra_endPos.DORotate(new Vector3(0, 0, -720), 6f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
             // gameEndPos and gameFruit are appended on every enable. They are cleared in
             // ResetSomething, which must run between uses or the indexes by sign shift.
             GameManager.Instance.gameEndPos.Add(object_end.GetChild(i));

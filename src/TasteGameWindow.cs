@@ -293,7 +293,7 @@ public class TasteGameWindow : BaseUIWindow
             // This spins each end marker two full turns every 6 seconds, looping forever. The
             // tween is killed in ExitInit, so a later enable does not stack a second rotation on
             // top.
-            tra_endPos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.Fast).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
+            tra_endPos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed);
             //遍历并获取需要的节点
             tra_endPos1 = transform.Find("EndPos/" + i);
             // gameFruit and gameEndPos are shared lists that ExitInit clears. This guard stops

@@ -202,7 +202,7 @@ public class UploadVideoWindow : BaseUIWindow {
 
         // Spins the loading icon forever. SetUpdate(true) keeps it turning even if timeScale is 0,
         // and OnDisable kills it.
-        tempTween = object_loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.Fast).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
+        tempTween = object_loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
 
         slider_Process.value = 0;
         slider_Process.interactable = false;

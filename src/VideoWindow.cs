@@ -410,7 +410,7 @@ public class VideoWindow : BaseUIWindow {
         endpage.Hide();
         btn_continuePlay.Show();
         // Spinner rotation uses unscaled time, so it keeps turning whatever Time.timeScale is.
-        tempTween = object_loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f).SetLoops(-1)
+        tempTween = object_loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.FastBeyond360).SetLoops(-1)
             .SetEase(Ease.Linear).SetUpdate(true);
         if (markVideo == 1)
         {

@@ -201,7 +201,6 @@ public class FruitGameWindow : BaseUIWindow
         {
             isTipExit = true;
             ShowExitTip();
-            ShowExitContent();
         };
         EventTriggerListener.Get(abDan).onClick = (go) =>
         {

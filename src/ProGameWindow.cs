@@ -129,7 +129,6 @@ public class ProGameWindow : BaseUIWindow
         EventTriggerListener.Get(tipExit).onUp= (GameObject go) => {
             isTipExit = true;
             ShowExitTip();
-            ShowExitContent();
         };
         EventTriggerListener.Get(abDan).onClick = delegate (GameObject go) {
             isTiming = false;

@@ -108,7 +108,8 @@ public class SearchWindow : BaseUIWindow
                 tra_btnList.GetChild(i).transform.Find("shadow").gameObject.Show();
             }
         }
-        else
+        // A song still picked on return from a game keeps the toggle states set when it was picked.
+        else if (manager.currentSongInfo.songId == "-1")
         {
             for (int i = 0; i < tra_btnList.transform.childCount; i++)
             {

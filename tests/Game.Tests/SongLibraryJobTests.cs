@@ -51,6 +51,16 @@ public class SongLibraryJobTests
         Assert.Contains("SongName \"铃儿响叮当\"", Shown(output, "show Normal")[0]);
     }
 
+    /// <summary>Back from a game to the search, the song still picked keeps its locked modes (drumState 0: no Promotion or Drum).</summary>
+    [Fact]
+    public void Job7SearchBackFromAGameKeepsThePickedSongsLockedModes()
+    {
+        string output = Run(s => s.GrantVip(Student), Library + "click Btn_Serach", "click Num/D", "click Search", "wait 1",
+            "click grid/铃儿响叮当", "click BtnList/taste", "until GameOverWindow(Clone) 90", "wait 2", "click GameOverWindow(Clone)/back", "wait 1",
+            "show SearchWindow(Clone)/BtnList");
+        Assert.Equal("BtnList\n  taste [on]\n  promotion [off]\n    shadow\n  drum [off]\n    shadow\n", Shown(output, "show SearchWindow(Clone)/BtnList")[0]);
+    }
+
     [Fact]
     public void Job7SearchListsTheSongsWhoseLettersMatchShowsNoWindowForNoneAndSendsNothingEmpty()
     {

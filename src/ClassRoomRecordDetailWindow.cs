@@ -53,7 +53,8 @@ public class ClassRoomRecordDetailWindow : BaseUIWindow
             // sumPage is 0 until the first reply, so no further page can be asked for before then.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().ClassRoomRecordDetail(currentPage, recordId, ClassInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().ClassRoomRecordDetail(requestPage, recordId, data => { if (requestPage == currentPage) ClassInfoServer(data); });
             }
         };
     }
@@ -67,7 +68,7 @@ public class ClassRoomRecordDetailWindow : BaseUIWindow
         sumPage = 0;
         bar.GetComponent<Scrollbar>().value = 1;
         recordId = (string)param[0];
-        MidaFenGameNet.GetInstance().ClassRoomRecordDetail(1, recordId, ClassInfoServer);
+        MidaFenGameNet.GetInstance().ClassRoomRecordDetail(1, recordId, data => { if (currentPage == 1) ClassInfoServer(data); });
     }
 
     private void OnEnable()

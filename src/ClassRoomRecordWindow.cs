@@ -54,7 +54,8 @@ public class ClassRoomRecordWindow : BaseUIWindow
             // not above sumPage.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().ClassRoomRecord(currentPage, classId, ClassInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().ClassRoomRecord(requestPage, classId, data => { if (requestPage == currentPage) ClassInfoServer(data); });
             }
         };
     }
@@ -69,7 +70,7 @@ public class ClassRoomRecordWindow : BaseUIWindow
         // totalCount is needed to number the lessons; an item with index 0 is shown as lesson
         // totalCount.
         totalCount = (int)param[1];
-        MidaFenGameNet.GetInstance().ClassRoomRecord(1, classId, ClassInfoServer);
+        MidaFenGameNet.GetInstance().ClassRoomRecord(1, classId, data => { if (currentPage == 1) ClassInfoServer(data); });
     }
 
     private void OnEnable()

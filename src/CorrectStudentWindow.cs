@@ -50,7 +50,7 @@ public class CorrectStudentWindow : BaseUIWindow
                 currentAccount = tempAccount;
                 currentName = tempName;
                 currentPage = 1;
-                MidaFenGameNet.GetInstance(null).CorrectStudentInfo(currentPage, currentName, currentAccount, ClassInfoServer);
+                MidaFenGameNet.GetInstance(null).CorrectStudentInfo(1, currentName, currentAccount, data => { if (currentPage == 1) ClassInfoServer(data); });
             }
         };
         EventTriggerListener.Get(btn_reset).onClick = delegate (GameObject go)
@@ -62,7 +62,7 @@ public class CorrectStudentWindow : BaseUIWindow
             currentAccount = string.Empty;
             currentName = string.Empty;
             currentPage = 1;
-            MidaFenGameNet.GetInstance(null).CorrectStudentInfo(currentPage, currentName, currentAccount, ClassInfoServer);
+            MidaFenGameNet.GetInstance(null).CorrectStudentInfo(1, currentName, currentAccount, data => { if (currentPage == 1) ClassInfoServer(data); });
         };
 
         EventTriggerListener.Get(window.gameObject).my_DragEnd = delegate (GameObject go)
@@ -71,7 +71,8 @@ public class CorrectStudentWindow : BaseUIWindow
             // page, so the fetch stops once it passes sumPage.
             if (bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance(null).CorrectStudentInfo(currentPage, currentName, currentAccount, ClassInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance(null).CorrectStudentInfo(requestPage, currentName, currentAccount, data => { if (requestPage == currentPage) ClassInfoServer(data); });
             }
         };
     }
@@ -90,7 +91,7 @@ public class CorrectStudentWindow : BaseUIWindow
             currentAccount = string.Empty;
             currentName = string.Empty;
             bar.GetComponent<Scrollbar>().value = 1;
-            MidaFenGameNet.GetInstance(null).CorrectStudentInfo(1, currentAccount, currentAccount, ClassInfoServer);
+            MidaFenGameNet.GetInstance(null).CorrectStudentInfo(1, currentAccount, currentAccount, data => { if (currentPage == 1) ClassInfoServer(data); });
         }
         // Recorded so that returning here from a child window is not taken as a fresh entry.
         GameManager.Instance.ChooseWindowName = WindowName.CorrectStudentWindow;

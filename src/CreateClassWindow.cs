@@ -176,7 +176,8 @@ public class CreateClassWindow : BaseUIWindow
             // remain; currentPage is advanced only by StudentInfoServer.
             if (!isSearch && bar.GetComponent<Scrollbar>().value == 0 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().GetStudentInfo(currentPage, StudentInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetStudentInfo(requestPage, data => { if (requestPage == currentPage) StudentInfoServer(data); });
             }
         };
 
@@ -206,7 +207,7 @@ public class CreateClassWindow : BaseUIWindow
         {
             currentPage = 1;
             sumPage = 0;
-            MidaFenGameNet.GetInstance().GetStudentInfo(1, StudentInfoServer);
+            MidaFenGameNet.GetInstance().GetStudentInfo(1, data => { if (currentPage == 1) StudentInfoServer(data); });
         }
     }
 
@@ -222,7 +223,7 @@ public class CreateClassWindow : BaseUIWindow
         currentPage = 1;
         sumPage = 0;
         bar.GetComponent<Scrollbar>().value = 1;
-        MidaFenGameNet.GetInstance().GetStudentInfo(1, StudentInfoServer);
+        MidaFenGameNet.GetInstance().GetStudentInfo(1, data => { if (currentPage == 1) StudentInfoServer(data); });
     }
 
     private void InitData()

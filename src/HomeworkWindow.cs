@@ -45,7 +45,7 @@ public class HomeworkWindow : BaseUIWindow
                 }
             }
             bar.GetComponent<Scrollbar>().value = 1;
-            MidaFenGameNet.GetInstance().HomeworkList(int_page, SeverInfo);
+            MidaFenGameNet.GetInstance().HomeworkList(1, data => { if (int_page == 1) SeverInfo(data); });
         }
         else
         {
@@ -70,7 +70,8 @@ public class HomeworkWindow : BaseUIWindow
             // int_page has already moved past the last loaded page.
             if (bar.GetComponent<Scrollbar>().value == 0 && int_page <= sumPage)
             {
-                MidaFenGameNet.GetInstance().HomeworkList(int_page, SeverInfo);
+                int requestPage = int_page;
+                MidaFenGameNet.GetInstance().HomeworkList(requestPage, data => { if (requestPage == int_page) SeverInfo(data); });
             }
         };
 
@@ -150,8 +151,8 @@ public class HomeworkWindow : BaseUIWindow
                     noHomework.Show();
                 }
             }
-            // Advanced on every successful response, including an empty one, so the same page is
-            // never requested twice.
+            // Advanced on every successful response, including an empty one; a second reply for the
+            // same page arrives after this and is dropped by the page check at the request.
             int_page++;
         }
     }

@@ -30,8 +30,10 @@ public class LevelRecordWindow : BaseUIWindow {
         // asks for the next page while page has not passed sumPage.
         EventTriggerListener.Get(window).SetScaleChange(false).my_DragEnd = go => {
             if (scrollbar.GetComponent<Scrollbar>().value == 0) {
-                if (page <= sumPage)
-                    MidaFenGameNet.GetInstance(null).LevelModeRecord(page, InfoServer);
+                if (page <= sumPage) {
+                    int requestPage = page;
+                    MidaFenGameNet.GetInstance(null).LevelModeRecord(requestPage, data => { if (requestPage == page) InfoServer(data); });
+                }
             }
         };
     }
@@ -43,7 +45,7 @@ public class LevelRecordWindow : BaseUIWindow {
         page = 1;
         grid.gameObject.DestroyChild();
         scrollbar.GetComponent<Scrollbar>().value = 1;
-        MidaFenGameNet.GetInstance(null).LevelModeRecord(page, InfoServer);
+        MidaFenGameNet.GetInstance(null).LevelModeRecord(1, data => { if (page == 1) InfoServer(data); });
     }
 
     public void InfoServer(JsonData data) {

@@ -102,7 +102,8 @@ public class LocalClassRoomWindow : BaseUIWindow
             // list starts with the bar at 0.
             if (bar.GetComponent<Scrollbar>().value == 1 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance().GetClassInfoList(currentPage, ClassInfoServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().GetClassInfoList(requestPage, data => { if (requestPage == currentPage) ClassInfoServer(data); });
             }
         };
     }
@@ -136,7 +137,7 @@ public class LocalClassRoomWindow : BaseUIWindow
                 {
                     currentPage=1;
                     sumPage=0;
-                    MidaFenGameNet.GetInstance().GetClassInfoList(1, ClassInfoServer);
+                    MidaFenGameNet.GetInstance().GetClassInfoList(1, data => { if (currentPage == 1) ClassInfoServer(data); });
                 }
                 bar.GetComponent<Scrollbar>().value = 0;
                 break;
@@ -160,7 +161,7 @@ public class LocalClassRoomWindow : BaseUIWindow
         classInfoList.Clear();
         currentPage = 1;
         sumPage = 0;
-        MidaFenGameNet.GetInstance().GetClassInfoList(1, ClassInfoServer);
+        MidaFenGameNet.GetInstance().GetClassInfoList(1, data => { if (currentPage == 1) ClassInfoServer(data); });
     }
 
     private void InitData()

@@ -86,7 +86,8 @@ public class TeaHomeworkWindow : BaseUIWindow
             // scrolled to when opened.
             if (bar.GetComponent<Scrollbar>().value == 1 && currentPage <= sumPage)
             {
-                MidaFenGameNet.GetInstance(null).GetClassInfoList(currentPage, ClassInfoServer, 2);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance(null).GetClassInfoList(requestPage, data => { if (requestPage == currentPage) ClassInfoServer(data); }, 2);
             }
         };
     }
@@ -120,7 +121,7 @@ public class TeaHomeworkWindow : BaseUIWindow
             {
                 currentPage = 1;
                 sumPage = 0;
-                MidaFenGameNet.GetInstance(null).GetClassInfoList(1, ClassInfoServer, 2);
+                MidaFenGameNet.GetInstance(null).GetClassInfoList(1, data => { if (currentPage == 1) ClassInfoServer(data); }, 2);
             }
             bar.GetComponent<Scrollbar>().value = 0;
         }
@@ -140,7 +141,7 @@ public class TeaHomeworkWindow : BaseUIWindow
         classInfoList.Clear();
         currentPage = 1;
         sumPage = 0;
-        MidaFenGameNet.GetInstance(null).GetClassInfoList(1, ClassInfoServer, 2);
+        MidaFenGameNet.GetInstance(null).GetClassInfoList(1, data => { if (currentPage == 1) ClassInfoServer(data); }, 2);
     }
     void InitData()
     {

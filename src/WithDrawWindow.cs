@@ -98,7 +98,7 @@ public class WithDrawWindow : BaseUIWindow
             currentPage = 1;
             sumPage = 0;
             recordWindow.Show();
-            MidaFenGameNet.GetInstance().WithdrawRecord(1, InfoRecordServer);
+            MidaFenGameNet.GetInstance().WithdrawRecord(1, data => { if (currentPage == 1) InfoRecordServer(data); });
         };
         EventTriggerListener.Get(btn_closeRecord).onClick = (go) =>
         {
@@ -117,7 +117,8 @@ public class WithDrawWindow : BaseUIWindow
         {
             if (bar.GetComponent<Scrollbar>().value == 0&&currentPage<=sumPage)
             {
-                MidaFenGameNet.GetInstance().WithdrawRecord(currentPage, InfoRecordServer);
+                int requestPage = currentPage;
+                MidaFenGameNet.GetInstance().WithdrawRecord(requestPage, data => { if (requestPage == currentPage) InfoRecordServer(data); });
             }
         };
         EventTriggerListener.Get(btn_getCode).onClick = (go) =>

@@ -107,17 +107,18 @@ public class HandleSongFuction : MonoBehaviour, IMsgReceiver, IMsgSender
                         {
                             tempId = int_difficulty;
                         }
-                        // This indexer throws if no page has been stored yet for this id. A first
+                        // Nothing is paged if no page has been stored yet for this id. A first
                         // response with an empty list never creates the entry.
-                        ProxySongInfo proxy = manager.songInfo[tempId];
+                        ProxySongInfo proxy;
+                        manager.songInfo.TryGetValue(tempId, out proxy);
                         // More pages are requested only while the next page number is within
                         // SumPage. With SumPage 3, pages 1 to 3 are fetched and the fourth request
                         // is never sent.
-                        if (proxy.page <= proxy.SumPage)//正常关卡数据
+                        if (proxy != null && proxy.page <= proxy.SumPage)//正常关卡数据
                         {
                             if (int_difficulty == 0)
                             {
-                                MidaFenGameNet.GetInstance().GetSongInfo(NormalSongServer);
+                                MidaFenGameNet.GetInstance().GetSongInfo(data => { if (tempId == manager.currentSongInfo.levelId) NormalSongServer(data); });
                             }
                             else//难度关卡数据
                             {
@@ -319,7 +320,7 @@ public class HandleSongFuction : MonoBehaviour, IMsgReceiver, IMsgSender
         {
             if (int_difficulty == 0)
             {
-                MidaFenGameNet.GetInstance().GetSongInfo(NormalSongServer);
+                MidaFenGameNet.GetInstance().GetSongInfo(data => { if (tempId == manager.currentSongInfo.levelId) NormalSongServer(data); });
             }
             else
             {

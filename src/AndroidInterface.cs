@@ -300,7 +300,7 @@ public class AndroidInterface : MonoBehaviour, IMsgReceiver, IMsgSender
                     noteQueue.Clear();
                 }
 
-                if (value.dynamics > 35)
+                if (value.dynamics > 35 && value.command == 144)
                 {
                     noteQueue.Enqueue(value);
                 }

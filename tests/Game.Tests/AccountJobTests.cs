@@ -6,9 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Jobs 1 (start-up: update check, bundles, the forced notice), 2 (log in, saved account and auto-login, log out),
-/// 3 (register), 4 (reset and change the password), 5 (personal centre, avatar) and 37 (heartbeat, scrolling
-/// notices), run from the start; then the error paths of the forms they rest on.
+/// Start-up (update check, bundles, the forced notice), log in (saved account and auto-login, log out),
+/// register, reset and change the password, personal centre and avatar, heartbeat and scrolling notices, run
+/// from the start; then the error paths of the forms they rest on.
 /// </summary>
 public class AccountJobTests
 {
@@ -62,7 +62,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job01StartUpFetchesTheUpdatesAndLoadsTheBundlesThenShowsTheLogIn()
+    public void StartUpFetchesTheUpdatesAndLoadsTheBundlesThenShowsTheLogIn()
     {
         // The Player's data folder is the test's, so the updated files (beside it) stay to be read.
         string root = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
@@ -88,7 +88,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job01AnOlderVersionDownloadsTheZipAndStartsAutoUpdateWhichThisHostCannotRun()
+    public void AnOlderVersionDownloadsTheZipAndStartsAutoUpdateWhichThisHostCannotRun()
     {
         // The server announces 1.0 (seed.json); this build says 0.9.
         string root = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
@@ -137,7 +137,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job02LogInIsSavedForTheNextStartUntilTheUserLogsOut()
+    public void LogInIsSavedForTheNextStartUntilTheUserLogsOut()
     {
         string persistent = Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N"));
         try
@@ -183,7 +183,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job03RegisterWithTheSmsCodeThenTheNewAccountLogsIn()
+    public void RegisterWithTheSmsCodeThenTheNewAccountLogsIn()
     {
         string output = RunWithSms("13900000009", null,
             string.Join("\n", "until Btn_Login", "click Btn_Login", "click LoginBg/Btn_register", "type content/name 小李",
@@ -221,7 +221,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job04ResetAForgottenPasswordThenChangeItInThePersonalCentre()
+    public void ResetAForgottenPasswordThenChangeItInThePersonalCentre()
     {
         string output = RunWithSms("13900000004", null,
             string.Join("\n", "until Btn_Login", "click Btn_Login", "click LoginBg/Btn_resetPassword",
@@ -244,7 +244,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job05PersonalCentreShowsTheProfileAndVipAndKeepsTheNewAvatar()
+    public void PersonalCentreShowsTheProfileAndVipAndKeepsTheNewAvatar()
     {
         string vipEnd = DateTime.Now.AddDays(30).ToString("yyyy-MM-dd");
         string output = PlayerTests.RunPlayer(LogIn("13900000003", "123456") + string.Join("\n",
@@ -262,7 +262,7 @@ public class AccountJobTests
     }
 
     [Fact]
-    public void Job37NoticesScrollAndTheHeartbeatTellsOfALogInElsewhere()
+    public void NoticesScrollAndTheHeartbeatTellsOfALogInElsewhere()
     {
         // Another device logs in to the same account as soon as the Player has.
         string output = PlayerTests.RunPlayer(LogIn("13900000002", "123456") + string.Join("\n",

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Job 26 (student homework) and the student's side of job 29 (class records), on the mobile platform where the
+/// Student homework and the student's side of the class records, on the mobile platform where the
 /// classroom shows the student buttons. The teacher's class, homework and lessons are posted to the server stand-in
 /// as the teacher's client posts them. Song 101 (小星星, 48 notes in 10.7 s): kick at 0 and 1333 ms, closed hi-hat every
 /// 333 ms; the hits come from the kit through the Android plug-in. The in-process tests share the start canvas.
@@ -49,7 +49,7 @@ public class HomeworkJobTests
     };
 
     [Fact]
-    public void Job26HomeworkIsListedItsSongIsPlayedFromTheKitPassedAndContinueOffersTheNextSong()
+    public void HomeworkIsListedItsSongIsPlayedFromTheKitPassedAndContinueOffersTheNextSong()
     {
         string due = DateTime.Now.AddDays(3).ToString("yyyy.MM.dd") + " 20:00";
         string output = Run(s =>
@@ -86,7 +86,7 @@ public class HomeworkJobTests
     }
 
     [Fact]
-    public void Job26StartIsRefusedWithoutCoinsAndForAnExpiredHomework()
+    public void StartIsRefusedWithoutCoinsAndForAnExpiredHomework()
     {
         string output = Run(s =>
         {
@@ -102,7 +102,7 @@ public class HomeworkJobTests
     }
 
     [Fact]
-    public void Job26AFailedTryIsPlayedAgainAndItsPassCompletesTheHomework()
+    public void AFailedTryIsPlayedAgainAndItsPassCompletesTheHomework()
     {
         string output = Run(s =>
         {
@@ -129,7 +129,7 @@ public class HomeworkJobTests
     }
 
     [Fact]
-    public void Job29StudentSeesTheLessonsOfTheirClassAndASongsRanking()
+    public void StudentSeesTheLessonsOfTheirClassAndASongsRanking()
     {
         string output = Run(s =>
         {

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// Jobs 19 (PK battle) and 20 (level mode: the older Confirm* screens joined as LevelModeWindow,
-/// LevelConditionWindow and LevelEndWindow), run from the start. Job 21 (GradeTestWindow) has no place
+/// PK battle and level mode (the older Confirm* screens joined as LevelModeWindow, LevelConditionWindow and
+/// LevelEndWindow), run from the start. The grade test (GradeTestWindow) has no place
 /// and stays out of the build (README).
 /// </summary>
 public class PkLevelJobTests

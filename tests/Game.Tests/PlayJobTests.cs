@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityMidi;
 
 /// <summary>
-/// Jobs 8 (play a song in Taste, Promotion or Drum mode: loading, hits, pause, game over and rank), 16 (speed),
-/// 17 (A/B loop) and 18 (perform), run from the start. Song 101 (小星星) is 90 BPM: kick at 0, 1333, 2667 ...,
+/// Playing a song in Taste, Promotion or Drum mode (loading, hits, pause, game over and rank), speed, A/B loop
+/// and perform, run from the start. Song 101 (小星星) is 90 BPM: kick at 0, 1333, 2667 ...,
 /// snare at 667, 2000 ..., closed hi-hat every 333 ms; 48 notes in 10.7 s. The chart's clock starts on the frame
 /// after the SpeedWindow shows, so "wait 1.48" there puts the next hit at about 1467 ms.
 /// </summary>
@@ -21,7 +21,7 @@ public class PlayJobTests
     static int Count(string shown, string name) => int.Parse(Regex.Match(shown, "\n *" + name + " \"(\\d+)\"").Groups[1].Value);
 
     [Fact]
-    public void Job8TasteJudgesKeyAndKitHitsAndGameOverShowsTheCountsAndTheSavedRank()
+    public void TasteJudgesKeyAndKitHitsAndGameOverShowsTheCountsAndTheSavedRank()
     {
         // Kick 1333 and closed hi-hat 1333 hit 133/150 ms late (perfect), snare 2000 hit 350 ms late from the kit
         // (good), kick 2667 hit 450 ms late (too late: no grade, the next kick is 880 ms ahead); 45 notes missed.
@@ -47,7 +47,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job8PromotionPauseStopsTheSongAndContinueResumesAfterTheCountdown()
+    public void PromotionPauseStopsTheSongAndContinueResumesAfterTheCountdown()
     {
         string output = Run(LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/promotion", "until SpeedWindow(Clone)", "wait 1.48", "key F", "wait 0.5",
@@ -66,7 +66,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job8DrumOnAndroidTakesKitHitsPaysThePauseAndSavesTheRecordOnQuit()
+    public void DrumOnAndroidTakesKitHitsPaysThePauseAndSavesTheRecordOnQuit()
     {
         string output = Run("until Context\nclick Context/close\n" + LogIn("13900000002") + Library + string.Join("\n",
             "click BtnList/drum", "until SpeedWindow(Clone)", "wait 1.48", "midi 36 100", "wait 0.85", "midi 38 100",
@@ -85,7 +85,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job16SlowerSpeedSlowsTheChartClockAndTheShownTempoAndAChangeRetimesTheNotesInFlight()
+    public void SlowerSpeedSlowsTheChartClockAndTheShownTempoAndAChangeRetimesTheNotesInFlight()
     {
         // At 0.7 the clock is about 1490 ms after 2.1 s: kick 1333 is perfect (at full speed it would be 2120, too late).
         // Then 1.0 for 0.5 s and 1.5: the hi-hat hit near 3415 ms is perfect on note 3333, as the notes shown at the
@@ -102,7 +102,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job17ABLoopRepeatsTheChosenBarsAndSavesThePracticeOnExit()
+    public void ABLoopRepeatsTheChosenBarsAndSavesThePracticeOnExit()
     {
         // Bars 2-3 (2667-8000 ms, 24 notes) from the clock's start: kick 2667 is hit 150 ms late; the pass ends
         // 1 s after bar 3 and the next one starts from zero.
@@ -126,7 +126,7 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void Job18PerformShowsTheKitFromTheMainWindowAndScoresPadTapsInTheGame()
+    public void PerformShowsTheKitFromTheMainWindowAndScoresPadTapsInTheGame()
     {
         string output = Run(LogIn("13900000002") + string.Join("\n",
             "click Title/Perform", "midi 38 100", "midi 36 90", "wait 0.2", "show PerformWindow(Clone)", "click btn_close",

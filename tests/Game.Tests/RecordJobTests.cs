@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Jobs 22 (favourites), 23 (study records and report card), 24 (daily sign-in and notes) and 30 (error
-/// correction), run from the start; the in-process tests share the start canvas (UIManager, CommonInterface).
+/// Favourites, study records and report card, daily sign-in and notes, and error correction, run from the
+/// start; the in-process tests share the start canvas (UIManager, CommonInterface).
 /// </summary>
 [Collection("UI")]
 public class RecordJobTests
@@ -42,7 +42,7 @@ public class RecordJobTests
     const string KickAndHiHatHit = "[{\"noteId\":36,\"time\":0.0},{\"noteId\":42,\"time\":0.0}]";
 
     [Fact]
-    public void Job22HeartAddsASongThatMyCollectListsMovesToANewFolderAndPlaysFromThere()
+    public void HeartAddsASongThatMyCollectListsMovesToANewFolderAndPlaysFromThere()
     {
         string output = Run(Student, s => s.GrantCoins(Student, 100),
             "click mode/pop", "click grid/library", "wait 1", "click Style/48", "wait 1", "click 小星星/collect", "wait 0.2", "show PopUp", "wait 2",
@@ -72,7 +72,7 @@ public class RecordJobTests
     }
 
     [Fact]
-    public void Job22MyCollectLoadsItsNextPageWhenPulledPastTheEnd()
+    public void MyCollectLoadsItsNextPageWhenPulledPastTheEnd()
     {
         // 14 favourites in the default folder: pages of 10 and 4; the next page is still the folder's after a song was picked.
         string output = Run(Student, s =>
@@ -89,7 +89,7 @@ public class RecordJobTests
 
     /// <summary>A student with no favourites: the default folder's empty list pulled past its end asks for nothing.</summary>
     [Fact]
-    public void Job22AnEmptyFolderPulledPastItsEndAsksForNothing()
+    public void AnEmptyFolderPulledPastItsEndAsksForNothing()
     {
         Run(Student, null, "click right/collect", "wait 1", "drag MyCollectWindow(Clone)/SongWindow");
     }
@@ -120,7 +120,7 @@ public class RecordJobTests
     }
 
     [Fact]
-    public void Job23RecordsOfEarlierPlaysAndTheReportCard()
+    public void RecordsOfEarlierPlaysAndTheReportCard()
     {
         string output = Run(Student, s =>
             {
@@ -170,7 +170,7 @@ public class RecordJobTests
     }
 
     [Fact]
-    public void Job24SignInAfterLogInAddsTheDaysRewardOnceADay()
+    public void SignInAfterLogInAddsTheDaysRewardOnceADay()
     {
         // On Android a user not signed in today gets the sign-in page at log-in (the agreement first).
         string output = PlayerTests.RunPlayer("click Context/close\n" + LogIn(Student, untilMainWindow: true) + "wait 1\n" + string.Join("\n",
@@ -211,7 +211,7 @@ public class RecordJobTests
     }
 
     [Fact]
-    public void Job30DrumPlayWithMissesShowsItsCorrectionFromGameOverAndFromTheRecordRow()
+    public void DrumPlayWithMissesShowsItsCorrectionFromGameOverAndFromTheRecordRow()
     {
         // 小星星 in Drum mode with bar lines, only the hi-hat (key S) kept up for the first six seconds.
         List<string> lines = new List<string> { "click mode/pop", "click grid/library", "wait 1", "click Style/48", "wait 1",
@@ -239,7 +239,7 @@ public class RecordJobTests
     }
 
     [Fact]
-    public void Job30TeacherFindsAStudentAndOpensTheCorrectionOfTheirPlay()
+    public void TeacherFindsAStudentAndOpensTheCorrectionOfTheirPlay()
     {
         string output = Run(Teacher, s => Played(s, Student, 101, 3, 10, 18, KickAndHiHatHit),
             "click mode/wisdomClassRoom", "wait 1", "click grid/correct", "wait 1", "show CorrectStudentWindow(Clone)/Window",

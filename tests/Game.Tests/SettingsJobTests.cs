@@ -3,8 +3,8 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Jobs 35 (settings: sound module and custom pad table, background, beat, drum kit, delay, sound on/off) and
-/// 36 (the Bluetooth drum on Android), run from the start; then the rules they rest on, in-process.
+/// Settings (sound module and custom pad table, background, beat, drum kit, delay, sound on/off) and the
+/// Bluetooth drum on Android, run from the start; then the rules they rest on, in-process.
 /// </summary>
 [Collection("Devices")]
 public class SettingsJobTests
@@ -16,7 +16,7 @@ public class SettingsJobTests
         + "show GameOverWindow(Clone)/result\n";
 
     [Fact]
-    public void Job35SettingsChosenInTheMenuAreInForceAfterANewStart()
+    public void SettingsChosenInTheMenuAreInForceAfterANewStart()
     {
         string persistent = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
         try
@@ -64,7 +64,7 @@ public class SettingsJobTests
     }
 
     [Fact]
-    public void Job36BluetoothKitIsFoundConnectedAndPlaysOnAndroid()
+    public void BluetoothKitIsFoundConnectedAndPlaysOnAndroid()
     {
         string output = PlayerTests.RunPlayer("until Context\nclick Context/close\n" + LogIn("13900000002") + string.Join("\n",
             "click Title/Btn_Set", "click SetBg/BluetoothSet", "wait 1", "show BlueToothWindow(Clone)/Window/grid",

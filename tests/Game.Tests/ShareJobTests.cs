@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 
-/// <summary>Jobs 25 (shared song library), 31 (screenshot sharing to WeChat) and 32 (score-sheet export as PNG), run from the start.</summary>
+/// <summary>The shared song library, screenshot sharing to WeChat and the score-sheet export as PNG, run from the start.</summary>
 public class ShareJobTests
 {
     const string Teacher = "13900000001";
@@ -19,7 +19,7 @@ public class ShareJobTests
     }
 
     [Fact]
-    public void Job25AnOwnSongSharedShowsInThePublicListAndSearchAndPlaysAsAShare()
+    public void AnOwnSongSharedShowsInThePublicListAndSearchAndPlaysAsAShare()
     {
         string output = Run(LogIn(Teacher, untilMainWindow: true) + OwnSongs + string.Join("\n",
             "show PageSelf", "click 106/share", "click ShareTip/ok", "wait 2", "show PageSelf/WindowSelf",
@@ -72,7 +72,7 @@ public class ShareJobTests
     }
 
     [Fact]
-    public void Job31GameOverSharesItsScreenshotToWeChat()
+    public void GameOverSharesItsScreenshotToWeChat()
     {
         string output = Run(Agreement + LogIn(Student, untilMainWindow: true) + string.Join("\n",
             "click mode/pop", "wait 1", "click grid/library", "wait 2", "click Style/48", "wait 2", "click grid/小星星", "wait 1",
@@ -100,7 +100,7 @@ public class ShareJobTests
     }
 
     [Fact]
-    public void Job32TheScoreSheetIsWrittenAsOnePngAPageOfTwelveRows()
+    public void TheScoreSheetIsWrittenAsOnePngAPageOfTwelveRows()
     {
         // Its own data folder, so that the pages (<data>/../LDAssetFile/DownloadFile/<song>/<n>.png) outlast the run.
         string dir = Path.Combine(Path.GetTempPath(), "share-" + Guid.NewGuid().ToString("N"));

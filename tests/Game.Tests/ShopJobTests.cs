@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 33 (invitations and withdrawing rewards) and 34 (shop, coupons, orders and payment), run from the start;
+/// Invitations and withdrawing rewards, and the shop (coupons, orders and payment), run from the start;
 /// then the branches they rest on (Android share and pay, Windows pay, too little to withdraw). ShopPaymentTests
 /// makes one payment in-process.
 /// </summary>
@@ -32,7 +32,7 @@ public class ShopJobTests
     }
 
     [Fact]
-    public void Job33RewardsAndInviteesShowAndAWithdrawalWithTheSmsCodeIsListedUnderReview()
+    public void RewardsAndInviteesShowAndAWithdrawalWithTheSmsCodeIsListedUnderReview()
     {
         string output = AccountJobTests.RunWithSms(Inviter, s => s.GrantReward("13900000003", 25.5),
             LogIn(Inviter) + string.Join("\n", "click right/myinvitation", "show MyInvitationWindow(Clone)/TextList",
@@ -92,7 +92,7 @@ public class ShopJobTests
     }
 
     [Fact]
-    public void Job34ShopTabsCouponsAndBothWalletsWhichDoNotPaySoTheOrdersStayUnpaid()
+    public void ShopTabsCouponsAndBothWalletsWhichDoNotPaySoTheOrdersStayUnpaid()
     {
         string output = Run(Agreement + LogIn(Inviter) + string.Join("\n",
             "show MainWindow(Clone)/Discount", "click Discount/Discount", "wait 1", "show PageDiscount/grid",

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Jobs 6, 7, 9, 10 and 11: the song library, search, free trial, grades and courses, run from the start as
+/// The song library, search, free trial, grades and courses, run from the start as
 /// the student (level 1). The buttons that the windows only count come from src/Resources/window/*.hierarchy.
 /// </summary>
 public class SongLibraryJobTests
@@ -30,7 +30,7 @@ public class SongLibraryJobTests
         "grid\n" + string.Concat(rows.SelectMany(r => r.Split('\n', StringSplitOptions.RemoveEmptyEntries)).Select(l => "  " + l + "\n"));
 
     [Fact]
-    public void Job6LibraryListsByRankDifficultyAndStyleAndModesFollowTheSong()
+    public void LibraryListsByRankDifficultyAndStyleAndModesFollowTheSong()
     {
         string output = Run(s => s.GrantVip(Student), Library + "show SongWindow/grid", "click grid/摇滚节拍练习", "show BtnList",
             "click Level/2", "wait 1", "show SongWindow/grid", "click Style/52", "wait 1", "click grid/架子鼓独奏", "show BtnList",
@@ -53,7 +53,7 @@ public class SongLibraryJobTests
 
     /// <summary>Back from a game to the search, the song still picked keeps its locked modes (drumState 0: no Promotion or Drum).</summary>
     [Fact]
-    public void Job7SearchBackFromAGameKeepsThePickedSongsLockedModes()
+    public void SearchBackFromAGameKeepsThePickedSongsLockedModes()
     {
         string output = Run(s => s.GrantVip(Student), Library + "click Btn_Serach", "click Num/D", "click Search", "wait 1",
             "click grid/铃儿响叮当", "click BtnList/taste", "until GameOverWindow(Clone) 90", "wait 2", "click GameOverWindow(Clone)/back", "wait 1",
@@ -62,7 +62,7 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job7SearchListsTheSongsWhoseLettersMatchShowsNoWindowForNoneAndSendsNothingEmpty()
+    public void SearchListsTheSongsWhoseLettersMatchShowsNoWindowForNoneAndSendsNothingEmpty()
     {
         string output = Run(null, Library + "click Btn_Serach", "click Search", "show SearchWindow(Clone)", "click Num/H", "click Search",
             "show SearchWindow(Clone)/Window/grid", "click Num/NULL", "click Num/Q", "click Search", "show SearchWindow(Clone)/Window/grid",
@@ -85,7 +85,7 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job9FreeTrialListsTheTrialSongsAndWithoutCoinsEndsAtTheTip()
+    public void FreeTrialListsTheTrialSongsAndWithoutCoinsEndsAtTheTip()
     {
         // Drum before a song is chosen does nothing; with one chosen, a user with no coins gets the tip.
         string output = Run(null, "click left/freetrial", "wait 1", "show FreeWindow(Clone)", "show FreeWindow(Clone)/SongWindow/grid", "click BtnList/drum", "wait 1", "show PopUp",
@@ -97,7 +97,7 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job10EachGradeListsItsSongsAndLocksThoseAboveTheUsersLevelAndOpensAgainOnTheFirst()
+    public void EachGradeListsItsSongsAndLocksThoseAboveTheUsersLevelAndOpensAgainOnTheFirst()
     {
         string output = Run(null, "click mode/pop", "click grid/grade", "wait 1", "show GradeWindow(Clone)/window/grid", "click gradeBtn/262", "wait 1",
             "show GradeWindow(Clone)/window/grid", "click GradeWindow(Clone)/Btn_Back", "wait 1", "click grid/grade", "wait 1", "show gradeBtn",
@@ -111,7 +111,7 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job11ALockedCourseDoesNothingAndAnOpenOneListsEachGradesBasicsAndPractice()
+    public void ALockedCourseDoesNothingAndAnOpenOneListsEachGradesBasicsAndPractice()
     {
         string output = Run(null, "click mode/course", "wait 1", "show Btn/course", "click course/202", "show Normal", "click course/201", "wait 1",
             "show LDCourseWindow(Clone)/grade/grid", "show LDCourseWindow(Clone)/window/grid",
@@ -127,7 +127,7 @@ public class SongLibraryJobTests
     }
 
     [Fact]
-    public void Job11AVipOpensTheVipCourseOnItsOwnItemsAndPlaysOne()
+    public void AVipOpensTheVipCourseOnItsOwnItemsAndPlaysOne()
     {
         string output = Run(s => s.GrantVip(Student), "click mode/course", "wait 1", "click course/202", "wait 1",
             "show LDCourseWindow(Clone)/grade/grid", "show LDCourseWindow(Clone)/window/grid", "click grid/欢乐颂", "click BtnList/taste", "wait 3", "show Normal");

@@ -2,7 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
-/// <summary>Jobs 27, 28 and 29: the teacher's classes and homework, the live classroom with a drum per student, class records (Windows).</summary>
+/// <summary>The teacher's classes and homework, the live classroom with a drum per student, class records (Windows).</summary>
 public class TeacherJobTests
 {
     const string Teacher = "13900000001";
@@ -24,7 +24,7 @@ public class TeacherJobTests
     }
 
     [Fact]
-    public void Job27ClassIsMadeOfTheSchoolsStudentsAndANewOneThenDissolved()
+    public void ClassIsMadeOfTheSchoolsStudentsAndANewOneThenDissolved()
     {
         string output = Run(null, "click grid/setHomework", "wait 1", "click Btn/addClass", "wait 1",
             "click create", "show CreateClassWindow(Clone)/Toast", "wait 3",
@@ -47,7 +47,7 @@ public class TeacherJobTests
     }
 
     [Fact]
-    public void Job27HomeworkSongsArePickedFromTheLibraryEditedAndSent()
+    public void HomeworkSongsArePickedFromTheLibraryEditedAndSent()
     {
         // A date without an hour ends at the editor's "fill in everything" tip; then the 1st of next month at 20:00 is sent.
         GameServer server = null;
@@ -85,7 +85,7 @@ public class TeacherJobTests
     }
 
     [Fact]
-    public void Job27TeacherSeesEachStudentsAttemptAtAHomework()
+    public void TeacherSeesEachStudentsAttemptAtAHomework()
     {
         string output = Run(s =>
         {
@@ -122,7 +122,7 @@ public class TeacherJobTests
         "click ClassSelectWindow(Clone)/select", "click close/window/grid/#1" };
 
     [Fact]
-    public void Job28InTasteModeAStudentNotShownScoresHiHats()
+    public void InTasteModeAStudentNotShownScoresHiHats()
     {
         // 小星星's hi-hats are closed ones in the chart; a kit's hit is a plain hi-hat. Only 小明, not shown, plays.
         string output = Run(s => { Class(s); s.GrantCoins(Teacher, 10); }, LessonBegun.Concat(new[] { "click BtnList/taste", "wait 1" })
@@ -131,7 +131,7 @@ public class TeacherJobTests
     }
 
     [Fact]
-    public void Job28And29ALessonWithADrumPerStudentIsRankedAndKeptInTheClassRecords()
+    public void ALessonWithADrumPerStudentIsRankedAndKeptInTheClassRecords()
     {
         // Kit 0 the teacher, kit 1 小明 (snare every other beat), kit 2 小红 (hi-hat), whose notes are shown.
         IEnumerable<string> hits = Enumerable.Range(0, 40).Select(i => "midi 42 100 2\n" + (i % 2 == 1 ? "midi 38 100 1\n" : "") + "wait 0.3");

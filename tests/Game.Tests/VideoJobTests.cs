@@ -1,6 +1,6 @@
 using System;
 
-/// <summary>Jobs 12-15: video lessons and benefits, tutorial videos, teacher training, basic-skill drills.</summary>
+/// <summary>Video lessons and benefits, tutorial videos, teacher training, basic-skill drills.</summary>
 public class VideoJobTests
 {
     const string Student = "13900000002";

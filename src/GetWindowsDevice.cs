@@ -7,8 +7,8 @@ public class GetWindowsDevice : MonoBehaviour
 {
     private static GetWindowsDevice instance = null;
     /// <summary>
-    /// Shared between the winmm callback thread and Unity's main thread; FixedUpdate drains it and
-    /// holds back while isEnqueue is set.
+    /// Shared between the winmm callback thread and Unity's main thread; both touch it only under
+    /// queueLock.
     /// </summary>
     private static Queue<WindowsMidiInfo> DrumNoteSignalList;
 
@@ -27,7 +27,6 @@ public class GetWindowsDevice : MonoBehaviour
     }
 
     public static List<string> deviceIdList;
-    private static bool isEnqueue;
     private static readonly object queueLock = new object();
 
     private WindowsMidiInfo objDrum;
@@ -55,12 +54,10 @@ public class GetWindowsDevice : MonoBehaviour
 
     protected static void AddDeviceDrumInfo(WindowsMidiInfo info)
     {
-        // Signals FixedUpdate to skip dequeuing while the callback writes.
+        // FixedUpdate does not dequeue while the callback writes.
         lock (queueLock)
         {
-            isEnqueue = true;
             DrumNoteSignalList.Enqueue(info);
-            isEnqueue = false;
         }
     }
 
@@ -326,7 +323,7 @@ public class GetWindowsDevice : MonoBehaviour
         // At most one hit is handled per physics step, so a burst of hits drains over several
         // steps.
         lock (queueLock)
-        if (DrumNoteSignalList.Count > 0 && !isEnqueue)
+        if (DrumNoteSignalList.Count > 0)
         {
             if (Singleton<GameManager>.Instance.currentMidiState == MidiState.Play)
             {

@@ -89,10 +89,10 @@ public class DrumSignalSource : MonoBehaviour
 
 
     /// <summary>
-    /// This is set while the callback thread enqueues, and FixedUpdate skips dequeuing while it is
-    /// set.
+    /// The callback thread enqueues and the main thread dequeues or clears drumSignalList only
+    /// under this lock.
     /// </summary>
-    private static bool isEnqueue = false;
+    private static readonly object queueLock = new object();
     /// <summary>
     /// 进入设备模式
     /// </summary>
@@ -166,14 +166,12 @@ public class DrumSignalSource : MonoBehaviour
     public void ClearDeviceMidiInfo()
     {
         // drumSignalList is created in Awake, so this must not run before some instance has woken.
-        drumSignalList.Clear();
+        lock (queueLock) drumSignalList.Clear();
     }
 
     #region Add&Remove
     protected static void AddDeviceDrumInfo(DrumInfoFromDevice info) {
-        isEnqueue = true;
-        drumSignalList.Enqueue(info);
-        isEnqueue = false;
+        lock (queueLock) drumSignalList.Enqueue(info);
     }
     #endregion
 
@@ -211,7 +209,8 @@ public class DrumSignalSource : MonoBehaviour
     void FixedUpdate() {
         // At most one hit is consumed per fixed step. Hits that arrive faster than the fixed rate
         // wait in the queue and are judged late against CurrentTime.
-        if ( drumSignalList.Count > 0 && Singleton<GameManager>.Instance.currentMidiState == MidiState.Play && !isEnqueue) {
+        lock (queueLock)
+        if ( drumSignalList.Count > 0 && Singleton<GameManager>.Instance.currentMidiState == MidiState.Play) {
             objDrum = drumSignalList.Dequeue();
             Singleton<GameLogicManager>.Instance.HitDrumNoteSignal((DrumNoteSignal)objDrum.drumSignal);
         }
@@ -272,7 +271,7 @@ public class DrumSignalSource : MonoBehaviour
 
             //检测Midi设备可用_删除不可用Midi
             List<IntPtr> removeDevice = new List<IntPtr>();
-            DrumSignalSource.drumSignalList.Clear();
+            lock (DrumSignalSource.queueLock) DrumSignalSource.drumSignalList.Clear();
             for (int i = 0; i < midiDevice.Count; i++)
             {
                 // A device counts as usable only if it can be started. Devices that cannot start
@@ -405,7 +404,9 @@ public class DrumSignalSource : MonoBehaviour
             try
             {
                 // 0x3C3 is the winmm MIM_DATA message, a short MIDI message packed into dwParam1.
-                if (wMsg == 0x3C3)
+                // Only a note-on (status 0x9n) with a velocity above 0 is a strike; a note-off or a
+                // note-on with velocity 0 is the pad's release.
+                if (wMsg == 0x3C3 && (dwParam1 & 0xF0) == 0x90 && ((dwParam1 >> 16) & 0xFF) > 0)
                 {
                     //击打MIDI鼓机，每响应一次产生一次信号
                     dwParam1 &= 0xFFFF;

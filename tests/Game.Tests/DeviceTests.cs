@@ -96,6 +96,25 @@ public class DeviceTests
     }
 
     [Fact]
+    public void DrumSignalSourceQueuesAStrikeButNotThePadsRelease()
+    {
+        Playing(RuntimePlatform.WindowsPlayer, 1, () =>
+        {
+            DeviceStandIns.Install(null);
+            DrumSignalSource source = DrumSignalSource.GetInstance();
+            var queue = (IEnumerable)typeof(DrumSignalSource).GetField("drumSignalList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            try
+            {
+                // A snare strike, then its release: a note-on with velocity 0.
+                DeviceStandIns.Hit(38, 100, 0);
+                DeviceStandIns.Hit(38, 0, 0);
+                Assert.Single(queue.Cast<object>());
+            }
+            finally { UnityEngine.Object.DestroyImmediate(source.gameObject); }
+        });
+    }
+
+    [Fact]
     public void AndroidHitArrivesThroughAndroidBackFuncAndAScanListsTheKits()
     {
         Playing(RuntimePlatform.Android, 1, () =>

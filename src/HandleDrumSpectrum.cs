@@ -248,8 +248,7 @@ public class HandleDrumSpectrum: Singleton<HandleDrumSpectrum>
 		if (noteClassify.Count > 0) {
 			bool_part = true;
 		}
-		// With no start notes barAllList stays empty, and HandleRealNotePos will then index into
-		// an empty list.
+		// With no start notes barAllList stays empty, and so do the lines made from it.
 		if (startNoteData.Count != 0) {
 
 			//正常的逻辑处理，且在2且为1/x时候
@@ -395,6 +394,7 @@ public class HandleDrumSpectrum: Singleton<HandleDrumSpectrum>
                 }
             }
         }
+        if (param.Count == 0) return param;
         EveryLineInfo everyInfo;
         // The final cursor sits 20 units before the end of the last line, timed at the end of the
         // last beat.

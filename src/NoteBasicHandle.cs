@@ -55,8 +55,9 @@ public class NoteBasicHandle : Singleton<NoteBasicHandle>
 			}
 			tValue = t_value * levelTempValue;
 			if (t_value != 0) {
-				// For multiples 3, 5 to 9 the integer division gives 1 or 0.
-				temp = batValue / t_value;//x分音符
+				// Three beats or more are drawn as a whole note (there is no dotted half or longer
+				// type), as an unmatched rest is a whole rest; tValue keeps the length.
+				temp = Math.Max(batValue / t_value, 1);//x分音符
 			}
 		}
 		//延长类型1.5 1.33

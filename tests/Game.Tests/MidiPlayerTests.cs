@@ -55,6 +55,17 @@ public class MidiPlayerTests
     }
 
     [Fact]
+    public void AChartWithNoNotesMakesNoLinesAndANoteHeldFiveBeatsIsAWholeNote()
+    {
+        Singleton<HandleDrumSpectrum>.Instance.ClearData();
+        Assert.Empty(Singleton<HandleDrumSpectrum>.Instance.ElicitAllLineNote(MidiNoteConfig.drumPosY, MidiNoteConfig.drumPosXS, MidiNoteConfig.drumPosXE));
+
+        // At 120 a beat is 500 ms: a snare held 2500 ms is longer than any note type, so it is drawn whole.
+        MidiNoteInfo held = Singleton<NoteBasicHandle>.Instance.HandleMidiNote(new MidiFileData { noteId = 38, speed = 120, dynamics = 100 }, 2500, 4);
+        Assert.Equal((DrumNoteType.WholeNote, 2500d), (held.midiNoteType, held.timeValue));
+    }
+
+    [Fact]
     public void ThreeFourChartWithATempoChangeLengthensTheBarsAfterTheChange()
     {
         List<BarMidiClass> bars = LoadAndAnalyse("chart34_tempo.mid");

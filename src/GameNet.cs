@@ -37,6 +37,10 @@ public class GameNet   {
         return instance;
     }
 
+    /// <summary>
+    /// The receive thread enqueues while the main thread reads, so a reader dequeues under
+    /// lock (InfoQueue), as the writers here enqueue.
+    /// </summary>
     public Queue<string> InfoQueue
     {
         get { return infoQueue; }
@@ -66,7 +70,7 @@ public class GameNet   {
                 info = FileTool.EncryptString("xiaoshiniudao")
             };
             string oop = JsonMapper.ToJson(infoSocket);
-            infoQueue.Enqueue(oop);
+            lock (infoQueue) infoQueue.Enqueue(oop);
             DisConnect();
         }
     }
@@ -210,7 +214,7 @@ public class GameNet   {
                             string var = Encoding.UTF8.GetString(buffer2, 0, length2); //消息内容解析出来，变成字符串
                             if (var.Length > 10)
                             {
-                                infoQueue.Enqueue(var);
+                                lock (infoQueue) infoQueue.Enqueue(var);
                                 Debug.LogError("收到服务端信息：" + var);
                             }
                         }
@@ -234,7 +238,7 @@ public class GameNet   {
                             info = FileTool.EncryptString("xiaoshiniudao")
                         };
                         string oop = JsonMapper.ToJson(info);
-                        infoQueue.Enqueue(oop);
+                        lock (infoQueue) infoQueue.Enqueue(oop);
                     }
                     Disconnect();
                     break;

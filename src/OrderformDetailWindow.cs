@@ -20,7 +20,7 @@ public class OrderformDetailWindow : BaseUIWindow
         btn_back = transform.Find("Btn_Back").gameObject;
         EventTriggerListener.Get(btn_back).onClick = go =>
         {
-            OpenUIWindow(WindowName.TeaStudentCheckWindow.ToString());
+            OpenUIWindow(WindowName.OrderformWindow.ToString());
         };
     }
 
